@@ -1,0 +1,529 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace refSql.FileCls {
+  /// <summary>
+  /// Helpers that report failure as a returned message; an empty string means success.
+  /// </summary>
+  public class FileDirExt {
+
+    /// <summary>
+    /// Renames a directory within its own parent; nameNew is joined to the parent, so a name
+    /// holding separators moves it deeper.
+    /// </summary>
+    public static string Rename(string pathDir, string nameNew) {
+      if (pathDir.DirectoryExistsFalse()) return "pathDir.DirectoryExistsFalse() : " + pathDir;
+      if (nameNew.IsNullOrEmpty()) return "nameNew.IsNullOrEmpty(), Rename : " + pathDir;
+      try {
+        var dirBase = FileDirPath.GetParent(pathDir);
+        var pathFileNew = FileDirPath.Combine(dirBase, nameNew);
+        // Comparison is case-sensitive, so a case-only rename gets past this check and reaches
+        // Directory.Move.
+        if (pathDir == pathFileNew) return "pathFile == pathNew";
+        if (pathFileNew.DirectoryExists()) return "pathNew.DirectoryExists()";
+        Directory.Move(pathDir, pathFileNew);
+      } catch (Exception ex) { return ex.Message; }
+      return "";
+    }
+    /// <summary>
+    /// Creates the directory if needed and sets its dates; default(DateTime) means "leave that date
+    /// unchanged".
+    /// </summary>
+    public static string CreateDir(string path, DateTime creationTime, DateTime lastWriteTime) {
+      if (path.IsNullOrEmpty()) return "path.IsNullOrEmpty()";
+      try {
+        if (path.DirectoryExistsFalse()) path.CreateDirectory();
+        // If reading the info fails, v holds default dates, so any requested date differs and gets
+        // set.
+        var v = GetDirExtInfo(path);
+        if (creationTime != default(DateTime) && v.CreationTime != creationTime) Directory.SetCreationTime(path, creationTime);
+        if (lastWriteTime != default(DateTime) && v.LastWriteTime != lastWriteTime) Directory.SetLastWriteTime(path, lastWriteTime);
+      } catch (Exception ex) {
+        LogException.AddLog(ex.Message, new StackFrame());
+        return "Error CreateDir";
+      }
+      return "";
+    }
+    /// <summary>
+    /// Returns null both when the directory is missing and when reading its dates throws.
+    /// </summary>
+    public static DateFileDir GetDirDate( string path) {
+      if (path.DirectoryExists()) {
+        try {
+          return new DateFileDir() {
+            CreationTime = Directory.GetCreationTime(path),
+            LastWriteTime = Directory.GetLastWriteTime(path),
+          };
+        }
+        catch (Exception) {
+          return null;
+        }
+      }
+      else return null;
+    }
+    /// <summary>
+    /// Err is set and the other fields stay at their defaults when the path is empty, missing, or
+    /// its size cannot be read.
+    /// </summary>
+    public static DirInfoExt GetDirExtInfo(string path) {
+      var v = new DirInfoExt();
+      if (string.IsNullOrEmpty(path)) { v.Err = "string.IsNullOrEmpty(path)"; return v; }
+      if (!Directory.Exists(path)) { v.Err = "!Directory.Exists(path) : " + path; return v; }
+      v.LastWriteTime = Directory.GetLastWriteTime(path);
+
+      var ti = GetDirLength(path);
+      // On a size error a fresh object is returned, so Path and LastWriteTime already read are
+      // dropped.
+      if (ti.Err.IsNullOrEmptyFalse()) { return new DirInfoExt() { Err = ti.Err }; }
+
+      var db = ti.Ti;
+      v.DirLength = db.Length;
+      v.FileCount = db.FileCount;
+
+      v.Path = path;
+      v.CreationTime = Directory.GetCreationTime(path);
+      return v;
+    }
+
+    /// <summary>
+    /// A missing directory is not an error here: it yields zero length and zero files.
+    /// </summary>
+    public static ResErr<SumLengthCount> GetDirLength(string path) {
+      var db = new SumLengthCount();
+      if (Directory.Exists(path)) {
+
+        try {
+          // Counts files in all subdirectories; one unreadable subfolder makes the whole call fail
+          // with its message.
+          var ls = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).ToList();
+          db.FileCount += ls.Count;
+          foreach (var file in ls) {
+            db.Length += new FileInfo(file).Length;
+          }
+        } catch (Exception ex) {
+          return new ResErr<SumLengthCount>() { Err = ex.Message + ": " + path };
+        }
+      }
+      return new ResErr<SumLengthCount>() { Ti = db };
+    }
+    /// <summary>
+    /// Builds path and dates for each empty folder; a folder whose info cannot be read gets default
+    /// dates.
+    /// </summary>
+    public static List<FileDirEmptyData> GetListFileDirEmptyData(string folderFrom, List<string> listExcluded) {
+      var ls = new List<FileDirEmptyData>();
+      var ls2 = GetListDirEmpty(folderFrom, listExcluded);
+      foreach (var v in ls2) {
+        var v2 = GetDirExtInfo(v);
+        ls.Add(new FileDirEmptyData() {
+          Path = v,
+          CreationTime = v2.CreationTime,
+          LastWriteTime = v2.LastWriteTime,
+
+        });
+      }
+      return ls;
+    }
+    public static List<String> GetListDirEmpty(string path, List<string> listExcluded) {
+
+      var dirEmpty = new List<string>();
+
+      SetListDirEmpty(path, dirEmpty, listExcluded);
+
+      return dirEmpty;
+    }
+
+    /// <summary>
+    /// Depth-first: children are visited before the parent is tested, but the test reads the disk,
+    /// so a parent whose only children are empty folders still counts as non-empty.
+    /// </summary>
+    static void SetListDirEmpty(string startLocation, List<string> listDir, List<string> listExcluded) {
+      foreach (var directory in Directory.GetDirectories(startLocation)) {
+        // Exclusion is a case-insensitive substring match on the full path, so "bin" also skips
+        // "cabinet"; an excluded folder's subtree is never searched.
+        var exc = listExcluded.FirstOrDefault(x => directory.ContainsIgnoreCase(x));
+        if (exc != null) continue;
+
+        SetListDirEmpty(directory, listDir, listExcluded);
+        if (Directory.GetFiles(directory).Length == 0 && Directory.GetDirectories(directory).Length == 0) {
+          listDir.Add(directory);
+        }
+      }
+    }
+  }
+  public class SumLengthCount {
+    public long Length = 0;
+    public int FileCount = 0;
+  }
+  public class DirInfoExt {
+    string path;
+    public string Err = "";
+    public long DirLength = 0;
+    public int FileCount = 0;
+    public string Path {
+      get { return path; }
+      set {
+        path = value;
+      }
+    }
+    DateTime lastWriteTime;
+    public DateTime LastWriteTime {
+      get { return lastWriteTime; }
+      set {
+        lastWriteTime = value;
+      }
+    }
+
+    DateTime creationTime;
+    public DateTime CreationTime {
+      get { return creationTime; }
+      set {
+        creationTime = value;
+      }
+    }
+
+    public int DirSizeMb {
+      get {
+        return Convert.ToInt32(DirLength / 1024.0 / 1024.0);
+      }
+    }
+
+    public bool IsErr {
+      get {
+        return !string.IsNullOrEmpty(Err);
+      }
+    }
+  }
+  public class FileDirEmptyData {
+    string path;
+    DateTime creationTime;
+    DateTime lastWriteTime;
+    public string Path {
+      get { return path; }
+      set {
+        path = value;
+      }
+    }
+    public DateTime CreationTime {
+      get { return creationTime; }
+      set {
+        creationTime = value;
+      }
+    }
+    public DateTime LastWriteTime {
+      get { return lastWriteTime; }
+      set {
+        lastWriteTime = value;
+      }
+    }
+
+  }
+  public class FileDirPath {
+    /// <summary>
+    /// Extension from the first dot, e.g. "a.tar.GZ" gives "tar.gz"; GetExt would give "gz".
+    /// </summary>
+    public static string GetExtFull(string s) {
+      var v = s.AllIndexesOf(".").ToList();
+      if (v.Count == 0) return "";
+      var firstIndexOf = v[0];
+      // A trailing dot gives an empty extension rather than an empty substring error.
+      if (firstIndexOf == s.Length - 1) return "";
+      var t = s.Substring(firstIndexOf + 1, s.Length - firstIndexOf - 1);
+      if (!string.IsNullOrEmpty(t)) t = t.ToLower();
+      return t;
+    }
+    public static string GetExt(string s) {
+      var v = s.AllIndexesOf(".").ToList();
+      if (v.Count == 0) return "";
+      var lastIndexOf = v[v.Count - 1];
+      if (lastIndexOf == s.Length - 1) return "";
+      var t = s.Substring(lastIndexOf + 1, s.Length - lastIndexOf - 1);
+      if (!string.IsNullOrEmpty(t)) t = t.ToLower();
+      return t;
+    }
+    public static List<string> GetListFileToLower(string folderForm) {
+      var list = GetListFile(folderForm);
+      var ls = new List<string>();
+      foreach (var v in list) { ls.Add(v.ToLower()); }
+      return ls;
+    }
+    /// <summary>
+    /// Any error, such as a missing folder or denied access, gives an empty list rather than an
+    /// exception.
+    /// </summary>
+    public static List<string> GetListFile(string folderFrom, bool isSubDir = false) {
+      var listFile = new List<string>();
+      try {
+        if (isSubDir) {
+          listFile = Directory.GetFiles(folderFrom, "*.*", SearchOption.AllDirectories).ToList();
+        } else {
+          listFile = Directory.GetFiles(folderFrom, "*.*", SearchOption.TopDirectoryOnly).ToList();
+        }
+      } catch (Exception) { return new List<string>(); }
+      return listFile;
+    }
+    /// <summary>
+    /// Finds the deepest point where pathToBase ends with the segments of pathEnd and returns the
+    /// part before it, e.g. ("C:\a\b\c", "b\c") gives "C:\a". Matching is case-insensitive; no
+    /// match gives "".
+    /// </summary>
+    public static string GetDirSub(string pathToBase, string pathEnd) {
+      var s = "";
+      var ls1 = GetListDir(pathToBase);
+      var ls2 = GetListDir(pathEnd);
+      var c1 = ls1.Count;
+      var c2 = ls2.Count;
+      if (c2 > 0 && c1 > 0) {
+        for (var i = 0; i < c1; i++) {
+          var v = ls1[ls1.Count - 1 - i];
+          if (v.ToLower() == ls2[ls2.Count - 1].ToLower()) {
+            var xi = 0;
+            for (var i2 = 0; i2 < c2; i2++) {
+              if (ls1.Count - 1 - i - i2 >= 0 && ls1[ls1.Count - 1 - i - i2].ToLower() == ls2[ls2.Count - 1 - i2].ToLower()) {
+                xi++;
+              }
+            }
+            if (xi == c2) {
+              // i is how many trailing segments were skipped before the match, so the result keeps
+              // segments up to and including the match's start offset.
+              var ls = ls1.GetRange(0, ls1.Count - i);
+              var st = string.Join("\\", ls);
+              return st;
+            }
+          }
+        }
+      }
+      return s;
+    }
+    /// <summary>
+    /// With isMerged, the leading segments of pathEnd that repeat the tail of pathToBase are
+    /// dropped, e.g. ("C:\a\b", "b\c") gives "C:\a\b\c" not "C:\a\b\b\c".
+    /// </summary>
+    public static string GetDirCombined(string pathToBase, string pathEnd, bool isMerged) {
+      var s = "";
+      if (isMerged) {
+
+        var ls1 = GetListDir(pathToBase);
+        var ls2 = GetListDir(pathEnd);
+        var c1 = ls1.Count;
+        var c2 = ls2.Count;
+        if (c2 > 0 && c1 > 0) {
+          var xi = -1;
+          for (var i = 0; i < c2; i++) {
+            var v1 = ls2[i].ToLower();
+            // Segment i of pathEnd is compared against segment c1-1-i of pathToBase, walking
+            // backward through the base.
+            var i2 = c1 - i - 1;
+            if (ls1.Count - 1 < i2) {
+              break;
+            }
+            var v2 = ls1[i2].ToLower();
+
+            if (v1 == v2) {
+              xi = i;
+            } else { break; }
+          }
+          if (xi >= 0) {
+            xi++;
+            var ls = ls2.GetRange(xi, c2 - xi);
+            var st = string.Join("\\", ls);
+            s = Combine(pathToBase, st);
+            return s;
+          }
+        }
+      }
+      s = Combine(pathToBase, pathEnd);
+      return s;
+    }
+    public static string Combine(string path, List<string> list) {
+      var cs = string.Join("\\", list);
+      return Combine(path, cs);
+    }
+    public static string Combine(List<string> list, string path, string path2) {
+      var cs = string.Join("\\", list);
+      return Combine(cs, path, path2);
+    }
+    public static string Combine(List<string> list, string path) {
+      var cs = string.Join("\\", list);
+      return Combine(cs, path);
+    }
+    public static string Combine(List<string> list) {
+      var cs = string.Join("\\", list);
+      return cs;
+    }
+
+    public static string Combine(string path1, string path2, string path3, string path4) {
+      var c1 = Combine(path1, path2);
+      if (string.IsNullOrEmpty(c1)) return "";
+      var c2 = Combine(c1, path3, path4);
+      return c2;
+    }
+
+    public static string Combine(string path1, string path2, string path3) {
+      var c1 = Combine(path1, path2);
+      if (string.IsNullOrEmpty(c1)) return "";
+      var c2 = Combine(c1, path3);
+      return c2;
+    }
+    /// <summary>
+    /// Rebuilds the path from its segments, so repeated or trailing separators and "/" are
+    /// normalised to single backslashes, and a leading "\\" of a UNC path is lost.
+    /// </summary>
+    public static string Combine(string path1, string path2) {
+      var ls1 = GetListDir(path1);
+      var ls2 = GetListDir(path2);
+      // An empty second part returns path1 unchanged, without normalising it.
+      if (ls2.Count == 0) return path1;
+      if (ls1.Count == 0 && ls2.Count == 0) return "";
+      var ls = new List<string>();
+      ls.AddRange(ls1);
+      ls.AddRange(ls2);
+      var sb = new StringBuilder();
+      foreach (var v in ls) {
+        if (sb.Length > 0) sb.Append("\\");
+        sb.Append(v);
+      }
+      return sb.ToString();
+    }
+
+    /// <summary>
+    /// Keeps entries for which no other entry is an IsInsideUp parent; isSubFolder true keeps every
+    /// entry.
+    /// </summary>
+    public static List<string> GetListUp(List<string> list, bool isSubFolder) {
+      var ls = new List<string>();
+      foreach (var v in list) {
+        var k1 = 0;
+        foreach (var v2 in list) {
+          var isDir = IsInsideUp(v, v2);
+          if (isDir) { 
+            break;
+          }
+          k1++;
+        }
+        if (k1 == list.Count || isSubFolder) {
+          ls.Add(v);
+        }
+      }
+      return ls;
+    }
+    public static bool IsInsideUpDir(List<string> listPathFile, string pathFileUp) {
+      foreach (var v in listPathFile) {
+        // Appending a dummy segment to each side makes IsInsideUp compare the whole paths instead
+        // of their parents.
+        var aaa = IsInsideUp(v + "\\aaa", pathFileUp + "\\bbb");
+        if (aaa) return true;
+      }
+      return false;
+    }
+    public static bool IsInsideUp(List<string> listPathFile, string pathFileUp) {
+      foreach (var v in listPathFile) {
+        var aaa = IsInsideUp(v, pathFileUp);
+        if (aaa) return true;
+      }
+      return false;
+    }
+    public static string GetRoot(string path) {
+      if (path.IsNullOrEmpty()) return "";
+      var getIndexIfP2 = path.AllIndexesOf("\\").ToList();
+      if (getIndexIfP2.Count > 0) {
+        var s = path.Substring(0, getIndexIfP2[0]);
+        return s;
+      } else return "";
+    }
+    /// <summary>
+    /// True when the parent of pathFileUp is a case-insensitive prefix of the parent of pathFile1.
+    /// Paths with fewer than two segments count as inside; identical strings never do.
+    /// </summary>
+    public static bool IsInsideUp(string pathFile1, string pathFileUp) {
+      if (pathFile1 == pathFileUp) return false;
+      var dirTempList2 = FileDirPath.GetListDir(pathFile1);
+      if (dirTempList2.Count < 2) return true;
+      var mainDirList = FileDirPath.GetListDir(pathFileUp);
+      if (mainDirList.Count < 2) return true;
+      if (dirTempList2.Count < mainDirList.Count) return false;
+      var ls1 = dirTempList2.GetRange(0, dirTempList2.Count - 1);
+      var ls2 = mainDirList.GetRange(0, mainDirList.Count - 1);
+
+      var lCount = 0;
+      for (var i = 0; i < ls2.Count; i++) {
+        if (ls2[i].ToLower() == ls1[i].ToLower()) {
+          lCount++;
+        } else {
+          return false;
+        }
+      }
+      if (lCount == ls2.Count) return true; else return false;
+    }
+
+    public static string GetParentName(string path) {
+      var k = FileDirPath.GetParent(path);
+      return FileDirPath.GetFileName(k);
+    }
+    public static string GetFileName(string pathFile) {
+      if (string.IsNullOrEmpty(pathFile)) return "";
+      // URLs are returned whole rather than split on "/".
+      if (Parsing.IsUrl(pathFile)) return pathFile;
+      var ls = GetListDir(pathFile);
+      if (ls.Count > 0) {
+        return ls[ls.Count - 1];
+      } else return "";
+    }
+    /// <summary>
+    /// Parent of "C:\a\b.txt" is "C:\a"; a single segment gives "".
+    /// </summary>
+    public static string GetParent(string pathFile) {
+      if (string.IsNullOrEmpty(pathFile)) return "";
+      if (Parsing.IsUrl(pathFile)) return pathFile;
+      var ls = GetListDir(pathFile);
+      if (ls.Count < 2) return "";
+      var ls2 = new List<string>();
+      var ls3 = ls.GetRange(0, ls.Count - 1);
+      ls2.AddRange(ls3);
+      var st = string.Join("\\", ls2);
+      return st;
+    }
+    public static List<string> GetListFileFromDir(string pathDir, List<string> listFile) {
+      if (string.IsNullOrEmpty(pathDir)) return new List<string>();
+      if (listFile.Count == 0) return new List<string>();
+      var ls2 = new List<string>();
+      pathDir = pathDir.ToLower();
+      foreach (var v in listFile) {
+        if (string.IsNullOrEmpty(v)) continue;
+        var s = GetParent(v);
+        if (string.IsNullOrEmpty(s)) { continue; }
+        s = s.ToLower();
+        if (s == pathDir) ls2.Add(v);
+      }
+      return ls2;
+    }
+    public static string GetLast(string path) {
+      var ls = GetListDir(path);
+      if (ls.Count > 0) return ls[ls.Count - 1]; else return "";
+    }
+    public static List<string> GetListDir(string dir) {
+      var ls = new List<string>();
+      if (string.IsNullOrEmpty(dir)) return ls;
+      // "/" is treated as a separator and empty segments are dropped, so "C:\\a//b\" gives ["C:",
+      // "a", "b"].
+      var ls2 = dir.Replace("/", @"\").Split('\\').ToList();
+      foreach (var v in ls2) {
+        if (string.IsNullOrEmpty(v)) continue;
+        ls.Add(v);
+      }
+      return ls;
+    }
+    public static string GetDirExistErr(string path) {
+      if (!Directory.Exists(path)) return FileErr.DirDoesntExist(path);
+      return "";
+    }
+    public static string GetFileExistErr(string path) {
+      if (!File.Exists(path)) return FileErr.FileDoesntExist(path);
+      return "";
+    }
+  }
+}

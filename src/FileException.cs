@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace refSql
+{
+    class FileException
+    {
+        List<string> _listStr = new List<string>();
+        ListStrCl _listStrCl = new ListStrCl();
+        public void InitSetListStr(List<string> listStr)
+        {
+            _listStr = listStr;
+        }
+        /// <summary>
+        /// Adds lines when the path is missing or its length cannot be read; a present, readable
+        /// file adds nothing.
+        /// </summary>
+        public void FileException0(string path)
+        {
+            if (!File.Exists(path))
+            {
+                FileNotFoundException e = new FileNotFoundException(path);
+               _listStrCl.AddToListException(_listStr, "FileNotFoundException", e.ToString());
+               // The part between the markers names the first missing segment of the path.
+               _listStrCl.AddToListException(_listStr, "FileNotFoundException", "!>>>" + GetLineRed(path) + "<<<");
+            }
+            string strError = "";
+            try
+            {
+                var f = new FileInfo(path);
+                long s1 = f.Length;
+            }
+            catch (Exception e)
+            {
+                strError = e.Message;
+                _listStrCl.AddToListException(_listStr, "FileNotFoundException", strError);
+                _listStrCl.AddToListException(_listStr, "FileNotFoundException", "!>>>" + GetLineRed(path) + "<<<");
+            }
+        }
+        /// <summary>
+        /// Walks the path one backslash-separated segment at a time and returns the first folder,
+        /// or the final file, that does not exist; "" if all exist.
+        /// </summary>
+        string GetLineRed(string path)
+        {
+            string[] dirChain = path.Split(new char[] { '\\' });
+            string pathCurrent = "";
+            string StrRed = "";
+            for (int i = 0; i < dirChain.Length; i++)
+            {
+                bool dirNull = true;
+                if (i != dirChain.Length - 1)
+                {
+                    // The trailing backslash keeps the segments joined, e.g. "C:" becomes "C:\".
+                    pathCurrent = pathCurrent + dirChain[i] + @"\";
+                    dirNull = Directory.Exists(pathCurrent);
+                }
+                else
+                {
+                    pathCurrent += dirChain[i];
+                    dirNull = File.Exists(pathCurrent);
+                    if (!dirNull) StrRed = dirChain[i];
+                }
+                if (!dirNull)
+                {
+                    StrRed = dirChain[i];
+                    break;
+                }
+            }
+            return StrRed;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using static refSql.SqlGenCls.ExtMet;
+
+namespace refSql.SqlGenCls
+{
+    class SqlGenView
+    {
+        /// <summary>
+        /// Views and procedures are walked in dependency order, so a new view comes after the views
+        /// it uses.
+        /// </summary>
+        public static List<SqlGenRes> GetListSqlGenRes(DbData dbDataFrom, DbData dbDataTo)
+        {
+            var list = new List<SqlGenRes>();
+            SqlGenViewOrder.SetViewOrder(dbDataFrom);
+            foreach (var item in dbDataFrom.ListDefObj)
+            {
+                var t1 = item;
+                var t2 = dbDataTo.ListDefObj.FirstOrDefault(x => x.name == t1.name);
+                if (t2 == null)
+                {
+                    var res = new SqlGenRes();
+                    res.ListInfo.Add("New '" + t1.type_desc + "': [" + t1.name + "]");
+                    // The source definition is used verbatim as the create script.
+                    res.ListCmd.Add(t1.definition);
+                    list.Add(res);
+                }
+                else
+                {
+                    if (t2.definition != t1.definition)
+                    {
+                        // Brackets are stripped and the text normalized before comparing, so
+                        // differences in quoting alone produce no change.
+                        string d1 = t2.definition.Replace("[", "").Replace("]", "");
+                        string d2 = t1.definition.Replace("[", "").Replace("]", "");
+                        d1 = SqlGenCmd.GetCmdNormalized(d1);
+                        d2 = SqlGenCmd.GetCmdNormalized(d2);
+                        if (d1 != d2)
+                        {
+                            var res = new SqlGenRes();
+                            res.ListInfo.Add("Change_" + t1.type_desc + "_[" + t1.name + "]");
+                            // Only "CREATE VIEW" in exact case is rewritten; other object types
+                            // and other casings keep their CREATE text.
+                            var strCmd = t1.definition.Replace("CREATE VIEW", "ALTER VIEW");
+                            res.ListCmd.Add(strCmd);
+                            list.Add(res);
+                        }
+                    }
+                }
+            }
+            var initialCatalog = dbDataTo.InitialCatalog;
+            foreach (var item in dbDataTo.ListDefObj)
+            {
+                var t1 = item;
+                var name = t1.name;
+                var t2 = dbDataFrom.ListDefObj.FirstOrDefault(x => x.name == name);
+                if (t2 == null)
+                {
+                    // This result is built but never added to the list, so drop warnings and
+                    // commands are not returned.
+                    var res = new SqlGenRes();
+                    res.ListWarning.Add("DEL_" + t1.type_desc + "_[" + name + "]");
+                    if (t1.type_desc == "SQL_STORED_PROCEDURE")
+                    {
+                        res.ListCmd.AddRange(SqlGenCmd.GetListDropProcedure(initialCatalog, t1.name));
+                    }
+                }
+            }
+            return list;
+        }
+    }
+}
