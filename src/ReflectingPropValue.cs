@@ -165,7 +165,7 @@ namespace refSql {
                 if(prop.PropertyType == typeof(string)) {
                     prop.SetValue(instance, pval, null);
                 } else if(prop.PropertyType == typeof(int)) {
-                    int proInt = pval.GetIntFromString();
+                    int proInt = Parsing.GetIntFromString(pval, -1);
                     // GetIntFromString signals failure with -1, so a genuine value of -1 is
                     // rejected as not a number.
                     if(proInt == -1) {
@@ -180,10 +180,10 @@ namespace refSql {
                         prop.SetValue(instance, true, null);
                     }
                 } else if(prop.PropertyType == typeof(double)) {
-                    double? d1 = pval.GetDoubleFromStr();
+                    double? d1 = Parsing.GetDoubleFromStr(pval);
                     prop.SetValue(instance, d1, null);
                 } else if(prop.PropertyType == typeof(DateTime?)) {
-                    DateTime? d1 = pval.GetDateTime();
+                    DateTime? d1 = DateTimeCl.GetDateTime(pval);
                     prop.SetValue(instance, d1, null);
                 }
             }

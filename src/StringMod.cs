@@ -1,5 +1,4 @@
 using refSql.Cl;
-using refSql.Excel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -509,8 +508,8 @@ namespace refSql
             string[] arrKeyPath = pathFolder.Split(@"\".ToCharArray());
 
             List<string> li = new List<string>();
-            li.AddDistinctIgnoreCase(arrKeyEx);
-            li.AddDistinctIgnoreCase(arrKeyPath);
+            ListOp.AddDistinctIgnoreCase(li, arrKeyEx);
+            ListOp.AddDistinctIgnoreCase(li, arrKeyPath);
 
             string rslt = String.Join(" ", li);
             return rslt;

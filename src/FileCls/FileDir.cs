@@ -44,7 +44,7 @@ namespace refSql.FileCls
                 if(err.IsNullOrEmptyFalse()) return err;
             }
 
-            var listFileDirEmptyData = dirCopy.GetListFileDirEmptyData(new List<string>());
+            var listFileDirEmptyData = FileDirExt.GetListFileDirEmptyData(dirCopy, new List<string>());
             // Empty folders hold no files and are missed by the copy loop, so they are recreated
             // here with their original times.
             var resEmptyDir = CreateEmptyDir(listFileDirEmptyData, parentCopy, dirPaste);
@@ -72,7 +72,7 @@ namespace refSql.FileCls
                 {
                     if (dirPathTo.DirectoryExistsFalse())
                     {
-                       var errDir= dirPathTo.CreateDir(d.CreationTime,d.LastWriteTime);
+                       var errDir= FileDirExt.CreateDir(dirPathTo, d.CreationTime,d.LastWriteTime);
                        if (errDir.IsNullOrEmpty() || dirPathTo.DirectoryExists())
                        {
                            isCreated = true;

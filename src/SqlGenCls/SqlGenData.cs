@@ -1,6 +1,5 @@
 using refSql.Cl;
 using refSql.SqlMod;
-using refSql.SqlSpan;
 using System;
 using System.Collections.Generic;
 using System.Linq;

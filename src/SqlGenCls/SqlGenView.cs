@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static refSql.SqlGenCls.ExtMet;
+using static refSql.ExtMet;
 
 namespace refSql.SqlGenCls
 {

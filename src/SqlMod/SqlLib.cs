@@ -76,7 +76,7 @@ namespace refSql.SqlMod
         {
             if (!System.IO.File.Exists(pathFileFrom))
             {
-                LogException.AddLog(() => pathFileFrom);
+                LogException.AddLog(() => pathFileFrom, new System.Diagnostics.StackFrame());
                 return;
             }
             // A file with only a header row, or empty, has no data to load.
@@ -84,7 +84,7 @@ namespace refSql.SqlMod
             if (lineCount <= 1)
             {
                 Error = "lineCount <= 1";
-                LogException.AddLog("lineCount <= 1");
+                LogException.AddLog("lineCount <= 1", new System.Diagnostics.StackFrame());
                 return;
             }
             string outPathshort = @"tempOut.txt";

@@ -1,4 +1,3 @@
-using FileMod;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -176,7 +175,7 @@ namespace refSql.SqlMod
             set {
                 if (!_isSaveCmd && value) {
                     LogException.AddLog("IsSaveCmd==true", new StackFrame());
-                    FileMod.FileMod.CreateDirectoryIfNotExists(@"c:\logs\cmdSql");
+                    refSql.FileMod.CreateDirectoryIfNotExists(@"c:\logs\cmdSql");
                 }
                 _isSaveCmd = value;
             }
