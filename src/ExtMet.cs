@@ -809,9 +809,7 @@ namespace refSql
         public static string GetSpeed(this long size, long elapsed)
         {
             if (elapsed == 0) return "";
-            // Integer division happens before the multiplication, so the fractional part is lost.
-            // For example, 5000 and 3000 give 1 * 1000 = 1000, not 1666.
-            var speed = size / elapsed * 1000;
+            var speed = size * 1000 / elapsed;
             return String.Format("{0}/s", GetFileSize(speed));
         }
 

@@ -68,7 +68,7 @@ namespace refSql
         public static bool IsUrl(string uriName)
         {
             if (string.IsNullOrEmpty(uriName)) return false;
-            uriName = uriName.Replace("//", @"\\");
+            uriName = uriName.Replace(@"\\", "//");
             Uri uriResult;
             bool result = Uri.TryCreate(uriName, UriKind.Absolute, out uriResult)
                 && (uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme ==
@@ -185,7 +185,7 @@ namespace refSql
 
         public static Guid GetGuidOld(string str)
         {
-            if (str.Length != 36)
+            if (str.Length == 36)
             {
                 return new Guid(str);
             }

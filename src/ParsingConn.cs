@@ -66,9 +66,7 @@ namespace refSql
                 listProp.FirstOrDefault(x => x.Prop.IsEqualIgnoreCase("Initial Catalog"));
             if (initialCatalog != null) connStr.InitialCatalog = initialCatalog.Value;
 
-            // The key must equal "ID" ignoring case, so "User ID" or "UID" are not read and UserId
-            // stays unset.
-            PropValue login = listProp.FirstOrDefault(x => x.Prop.IsEqualIgnoreCase("ID"));
+            PropValue login = listProp.FirstOrDefault(x => x.Prop.IsEqualIgnoreCase("User ID"));
             if (login != null) connStr.UserId = login.Value;
 
             PropValue pass = listProp.FirstOrDefault(x => x.Prop.IsEqualIgnoreCase("Password"));

@@ -120,14 +120,14 @@ namespace refSql
         }
 
         /// <summary>
-        /// Both the fields and the properties come from TE. Each field is read from instanceTo and
+        /// The fields come from T and the properties from TE. Each field is read from instanceTo and
         /// written to the property of te with the same name. The name match is case-sensitive, and
         /// the field and property types must be exactly equal.
         /// </summary>
         public static void CopyToInstanceFromTo<T, TE>(T instanceTo, TE te)
         {
             var list = typeof(TE).GetProperties().ToList();
-            var fields = typeof(TE).GetFields().ToList();
+            var fields = typeof(T).GetFields().ToList();
             foreach (var field in fields)
             {
                 var name = field.Name;
