@@ -53,7 +53,7 @@ namespace refSql
                 if (i != dirChain.Length - 1)
                 {
                     // The trailing backslash keeps the segments joined, e.g. "C:" becomes "C:\".
-                    pathCurrent = pathCurrent + dirChain[i] + @"\";
+                    pathCurrent = pathCurrent + dirChain[i] + Path.DirectorySeparatorChar;
                     dirNull = Directory.Exists(pathCurrent);
                 }
                 else

@@ -112,7 +112,7 @@ namespace refSql
         public static void Backup(string pathFolderFrom)
         {
             string dt = Units.GetDataTime() + "_bak";
-            string folderToBak = pathFolderFrom + "\\bak\\" + dt;
+            string folderToBak = pathFolderFrom + Path.DirectorySeparatorChar + "bak" + Path.DirectorySeparatorChar + dt;
             FileMod.CopyFileFromFolder(pathFolderFrom, folderToBak);
         }
 
@@ -124,7 +124,7 @@ namespace refSql
         public static void Backup(string pathFolderFrom, string folderTo)
         {
             string dt = Units.GetDataTime() + "_bak";
-            string folderToBak = folderTo + "\\bak\\" + dt;
+            string folderToBak = folderTo + Path.DirectorySeparatorChar + "bak" + Path.DirectorySeparatorChar + dt;
             FileMod.CopyFileFromFolder(pathFolderFrom, folderToBak);
         }
 
@@ -150,7 +150,7 @@ namespace refSql
             // it.
             if (dParent != null)
             {
-                string folderToBak =  dParent.FullName + "\\bak\\" + dt;
+                string folderToBak =  dParent.FullName + Path.DirectorySeparatorChar + "bak" + Path.DirectorySeparatorChar + dt;
                 CopyFilesWithSubFolders(folderFrom, folderToBak);
             }
         }
@@ -162,7 +162,8 @@ namespace refSql
         public static void CopyFilesWithSubFolders(string folderFrom, string folderTo)
         {
             // Directories are created first so every File.Copy below has an existing destination
-            // folder, including empty subfolders.
+            // folder, including the target itself and empty subfolders.
+            Directory.CreateDirectory(folderTo);
             foreach (string dirPath in Directory.GetDirectories(folderFrom, "*", SearchOption.AllDirectories))
                 Directory.CreateDirectory(dirPath.Replace(folderFrom, folderTo));
 
@@ -293,7 +294,7 @@ namespace refSql
         {
             if (!CreateFolderIfNotExists(pathFolderTo)) return false;
             string fileName = Path.GetFileName(pathFileFrom);
-            string pathFileTo = pathFolderTo + "\\" + fileName;
+            string pathFileTo = pathFolderTo + Path.DirectorySeparatorChar + fileName;
             try
             {
                 // With isReplaced the old file is deleted first, and a non-empty result from the
@@ -347,7 +348,7 @@ namespace refSql
                     return ex.ToString();
                 }
             string fileName = Path.GetFileName(pathFileFrom);
-            string pathFileTo = pathFolderTo + "\\" + fileName;
+            string pathFileTo = pathFolderTo + Path.DirectorySeparatorChar + fileName;
             try
             {
                 File.Copy(pathFileFrom, pathFileTo);

@@ -17,7 +17,7 @@ namespace refSql
             FileNameOut = Path.GetFileNameWithoutExtension(FileNameOut);
             string pathFile = PathFolder + FileNameOut + ".xml";
             if (File.Exists(pathFile)) File.Delete(pathFile);
-            Serializing.SerListMod(list, pathFile);
+            Serializing.SerList(list, pathFile);
         }
         public void ExportToCsvOpen<T>(List<T> list)
         {

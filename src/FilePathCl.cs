@@ -98,7 +98,7 @@ namespace refSql
 
         public static string GetFolderAppTemp(string folderName)
         {
-            string dirTemp = System.AppDomain.CurrentDomain.BaseDirectory + "Temp\\" + folderName;
+            string dirTemp = System.AppDomain.CurrentDomain.BaseDirectory + "Temp" + Path.DirectorySeparatorChar + folderName;
             return dirTemp; 
         }
     }

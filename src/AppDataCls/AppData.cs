@@ -21,7 +21,7 @@ namespace refSql.AppDataCls
         {
             // Joins the two parts with a backslash, so the second part is taken as relative to the
             // first and the result resolves under App_Data.
-            return GetAppData(pathFile1 + @"\" + pathFile2);
+            return GetAppData(pathFile1 + System.IO.Path.DirectorySeparatorChar + pathFile2);
         }
 
         public static AppData GetAppData(string pathFile)

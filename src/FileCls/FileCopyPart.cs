@@ -170,7 +170,7 @@ namespace refSql.FileCls
         {
 
             var fileName = Path.GetFileName(pathFileFrom);
-            var pathFile = pathFolderTo + "\\" + fileName;
+            var pathFile = pathFolderTo + Path.DirectorySeparatorChar + fileName;
 
 
 
@@ -209,7 +209,7 @@ namespace refSql.FileCls
                     // opens the target.
                     IternNo++;
                     Buffer = buffer;
-                    PathFileTo = pathFolderTo + "\\" + fileName;
+                    PathFileTo = pathFolderTo + Path.DirectorySeparatorChar + fileName;
                     SaveByte();
                     
                     if(UpdateState!=null) UpdateState(null, null);

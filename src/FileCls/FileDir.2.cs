@@ -223,6 +223,7 @@ namespace refSql.FileCls {
 
   }
   public class FileDirPath {
+    static readonly string Sep = Path.DirectorySeparatorChar.ToString();
     /// <summary>
     /// Extension from the first dot, e.g. "a.tar.GZ" gives "tar.gz"; GetExt would give "gz".
     /// </summary>
@@ -289,9 +290,9 @@ namespace refSql.FileCls {
             }
             if (xi == c2) {
               // i is how many trailing segments were skipped before the match, so the result keeps
-              // segments up to and including the match's start offset.
-              var ls = ls1.GetRange(0, ls1.Count - i);
-              var st = string.Join("\\", ls);
+              // the segments before the match.
+              var ls = ls1.GetRange(0, ls1.Count - i - c2);
+              var st = string.Join(Sep, ls);
               return st;
             }
           }
@@ -330,7 +331,7 @@ namespace refSql.FileCls {
           if (xi >= 0) {
             xi++;
             var ls = ls2.GetRange(xi, c2 - xi);
-            var st = string.Join("\\", ls);
+            var st = string.Join(Sep, ls);
             s = Combine(pathToBase, st);
             return s;
           }
@@ -340,19 +341,19 @@ namespace refSql.FileCls {
       return s;
     }
     public static string Combine(string path, List<string> list) {
-      var cs = string.Join("\\", list);
+      var cs = string.Join(Sep, list);
       return Combine(path, cs);
     }
     public static string Combine(List<string> list, string path, string path2) {
-      var cs = string.Join("\\", list);
+      var cs = string.Join(Sep, list);
       return Combine(cs, path, path2);
     }
     public static string Combine(List<string> list, string path) {
-      var cs = string.Join("\\", list);
+      var cs = string.Join(Sep, list);
       return Combine(cs, path);
     }
     public static string Combine(List<string> list) {
-      var cs = string.Join("\\", list);
+      var cs = string.Join(Sep, list);
       return cs;
     }
 
@@ -371,7 +372,7 @@ namespace refSql.FileCls {
     }
     /// <summary>
     /// Rebuilds the path from its segments, so repeated or trailing separators and "/" are
-    /// normalised to single backslashes, and a leading "\\" of a UNC path is lost.
+    /// normalised to single separators, and a leading "\\" of a UNC path is lost.
     /// </summary>
     public static string Combine(string path1, string path2) {
       var ls1 = GetListDir(path1);
@@ -382,12 +383,7 @@ namespace refSql.FileCls {
       var ls = new List<string>();
       ls.AddRange(ls1);
       ls.AddRange(ls2);
-      var sb = new StringBuilder();
-      foreach (var v in ls) {
-        if (sb.Length > 0) sb.Append("\\");
-        sb.Append(v);
-      }
-      return sb.ToString();
+      return string.Join(Sep, ls);
     }
 
     /// <summary>
@@ -484,7 +480,7 @@ namespace refSql.FileCls {
       var ls2 = new List<string>();
       var ls3 = ls.GetRange(0, ls.Count - 1);
       ls2.AddRange(ls3);
-      var st = string.Join("\\", ls2);
+      var st = string.Join(Sep, ls2);
       return st;
     }
     public static List<string> GetListFileFromDir(string pathDir, List<string> listFile) {
@@ -511,6 +507,8 @@ namespace refSql.FileCls {
       // "/" is treated as a separator and empty segments are dropped, so "C:\\a//b\" gives ["C:",
       // "a", "b"].
       var ls2 = dir.Replace("/", @"\").Split('\\').ToList();
+      // A path that starts at the root keeps it as an empty first segment.
+      if (dir.StartsWith("/")) ls.Add("");
       foreach (var v in ls2) {
         if (string.IsNullOrEmpty(v)) continue;
         ls.Add(v);
