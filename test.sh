@@ -1,9 +1,12 @@
 #!/bin/bash
-# Builds src/ and the tests, then runs the tests under Mono; the last line is "N passed, N failed".
+# Builds src/, the SQL Server stand-in and the tests, starts the stand-in on a free port with a
+# fresh data folder, runs the tests under Mono and stops it; the last line is "N passed, N failed".
 set -o pipefail
 cd "$(dirname "$0")"
 PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
+dotnet build stubs/SqlServerStandIn -nologo -v q || exit 1
 dotnet build tests/refSql.Tests -nologo -v q || exit 1
+source stubs/SqlServerStandIn/start.sh
 OUT=$(mktemp)
 mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/refSql.Tests/bin/Debug/net48/refSql.Tests.dll -noappdomain | tee "$OUT"
 RC=$?

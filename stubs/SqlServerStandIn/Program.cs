@@ -1,0 +1,407 @@
+// Stand-in for SQL Server, for refSql's jobs on machines without one (README names it as such).
+// It answers SqlClient in TDS on 127.0.0.1 and carries out the T-SQL that refSql sends on SQLite,
+// one database file per catalog in a data folder. Usage: SqlServerStandIn.exe <port> <dataFolder>
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    static class Program
+    {
+        public static string DataFolder;
+
+        static void Main(string[] args)
+        {
+            int port = int.Parse(args[0]);
+            DataFolder = Path.GetFullPath(args[1]);
+            Directory.CreateDirectory(DataFolder);
+            Catalog.Open("master").Dispose();
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Console.WriteLine("listening on 127.0.0.1," + port);
+            while (true)
+            {
+                var client = listener.AcceptTcpClient();
+                new Thread(() => new Session(client).Run()) { IsBackground = true }.Start();
+            }
+        }
+    }
+
+    /// <summary>One SQLite file per catalog.</summary>
+    static class Catalog
+    {
+        public static string PathOf(string name) => Path.Combine(Program.DataFolder, name.ToLowerInvariant() + ".db");
+        public static bool Exists(string name) => File.Exists(PathOf(name));
+
+        public static SqliteConnection Open(string name)
+        {
+            var c = new SqliteConnection("Data Source=" + PathOf(name) + ";BinaryGUID=False;DateTimeFormat=ISO8601");
+            c.Open();
+            Exec(c, "CREATE TABLE IF NOT EXISTS __procs(name TEXT PRIMARY KEY, params TEXT, body TEXT, definition TEXT, create_date TEXT)");
+            Exec(c, "CREATE TABLE IF NOT EXISTS __views(name TEXT PRIMARY KEY, definition TEXT, create_date TEXT, modify_date TEXT)");
+            return c;
+        }
+
+        public static void Exec(SqliteConnection c, string sql)
+        {
+            using (var cmd = new SqliteCommand(sql, c)) cmd.ExecuteNonQuery();
+        }
+    }
+
+    class Session
+    {
+        readonly TcpClient _client;
+        readonly NetworkStream _stream;
+        SqliteConnection _db;
+        string _dbName = "master";
+        const int PacketSize = 4096;
+
+        public Session(TcpClient client)
+        {
+            _client = client;
+            _stream = client.GetStream();
+        }
+
+        public void Run()
+        {
+            try
+            {
+                while (true)
+                {
+                    byte type;
+                    byte[] msg = ReadMessage(out type);
+                    if (msg == null) break;
+                    var w = new TdsWriter();
+                    if (type == 0x12) PreLogin(w);
+                    else if (type == 0x10) Login(msg, w);
+                    else if (type == 0x01) Batch(msg, w);
+                    else if (type == 0x03) Rpc(msg, w);
+                    else if (type == 0x06) w.Done(0x20, 0, 0xFD);
+                    Send(w.ToArray());
+                }
+            }
+            catch (IOException) { }
+            catch (Exception ex) { Console.Error.WriteLine(ex); }
+            finally { _db?.Dispose(); _client.Close(); }
+        }
+
+        byte[] ReadMessage(out byte type)
+        {
+            type = 0;
+            var ms = new MemoryStream();
+            var header = new byte[8];
+            while (true)
+            {
+                if (!ReadExact(header, 8)) return null;
+                type = header[0];
+                int len = (header[2] << 8) | header[3];
+                var body = new byte[len - 8];
+                if (!ReadExact(body, body.Length)) return null;
+                ms.Write(body, 0, body.Length);
+                if ((header[1] & 0x01) != 0) return ms.ToArray();
+            }
+        }
+
+        bool ReadExact(byte[] buf, int count)
+        {
+            int off = 0;
+            while (off < count)
+            {
+                int n = _stream.Read(buf, off, count - off);
+                if (n <= 0) return false;
+                off += n;
+            }
+            return true;
+        }
+
+        void Send(byte[] data)
+        {
+            int off = 0, id = 1;
+            do
+            {
+                int len = Math.Min(PacketSize - 8, data.Length - off);
+                bool last = off + len >= data.Length;
+                var p = new byte[len + 8];
+                p[0] = 0x04; p[1] = (byte)(last ? 1 : 0);
+                p[2] = (byte)((len + 8) >> 8); p[3] = (byte)(len + 8);
+                p[6] = (byte)id++;
+                Buffer.BlockCopy(data, off, p, 8, len);
+                _stream.Write(p, 0, p.Length);
+                off += len;
+            } while (off < data.Length);
+        }
+
+        void PreLogin(TdsWriter w)
+        {
+            // VERSION, ENCRYPTION (not supported), INSTOPT, THREADID, MARS (off), terminator.
+            byte[][] data = { new byte[] { 12, 0, 0, 0, 0, 0 }, new byte[] { 2 }, new byte[] { 0 }, new byte[0], new byte[] { 0 } };
+            int off = data.Length * 5 + 1;
+            for (int i = 0; i < data.Length; i++)
+            {
+                w.Byte((byte)i); w.UShortBE(off); w.UShortBE(data[i].Length);
+                off += data[i].Length;
+            }
+            w.Byte(0xFF);
+            foreach (var d in data) w.Bytes(d);
+        }
+
+        void Login(byte[] msg, TdsWriter w)
+        {
+            int ib = BitConverter.ToUInt16(msg, 68), cch = BitConverter.ToUInt16(msg, 70);
+            string db = cch > 0 ? Encoding.Unicode.GetString(msg, ib, cch * 2) : "master";
+            if (!Catalog.Exists(db))
+            {
+                w.Error(4060, "Cannot open database \"" + db + "\" requested by the login. The login failed.");
+                w.Done(0x02, 0, 0xFD);
+                return;
+            }
+            UseDb(db);
+            w.EnvChange(1, db, "master");
+            w.EnvChangeCollation();
+            w.EnvChange(4, PacketSize.ToString(), PacketSize.ToString());
+            var ack = new TdsWriter();
+            ack.Byte(1); ack.Bytes(new byte[] { 0x74, 0, 0, 4 }); ack.BVarChar("SqlServerStandIn"); ack.Bytes(new byte[] { 12, 0, 0, 0 });
+            w.Byte(0xAD); w.UShort(ack.Length); w.Bytes(ack.ToArray());
+            w.Done(0, 0, 0xFD);
+        }
+
+        void UseDb(string db)
+        {
+            _db?.Dispose();
+            _db = Catalog.Open(db);
+            _dbName = db;
+        }
+
+        void Batch(byte[] msg, TdsWriter w)
+        {
+            int skip = BitConverter.ToInt32(msg, 0);
+            string sql = Encoding.Unicode.GetString(msg, skip, msg.Length - skip);
+            Execute(sql, new Dictionary<string, object>(), w, false);
+        }
+
+        void Rpc(byte[] msg, TdsWriter w)
+        {
+            var r = new TdsReader(msg);
+            r.Pos = BitConverter.ToInt32(msg, 0);
+            int nameLen = r.UShort();
+            string proc = nameLen == 0xFFFF ? "#" + r.UShort() : r.Unicode(nameLen);
+            r.UShort();
+            var values = new List<KeyValuePair<string, object>>();
+            while (r.Pos < msg.Length)
+            {
+                string name = r.Unicode(r.Byte());
+                r.Byte();
+                values.Add(new KeyValuePair<string, object>(name, r.TypedValue()));
+            }
+            var pars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            if (proc == "#10" || proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+            {
+                foreach (var v in values.Skip(2)) pars[v.Key] = v.Value;
+                Execute((string)values[0].Value, pars, w, true);
+            }
+            else
+            {
+                foreach (var v in values) pars[v.Key] = v.Value;
+                CallProcedure(Sql.Unquote(proc), pars, w);
+            }
+            w.Byte(0x79); w.Int(0);
+            w.Done(0, 0, 0xFE);
+        }
+
+        void CallProcedure(string name, Dictionary<string, object> pars, TdsWriter w)
+        {
+            string body = null;
+            using (var cmd = new SqliteCommand("SELECT body FROM __procs WHERE name = @n COLLATE NOCASE", _db))
+            {
+                cmd.Parameters.AddWithValue("@n", name);
+                body = cmd.ExecuteScalar() as string;
+            }
+            if (body == null)
+            {
+                w.Error(2812, "Could not find stored procedure '" + name + "'.");
+                return;
+            }
+            Execute(body, pars, w, true);
+        }
+
+        /// <summary>Runs a batch statement by statement; a failure ends it with an ERROR token.</summary>
+        void Execute(string batch, Dictionary<string, object> pars, TdsWriter w, bool inProc)
+        {
+            byte doneToken = inProc ? (byte)0xFF : (byte)0xFD;
+            var statements = Sql.Split(batch);
+            if (statements.Count == 0) { w.Done(0, 0, doneToken); return; }
+            for (int i = 0; i < statements.Count; i++)
+            {
+                ushort more = (ushort)(i < statements.Count - 1 ? 0x01 : 0);
+                try
+                {
+                    RunStatement(statements[i], pars, w, more, doneToken);
+                }
+                catch (Exception ex)
+                {
+                    w.Error(50000, ex.Message.Replace("\r", " ").Replace("\n", " "));
+                    w.Done(0x02, 0, doneToken);
+                    return;
+                }
+            }
+        }
+
+        void RunStatement(string text, Dictionary<string, object> pars, TdsWriter w, ushort more, byte doneToken)
+        {
+            var special = Special(text, w, more, doneToken);
+            if (special) return;
+            var tr = Sql.Translate(text, _dbName, Attach);
+            Catalog.Exec(_db, "BEGIN");
+            try
+            {
+                if (tr.UsesCatalog) SysViews.Refresh(_db, tr.CatalogSchema, tr.CatalogName ?? _dbName);
+                using (var cmd = new SqliteCommand(tr.Text, _db))
+                {
+                    foreach (var p in pars)
+                        if (Regex.IsMatch(tr.Text, Regex.Escape(p.Key) + @"\b", RegexOptions.IgnoreCase))
+                            cmd.Parameters.AddWithValue(p.Key.StartsWith("@") ? p.Key : "@" + p.Key, Sql.ToSqlite(p.Value));
+                    using (var reader = cmd.ExecuteReader())
+                    {
+                        if (reader.FieldCount > 0)
+                        {
+                            long count = ResultWriter.Write(reader, w, tr.BitResult);
+                            w.Done((ushort)(0x10 | more), 0xC1, count, doneToken);
+                        }
+                        else
+                        {
+                            reader.Close();
+                            foreach (var after in tr.After) Catalog.Exec(_db, after);
+                            long affected = Math.Max(0, reader.RecordsAffected);
+                            w.Done((ushort)(0x10 | more), 0xC3, affected, doneToken);
+                        }
+                    }
+                }
+                Catalog.Exec(_db, "COMMIT");
+            }
+            catch
+            {
+                try { Catalog.Exec(_db, "ROLLBACK"); } catch { }
+                throw;
+            }
+        }
+
+        void Attach(string catalog)
+        {
+            if (catalog.Equals(_dbName, StringComparison.OrdinalIgnoreCase)) return;
+            using (var cmd = new SqliteCommand("SELECT 1 FROM pragma_database_list WHERE name = @n COLLATE NOCASE", _db))
+            {
+                cmd.Parameters.AddWithValue("@n", catalog);
+                if (cmd.ExecuteScalar() != null) return;
+            }
+            if (!Catalog.Exists(catalog)) throw new Exception("Database '" + catalog + "' does not exist.");
+            Catalog.Exec(_db, "ATTACH DATABASE '" + Catalog.PathOf(catalog).Replace("'", "''") + "' AS \"" + catalog + "\"");
+        }
+
+        /// <summary>Statements that are not SQL for SQLite: catalogs, procedures, bulk load, backup.</summary>
+        bool Special(string text, TdsWriter w, ushort more, byte doneToken)
+        {
+            Match m;
+            if ((m = Regex.Match(text, @"^\s*CREATE\s+DATABASE\s+\[?([^\]\s;]+)\]?\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            {
+                string name = m.Groups[1].Value;
+                if (Catalog.Exists(name)) throw new Exception("Database '" + name + "' already exists. Choose a different database name.");
+                Catalog.Open(name).Dispose();
+            }
+            else if ((m = Regex.Match(text, @"^\s*USE\s+\[?([^\]\s;]+)\]?\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            {
+                if (!Catalog.Exists(m.Groups[1].Value)) throw new Exception("Database '" + m.Groups[1].Value + "' does not exist.");
+                UseDb(m.Groups[1].Value);
+                w.EnvChange(1, _dbName, _dbName);
+            }
+            else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+PROC(?:EDURE)?\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            {
+                string body = m.Groups[4].Value.Trim();
+                var be = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                if (be.Success) body = be.Groups[1].Value;
+                using (var cmd = new SqliteCommand("INSERT OR REPLACE INTO __procs(name, params, body, definition, create_date) VALUES (@n, @p, @b, @d, COALESCE((SELECT create_date FROM __procs WHERE name = @n), datetime('now')))", _db))
+                {
+                    cmd.Parameters.AddWithValue("@n", Sql.Unquote(m.Groups[2].Value));
+                    cmd.Parameters.AddWithValue("@p", m.Groups[3].Value.Trim());
+                    cmd.Parameters.AddWithValue("@b", body);
+                    cmd.Parameters.AddWithValue("@d", Regex.Replace(text.Trim(), @"^ALTER", "CREATE", RegexOptions.IgnoreCase));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+VIEW\s+((?:\[?\w+\]?\.)?\[?\w+\]?)\s+AS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            {
+                string name = Sql.Unquote(m.Groups[2].Value);
+                bool alter = m.Groups[1].Value.Equals("ALTER", StringComparison.OrdinalIgnoreCase);
+                var tr = Sql.Translate(m.Groups[3].Value, _dbName, Attach);
+                Catalog.Exec(_db, "BEGIN");
+                try
+                {
+                    if (alter) Catalog.Exec(_db, "DROP VIEW \"" + name + "\"");
+                    Catalog.Exec(_db, "CREATE VIEW \"" + name + "\" AS " + tr.Text);
+                    using (var cmd = new SqliteCommand("INSERT OR REPLACE INTO __views(name, definition, create_date, modify_date) VALUES (@n, @d, COALESCE((SELECT create_date FROM __views WHERE name = @n), datetime('now','localtime')), datetime('now','localtime'))", _db))
+                    {
+                        cmd.Parameters.AddWithValue("@n", name);
+                        cmd.Parameters.AddWithValue("@d", Regex.Replace(text.Trim(), @"^ALTER", "CREATE", RegexOptions.IgnoreCase));
+                        cmd.ExecuteNonQuery();
+                    }
+                    Catalog.Exec(_db, "COMMIT");
+                }
+                catch { Catalog.Exec(_db, "ROLLBACK"); throw; }
+            }
+            else if ((m = Regex.Match(text, @"^\s*BULK\s+INSERT\s+(\S+)\s+FROM\s+'((?:[^']|'')*)'\s+WITH\s*\((.*)\)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            {
+                long n = BulkInsert(Sql.Unquote(m.Groups[1].Value), m.Groups[2].Value.Replace("''", "'"), m.Groups[3].Value);
+                w.Done((ushort)(0x10 | more), 0xC3, n, doneToken);
+                return true;
+            }
+            else if ((m = Regex.Match(text, @"^\s*BACKUP\s+DATABASE\s+\[?([^\]\s]+)\]?\s+TO\s+DISK\s*=\s*N?'((?:[^']|'')*)'", RegexOptions.IgnoreCase)).Success)
+            {
+                string name = m.Groups[1].Value, file = m.Groups[2].Value.Replace("''", "'");
+                if (!Catalog.Exists(name)) throw new Exception("Database '" + name + "' does not exist.");
+                using (var c = Catalog.Open(name))
+                {
+                    if (File.Exists(file)) File.Delete(file);
+                    Catalog.Exec(c, "VACUUM INTO '" + file.Replace("'", "''") + "'");
+                }
+            }
+            else return false;
+            w.Done(more, 0, 0, doneToken);
+            return true;
+        }
+
+        long BulkInsert(string table, string file, string options)
+        {
+            var fm = Regex.Match(options, @"FIELDTERMINATOR\s*=\s*'([^']*)'", RegexOptions.IgnoreCase);
+            string sep = fm.Success ? fm.Groups[1].Value : "\t";
+            var cols = new List<string>();
+            using (var cmd = new SqliteCommand("SELECT name FROM pragma_table_info(@t)", _db))
+            {
+                cmd.Parameters.AddWithValue("@t", table);
+                using (var r = cmd.ExecuteReader()) while (r.Read()) cols.Add(r.GetString(0));
+            }
+            if (cols.Count == 0) throw new Exception("Invalid object name '" + table + "'.");
+            long n = 0;
+            Catalog.Exec(_db, "BEGIN");
+            foreach (var line in File.ReadAllLines(file))
+            {
+                if (line.Length == 0) continue;
+                var fields = line.TrimEnd('\r').Split(new[] { sep }, StringSplitOptions.None);
+                using (var cmd = new SqliteCommand("INSERT INTO \"" + table + "\" VALUES (" + string.Join(",", cols.Select((c, i) => "@v" + i)) + ")", _db))
+                {
+                    for (int i = 0; i < cols.Count; i++) cmd.Parameters.AddWithValue("@v" + i, i < fields.Length ? fields[i] : null);
+                    n += cmd.ExecuteNonQuery();
+                }
+            }
+            Catalog.Exec(_db, "COMMIT");
+            return n;
+        }
+    }
+}
