@@ -212,8 +212,8 @@ namespace refSql.SqlMod
             SqlValidColumn.ValidList(sqlSelect, list);
 
             InsertIntoTableCmd(tableName, list, sqlSelect);
-            if (!string.IsNullOrEmpty(sqlSelect.ErrorStrCmd))
-                return sqlSelect.ErrorStrCmd;
+            if (!string.IsNullOrEmpty(sqlSelect.ErrorStr))
+                return sqlSelect.ErrorStr;
 
             SqlUsing.Exe(sqlSelect, sqlSelect.Cmd, false);
             if (!string.IsNullOrEmpty(sqlSelect.ErrorStr))

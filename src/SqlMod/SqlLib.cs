@@ -91,12 +91,10 @@ namespace refSql.SqlMod
             // The header line is dropped because BULK INSERT would otherwise load it as a data
             // row.
             string[] lines = System.IO.File.ReadAllLines(pathFileFrom, System.Text.Encoding.Default).Skip(1).ToArray();
-            // Written relative to the working directory, while the bulk load reads it from the
-            // base directory; the two must be the same folder.
-            System.IO.File.WriteAllLines(outPathshort, lines, System.Text.Encoding.Default);
-
+            // Written into the base directory, where the bulk load reads it from.
             string pathFolder = AppDomain.CurrentDomain.BaseDirectory;
             string pathOut = (pathFolder + outPathshort);
+            System.IO.File.WriteAllLines(pathOut, lines, System.Text.Encoding.Default);
             
             // The table is created from the original file, which still has the header that
             // supplies the column names.

@@ -1184,7 +1184,7 @@ namespace refSql.SqlMod
             _orderBy = "";
             _topVal = 0;
             _leftOuterJoin = "";
-            _orderBy = "";
+            ListGroupBy = new List<string>();
 
             ListUpdate = new List<ColumnNameData>();
             ListWhereOr = new List<ColumnNameData>();

@@ -197,7 +197,7 @@ namespace refSql.SqlMod
                 // remove unvilled signs : []'
                 string dColumnName = GetColumnNameFormatted(c.ColumnName);
                 if (string.IsNullOrEmpty(dColumnName)) continue;
-                if (!string.IsNullOrEmpty(columnName)) columnName += " ";
+                if (!string.IsNullOrEmpty(columnName)) columnName += ", ";
                 columnName += string.Format("[{0}]", dColumnName);
             }
             return columnName;
@@ -220,7 +220,7 @@ namespace refSql.SqlMod
 
                 bool isMax = c.IsMax;
 
-                if (!string.IsNullOrEmpty(maxMin)) maxMin += " ";
+                if (!string.IsNullOrEmpty(maxMin)) maxMin += ", ";
 
                 string maxMinText = isMax ? "max" : "min";
                 maxMin += string.Format("{0}([{1}]) [{1}]", maxMinText, dColumnName);

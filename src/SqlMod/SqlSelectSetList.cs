@@ -174,7 +174,7 @@ namespace refSql.SqlMod
                 SetColumnDataDateTime(columnName, columnData, sign, listWhere, rowGuid);
             }
 
-            else if (columnData is Double)
+            else if (columnData is Double || columnData is decimal)
             {
                 var columnDataConvert = columnData.ToString().Replace(",", ".");
                 listWhere.Add(new ColumnNameData

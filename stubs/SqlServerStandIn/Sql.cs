@@ -133,7 +133,8 @@ namespace SqlServerStandIn
             p = Regex.Replace(p, @"\[(" + Types + @")\]", "$1", I);
             p = Regex.Replace(p, @"\b(n?varchar|varbinary)\s*\(\s*max\s*\)", "$1", I);
             p = Regex.Replace(p, @"\[([^\]]*)\]", m => "\"" + m.Groups[1].Value + "\"");
-            p = Regex.Replace(p, @"\bIDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", "identity", I);
+            // The trigger numbers the column after the row is in, so SQLite must take a NULL there.
+            p = Regex.Replace(p, @"\bIDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?", "identity", I);
             p = Regex.Replace(p, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", I);
             p = Regex.Replace(p, @"\bISNULL\s*\(", "IFNULL(", I);
             p = Regex.Replace(p, @"\bLEN\s*\(", "LENGTH(", I);

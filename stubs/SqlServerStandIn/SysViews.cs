@@ -115,7 +115,7 @@ namespace SqlServerStandIn
                         scale = m.Groups[3].Success ? int.Parse(m.Groups[3].Value) : 0;
                     }
                 }
-                bool nullable = Convert.ToInt32(c[3]) == 0;
+                bool nullable = Convert.ToInt32(c[3]) == 0 && !identity;
                 TypeIds.TryGetValue(type, out int typeId);
                 Insert(db, "sys_columns", id, c[1], Convert.ToInt32(c[0]) + 1, typeId, typeId, maxLength, precision, scale, nullable ? 1 : 0, identity ? 1 : 0);
                 Insert(db, "information_schema_columns", catalog, "dbo", table, c[1], Convert.ToInt32(c[0]) + 1, c[4], nullable ? "YES" : "NO", type, chars, precision == 0 ? (object)null : precision, precision == 0 ? (object)null : scale);
