@@ -117,9 +117,9 @@ namespace refSql.SqlGenCls
                     x.DATA_TYPE == column.DATA_TYPE);
                 if (columnTo != null)
                 {
-                    // This rename result is built but never added to ListSqlGenRes, so the plain
-                    // add and drop entries above stay in the output.
+                    // The rename result comes after the plain add and drop entries above.
                     var resSql = new SqlGenRes();
+                    resSql.IsRename = true;
                     resSql.ListInfo.Add("Rename Column " + SqlGenCmd.GetColumn(columnTo) + " >> " +
                                         SqlGenCmd.GetColumn(column) + " >> " + SqlGenCmd.GetFullColumn(column));
                     var listSqAlterTableAddColumn = SqlGenCmd.GetCmdAlterTableAddColumn(column, initCatalog, true);
@@ -134,6 +134,7 @@ namespace refSql.SqlGenCls
                     var strRemove = SqlGenCmd.GetCmdAlterTableDropColumn(columnTo, initCatalog);
                     resSql.ListCmd.Add(strRemove);
                     if (strRemove.Length > 0) resSql.ListCmd.Add("GO");
+                    ListSqlGenRes.Add(resSql);
                 }
             }
             var listSqlGenRes = lresSyScript.Select(x => x.SqlGenRes).ToList();

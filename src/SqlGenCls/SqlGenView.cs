@@ -58,14 +58,15 @@ namespace refSql.SqlGenCls
                 var t2 = dbDataFrom.ListDefObj.FirstOrDefault(x => x.name == name);
                 if (t2 == null)
                 {
-                    // This result is built but never added to the list, so drop warnings and
-                    // commands are not returned.
+                    // Like the other drops, this is only warned of: IsDel keeps Update from running it.
                     var res = new SqlGenRes();
+                    res.IsDel = true;
                     res.ListWarning.Add("DEL_" + t1.type_desc + "_[" + name + "]");
                     if (t1.type_desc == "SQL_STORED_PROCEDURE")
                     {
                         res.ListCmd.AddRange(SqlGenCmd.GetListDropProcedure(initialCatalog, t1.name));
                     }
+                    list.Add(res);
                 }
             }
             return list;

@@ -1378,7 +1378,7 @@ namespace refSql.SqlMod
             var bakFile = Units.GetDataTime() + "_" + dbName + ".bak";
             PathFileTo = System.IO.Path.Combine(pathFolderOrFile, bakFile);
             
-            if (pathFolderOrFile.Contains(@"\"))
+            if (pathFolderOrFile.Contains(System.IO.Path.DirectorySeparatorChar))
                 PathFileTo = pathFolderOrFile;
             if (System.IO.File.Exists(PathFileTo))
                 return "File.Exists: " + pathFolderOrFile;

@@ -48,6 +48,7 @@ namespace SqlServerStandIn
             c.Open();
             Exec(c, "CREATE TABLE IF NOT EXISTS __procs(name TEXT PRIMARY KEY, params TEXT, body TEXT, definition TEXT, create_date TEXT)");
             Exec(c, "CREATE TABLE IF NOT EXISTS __views(name TEXT PRIMARY KEY, definition TEXT, create_date TEXT, modify_date TEXT)");
+            Exec(c, "CREATE TABLE IF NOT EXISTS __keys(name TEXT PRIMARY KEY COLLATE NOCASE)");
             return c;
         }
 
@@ -324,6 +325,10 @@ namespace SqlServerStandIn
             }
             else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+PROC(?:EDURE)?\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
+                string procName = Sql.Unquote(m.Groups[2].Value);
+                bool exists = SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = '" + procName.Replace("'", "''") + "' COLLATE NOCASE").Count > 0;
+                if (exists && m.Groups[1].Value.Equals("CREATE", StringComparison.OrdinalIgnoreCase))
+                    throw new Exception("There is already an object named '" + procName + "' in the database.");
                 string body = m.Groups[4].Value.Trim();
                 var be = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (be.Success) body = be.Groups[1].Value;
@@ -356,6 +361,22 @@ namespace SqlServerStandIn
                 }
                 catch { Catalog.Exec(_db, "ROLLBACK"); throw; }
             }
+            else if ((m = Regex.Match(text, @"^\s*DROP\s+PROC(?:EDURE)?\s+(\S+?)\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            {
+                using (var cmd = new SqliteCommand("DELETE FROM __procs WHERE name = @n COLLATE NOCASE", _db))
+                {
+                    cmd.Parameters.AddWithValue("@n", Sql.Unquote(m.Groups[1].Value));
+                    if (cmd.ExecuteNonQuery() == 0) throw new Exception("Cannot drop the procedure '" + Sql.Unquote(m.Groups[1].Value) + "', because it does not exist.");
+                }
+            }
+            else if ((m = Regex.Match(text, @"^\s*(?:EXEC\s+)?sp_rename\s+N?'([^']*)'\s*,\s*N?'([^']*)'\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            {
+                Catalog.Exec(_db, "ALTER TABLE \"" + Sql.Unquote(m.Groups[1].Value) + "\" RENAME TO \"" + Sql.Unquote(m.Groups[2].Value) + "\"");
+            }
+            else if ((m = Regex.Match(text, @"^\s*ALTER\s+TABLE\s+(\S+)\s+(ALTER\s+COLUMN|ADD\s+CONSTRAINT|DROP\s+CONSTRAINT|ADD)\s+(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success
+                && AlterTable(Sql.Unquote(m.Groups[1].Value), Regex.Replace(m.Groups[2].Value.ToUpperInvariant(), @"\s+", " "), m.Groups[3].Value))
+            {
+            }
             else if ((m = Regex.Match(text, @"^\s*BULK\s+INSERT\s+(\S+)\s+FROM\s+'((?:[^']|'')*)'\s+WITH\s*\((.*)\)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
                 long n = BulkInsert(Sql.Unquote(m.Groups[1].Value), m.Groups[2].Value.Replace("''", "'"), m.Groups[3].Value);
@@ -375,6 +396,80 @@ namespace SqlServerStandIn
             else return false;
             w.Done(more, 0, 0, doneToken);
             return true;
+        }
+
+        /// <summary>
+        /// ALTER TABLE forms SQLite lacks: ALTER COLUMN edits the stored definition, a primary key
+        /// is kept as a unique index listed in __keys, and a NOT NULL column joins an empty table.
+        /// Returns false for an ADD that SQLite runs as it is.
+        /// </summary>
+        bool AlterTable(string table, string action, string rest)
+        {
+            string def = Sql.Translate(rest, _dbName, Attach).Text.Trim();
+            if (action == "ADD CONSTRAINT" || action == "ADD" && Regex.IsMatch(def, @"^CONSTRAINT\b", RegexOptions.IgnoreCase))
+            {
+                var k = Regex.Match(Regex.Replace(def, @"^CONSTRAINT\s+", "", RegexOptions.IgnoreCase), @"^""?(\w+)""?\s+PRIMARY\s+KEY\s*\((.*)\)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                if (!k.Success) throw new Exception("Unsupported constraint: " + rest);
+                foreach (var s in Sql.PrimaryKey(k.Groups[1].Value, table, k.Groups[2].Value)) Catalog.Exec(_db, s);
+                return true;
+            }
+            if (action == "DROP CONSTRAINT")
+            {
+                string name = Sql.Unquote(def);
+                if (SysViews.Rows(_db, "SELECT 1 FROM __keys WHERE name = '" + name.Replace("'", "''") + "'").Count == 0)
+                    throw new Exception("'" + name + "' is not a constraint.");
+                Catalog.Exec(_db, "DROP INDEX \"" + name + "\"");
+                Catalog.Exec(_db, "DELETE FROM __keys WHERE name = '" + name.Replace("'", "''") + "'");
+                return true;
+            }
+            var col = Regex.Match(def, @"^""?(\w+)""?\s+(.*)$", RegexOptions.Singleline);
+            string column = col.Groups[1].Value;
+            bool notNull = Regex.IsMatch(def, @"\bNOT\s+NULL\b", RegexOptions.IgnoreCase);
+            bool identity = Regex.IsMatch(def, @"\bidentity\b", RegexOptions.IgnoreCase);
+            if (action == "ADD")
+            {
+                if (!identity && !(notNull && !Regex.IsMatch(def, @"\bDEFAULT\b", RegexOptions.IgnoreCase))) return false;
+                long rows = (long)SysViews.Rows(_db, "SELECT COUNT(*) FROM \"" + table + "\"")[0][0];
+                if (notNull && !identity && rows > 0)
+                    throw new Exception("ALTER TABLE only allows columns to be added that can contain nulls, or have a DEFAULT definition specified. Column '" + column + "' cannot be added to non-empty table '" + table + "' because it does not satisfy these conditions.");
+                Catalog.Exec(_db, "ALTER TABLE \"" + table + "\" ADD \"" + column + "\" " + Regex.Replace(col.Groups[2].Value, @"\bNOT\s+NULL\b", "NULL", RegexOptions.IgnoreCase));
+                if (identity)
+                {
+                    Catalog.Exec(_db, "UPDATE \"" + table + "\" SET \"" + column + "\" = rowid");
+                    Catalog.Exec(_db, Sql.IdentityTrigger(table, column));
+                }
+                else EditColumn(table, column, def);
+                return true;
+            }
+            EditColumn(table, column, def);
+            return true;
+        }
+
+        /// <summary>Replaces one column's definition in the table's stored CREATE TABLE text.</summary>
+        void EditColumn(string table, string column, string def)
+        {
+            var rows = SysViews.Rows(_db, "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = '" + table.Replace("'", "''") + "' COLLATE NOCASE");
+            if (rows.Count == 0) throw new Exception("Cannot find the object \"" + table + "\".");
+            string sql = (string)rows[0][0];
+            int open = sql.IndexOf('('), close = sql.LastIndexOf(')');
+            var items = Sql.SplitTop(sql.Substring(open + 1, close - open - 1));
+            int i = items.FindIndex(x => Regex.IsMatch(x.Trim(), @"^[""\[]?" + Regex.Escape(column) + @"[""\]]?(\s|$)", RegexOptions.IgnoreCase));
+            if (i < 0) throw new Exception("Invalid column name '" + column + "'.");
+            // ALTER COLUMN keeps a column's IDENTITY, as SQL Server does.
+            if (Regex.IsMatch(items[i], @"\bidentity\b", RegexOptions.IgnoreCase) && !Regex.IsMatch(def, @"\bidentity\b", RegexOptions.IgnoreCase))
+                def = Regex.Replace(def, @"^(""?\w+""?\s+\w+(\s*\([^)]*\))?)", "$1 identity");
+            items[i] = " " + def;
+            string newSql = sql.Substring(0, open + 1) + string.Join(",", items) + sql.Substring(close);
+            long version = (long)SysViews.Rows(_db, "PRAGMA schema_version")[0][0];
+            Catalog.Exec(_db, "PRAGMA writable_schema = ON");
+            using (var cmd = new SqliteCommand("UPDATE sqlite_master SET sql = @s WHERE type = 'table' AND name = @t COLLATE NOCASE", _db))
+            {
+                cmd.Parameters.AddWithValue("@s", newSql);
+                cmd.Parameters.AddWithValue("@t", table);
+                cmd.ExecuteNonQuery();
+            }
+            Catalog.Exec(_db, "PRAGMA schema_version = " + (version + 1));
+            Catalog.Exec(_db, "PRAGMA writable_schema = OFF");
         }
 
         long BulkInsert(string table, string file, string options)

@@ -81,6 +81,8 @@ namespace SqlServerStandIn
             sql = Regex.Replace(sql, @"db_id\s*\(\s*N?'([^']*)'\s*\)", m => Catalog.Exists(m.Groups[1].Value) ? "1" : "NULL", I);
             sql = Regex.Replace(sql, @"OBJECT_ID\s*\(\s*N?'([^']*)'\s*\)", m => "(SELECT object_id FROM sys_objects WHERE name = '" + Unquote(m.Groups[1].Value).Replace("'", "''") + "')", I);
             sql = Regex.Replace(sql, @"^\s*TRUNCATE\s+TABLE\b", "DELETE FROM", I);
+            sql = Regex.Replace(sql, @"^(\s*DROP\s+INDEX\s+\S+)\s+ON\s+\S+", "$1", I);
+            sql = Regex.Replace(sql, @"\b(NON)?CLUSTERED\b", "", I);
 
             // Code outside string literals is rewritten; literals are kept as they are.
             var parts = Regex.Split(sql, @"('(?:[^']|'')*')");
@@ -101,11 +103,52 @@ namespace SqlServerStandIn
                 text = Regex.Replace(text, @",\s*\)\s*$", ")");
                 // An IDENTITY column keeps the word in its declared type, and a trigger numbers it.
                 string table = create.Groups[1].Value;
+                // A primary key constraint is kept as a unique index that __keys marks as the key.
+                text = Regex.Replace(text, @",\s*CONSTRAINT\s+""?(\w+)""?\s+PRIMARY\s+KEY\s*\(([^)]*)\)(\s*WITH\s*\([^)]*\))?(\s*ON\s+""?\w+""?)?", m =>
+                {
+                    tr.After.AddRange(PrimaryKey(m.Groups[1].Value, table, m.Groups[2].Value));
+                    return "";
+                }, I);
+                text = Regex.Replace(text, @"\)\s*ON\s+""?PRIMARY""?\s*(TEXTIMAGE_ON\s+""?PRIMARY""?)?\s*$", ")", I);
                 foreach (Match id in Regex.Matches(text, @"""?(\w+)""?\s+(?:int|bigint)\s+identity\b", I))
-                    tr.After.Add(string.Format("CREATE TRIGGER \"__id_{0}_{1}\" AFTER INSERT ON \"{0}\" FOR EACH ROW WHEN NEW.\"{1}\" IS NULL BEGIN UPDATE \"{0}\" SET \"{1}\" = (SELECT IFNULL(MAX(\"{1}\"), 0) + 1 FROM \"{0}\") WHERE rowid = NEW.rowid; END", table, id.Groups[1].Value));
+                    tr.After.Add(IdentityTrigger(table, id.Groups[1].Value));
             }
             tr.Text = text;
             return tr;
+        }
+
+        public static string IdentityTrigger(string table, string column)
+        {
+            return string.Format("CREATE TRIGGER \"__id_{0}_{1}\" AFTER INSERT ON \"{0}\" FOR EACH ROW WHEN NEW.\"{1}\" IS NULL BEGIN UPDATE \"{0}\" SET \"{1}\" = (SELECT IFNULL(MAX(\"{1}\"), 0) + 1 FROM \"{0}\") WHERE rowid = NEW.rowid; END", table, column);
+        }
+
+        public static List<string> PrimaryKey(string name, string table, string columns)
+        {
+            return new List<string>
+            {
+                "CREATE UNIQUE INDEX \"" + name + "\" ON \"" + table + "\" (" + columns + ")",
+                "INSERT INTO __keys(name) VALUES ('" + name.Replace("'", "''") + "')",
+            };
+        }
+
+        /// <summary>Splits a column list at commas outside parentheses and quotes.</summary>
+        public static List<string> SplitTop(string s)
+        {
+            var list = new List<string>();
+            var sb = new StringBuilder();
+            int depth = 0;
+            char quote = '\0';
+            foreach (char c in s)
+            {
+                if (quote != '\0') { if (c == quote) quote = '\0'; }
+                else if (c == '\'' || c == '"') quote = c;
+                else if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (c == ',' && depth == 0) { list.Add(sb.ToString()); sb.Clear(); continue; }
+                sb.Append(c);
+            }
+            list.Add(sb.ToString());
+            return list;
         }
 
         static string Code(string p, string currentDb, Action<string> attach, Translation tr)

@@ -20,7 +20,7 @@ namespace SqlServerStandIn
             "sys_sql_modules(object_id int, definition nvarchar)",
             "sys_indexes(object_id int, name nvarchar, index_id int, type int, type_desc nvarchar, is_unique bit, is_primary_key bit, is_unique_constraint bit)",
             "sys_index_columns(object_id int, index_id int, index_column_id int, column_id int, key_ordinal int, is_descending_key bit, is_included_column bit)",
-            "sys_databases(name nvarchar, dbid int, filename nvarchar)",
+            "sys_databases(name nvarchar COLLATE NOCASE, dbid int, filename nvarchar)",
             "information_schema_tables(TABLE_CATALOG nvarchar, TABLE_SCHEMA nvarchar, TABLE_NAME nvarchar, TABLE_TYPE nvarchar)",
             "information_schema_columns(TABLE_CATALOG nvarchar, TABLE_SCHEMA nvarchar, TABLE_NAME nvarchar, COLUMN_NAME nvarchar, ORDINAL_POSITION int, COLUMN_DEFAULT nvarchar, IS_NULLABLE nvarchar, DATA_TYPE nvarchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int)",
             "information_schema_routines(ROUTINE_CATALOG nvarchar, ROUTINE_SCHEMA nvarchar, ROUTINE_NAME nvarchar, ROUTINE_TYPE nvarchar, ROUTINE_DEFINITION nvarchar, CREATED datetime, LAST_ALTERED datetime)",
@@ -79,7 +79,13 @@ namespace SqlServerStandIn
                 Insert(db, "sys_sql_modules", id, p[2]);
                 Insert(db, "information_schema_routines", catalog, "dbo", p[1], "PROCEDURE", p[2], p[3], p[3]);
             }
-            Indexes(db, schema, objects, ids);
+            var keys = new HashSet<string>(Rows(db, "SELECT name FROM \"" + schema + "\".__keys").Select(r => (string)r[0]), StringComparer.OrdinalIgnoreCase);
+            foreach (var k in objects.Where(o => (string)o[1] == "index" && keys.Contains((string)o[2]) && ids.ContainsKey((string)o[4])))
+            {
+                string date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                Insert(db, "sys_objects", off + 800000 + Convert.ToInt32(k[0]), k[2], 1, ids[(string)k[4]], "PK", "PRIMARY_KEY_CONSTRAINT", 0, date, date);
+            }
+            Indexes(db, schema, objects, ids, keys);
         }
 
         static Dictionary<string, string[]> Modules(SqliteConnection db, string schema)
@@ -122,7 +128,7 @@ namespace SqlServerStandIn
             }
         }
 
-        static void Indexes(SqliteConnection db, string schema, List<object[]> objects, Dictionary<string, int> ids)
+        static void Indexes(SqliteConnection db, string schema, List<object[]> objects, Dictionary<string, int> ids, HashSet<string> keys)
         {
             foreach (var t in objects.Where(o => (string)o[1] == "table"))
             {
@@ -133,7 +139,7 @@ namespace SqlServerStandIn
                 {
                     string ixName = (string)ix[0];
                     string origin = (string)ix[2];
-                    bool pk = origin == "pk";
+                    bool pk = origin == "pk" || keys.Contains(ixName);
                     if (pk || origin == "u")
                     {
                         var con = Regex.Match((string)t[3] ?? "", @"CONSTRAINT\s+""?(\w+)""?\s+" + (pk ? "PRIMARY\\s+KEY" : "UNIQUE"), RegexOptions.IgnoreCase);
