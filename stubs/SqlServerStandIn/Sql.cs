@@ -95,6 +95,7 @@ namespace SqlServerStandIn
                 outSql.Append(Code(p, currentDb, attach, tr));
             }
             string text = outSql.ToString();
+            text = Regex.Replace(text, @"\(\s*SELECT\s+(DISTINCT\s+)?TOP\s*\(?\s*(\d+)\s*\)?\s+([^()]*)\)", "(SELECT $1$3 LIMIT $2)", I);
             var top = Regex.Match(text, @"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?", I);
             if (top.Success) text = top.Groups[1].Value + text.Substring(top.Length) + " LIMIT " + top.Groups[2].Value;
             var create = Regex.Match(text, @"^\s*CREATE\s+TABLE\s+(?:""?\w+""?\.)?""?(\w+)""?", I);

@@ -88,6 +88,79 @@ namespace refSql.Tests
         }
 
         [Fact]
+        public void CompareAndUpdate_RenamedColumnChangedViewKeyAndIndex()
+        {
+            string db = Source();
+            string snapshot = Path.Combine(LogSetup.NewFolder("snap"), "before.xml");
+            Assert.Equal("", Serializing.Save(SqlGenData.GetDbData(db, false), snapshot));
+            var sql = new SqlSelect(db);
+            sql.Exe("ALTER VIEW [dbo].[vCustomer] AS SELECT [City] FROM [dbo].[Customer]");
+            sql.Exe("ALTER TABLE [dbo].[Customer] ADD [Nm] [nvarchar](50) NULL");
+            sql.Exe("UPDATE [Customer] SET [Nm] = [Name]");
+            sql.Exe("ALTER TABLE [dbo].[Customer] DROP COLUMN [Name]");
+            sql.Exe("ALTER TABLE [dbo].[Customer] DROP CONSTRAINT [PK_Customer]");
+            sql.Exe("ALTER TABLE [dbo].[Customer] ADD CONSTRAINT [PK_Other] PRIMARY KEY ([City])");
+            sql.Exe("CREATE INDEX [IX_Old] ON [dbo].[Customer] ([Nm])");
+            Assert.Equal("", sql.ErrorStr);
+
+            var res = SqlGen.GetSqlGenDataRes(snapshot, db, false).ListSqlGenRes;
+            var rename = res.Single(x => x.IsRename);
+            Assert.StartsWith("Rename Column [Nm] >> [Name]", rename.ListInfo.Single());
+            Assert.True(res.Single(x => x.ListInfo.Contains("Table: [Customer]>>remove column [Nm]")).IsDel);
+            Assert.StartsWith("ALTER VIEW", res.Single(x => x.ListInfo.Contains("Change_VIEW_[vCustomer]")).ListCmd.Single());
+            Assert.EndsWith("DROP CONSTRAINT PK_Other;", res.Single(x => x.ListInfo.Contains("Delete Primary key for table: Customer")).ListCmd.Single());
+            var dropIndex = res.Single(x => x.ListInfo.Contains("Del Index [Customer] >> IX_Old >> Nm"));
+            Assert.False(dropIndex.IsDel);
+
+            foreach (var cmd in dropIndex.ListCmd.Concat(rename.ListCmd).Where(x => x != "GO"))
+                Assert.Equal("", SqlGenData.ExeCmd(db, cmd, false));
+            Assert.Equal("", SqlGen.Update(snapshot, db).Err);
+            Assert.Empty(SqlGen.GetSqlGenDataRes(snapshot, db, false).ListSqlGenRes);
+            var data = SqlGenData.GetDbData(db, false);
+            Assert.Equal("Id", data.ListIndexDefAll.Single(x => x.is_primary_key).ColumnName);
+            Assert.False(data.ListCOLUMNS.Single(x => x.TABLE_NAME == "Customer" && x.COLUMN_NAME == "Name").IS_NULLABLE);
+            Assert.Equal("Ann", sql.GetStr("SELECT [Name] FROM [vCustomer]"));
+        }
+
+        [Fact]
+        public void Update_AddsANotNullColumnToATableWithRows()
+        {
+            string from = Source();
+            string to = Db.ConnStr("nn" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Assert.Equal("", SqlGen.Update(from, to).Err);
+            new SqlSelect(to).Exe("INSERT INTO [Customer] ([Name]) VALUES ('Bob')");
+            var sql = new SqlSelect(from);
+            sql.Exe("CREATE TABLE [dbo].[Tag]([Code] [nvarchar](10) NOT NULL)");
+            sql.Exe("ALTER TABLE [dbo].[Customer] ADD [Level] [int] NULL");
+            sql.Exe("ALTER TABLE [dbo].[Tag] ADD [Rank] [int] NOT NULL");
+            Assert.Equal("", sql.ErrorStr);
+            new SqlSelect(to).Exe("CREATE TABLE [dbo].[Tag]([Code] [nvarchar](10) NOT NULL)");
+            new SqlSelect(to).Exe("INSERT INTO [Tag] ([Code]) VALUES ('a')");
+            Assert.Equal("", SqlGen.Update(from, to).Err);
+            Assert.Empty(SqlGen.GetSqlGenDataRes(from, to, true).ListSqlGenRes.Where(x => !x.IsDel));
+            Assert.Equal(0, new SqlSelect(to).GetIntFromCmd("SELECT [Rank] FROM [Tag]"));
+            Assert.False(SqlGenData.GetDbData(to, false).ListCOLUMNS.Single(x => x.COLUMN_NAME == "Rank").IS_NULLABLE);
+        }
+
+        [Fact]
+        public void SnapshotFindsARenamedTableByObjectId()
+        {
+            string db = Source();
+            string path = Path.Combine(LogSetup.NewFolder("snap"), "before.xml");
+            Assert.Equal("", Serializing.Save(SqlGenData.GetDbData(db, false), path));
+            var sql = new SqlSelect(db);
+            sql.Exe("sp_rename '[dbo].[Customer]', 'Client'");
+            Assert.Equal("", sql.ErrorStr);
+            var res = SqlGen.GetSqlGenDataRes(path, db, false).ListSqlGenRes;
+            var rename = res.Single(x => x.IsRename);
+            Assert.Equal("Tabl Renamed Form [Client] To [Customer]", rename.ListInfo.Single());
+            Assert.Equal("sp_rename 'Client', 'Customer'", rename.ListCmd.Single());
+            Assert.Equal("", SqlGen.Update(path, db).Err);
+            Assert.True(SqlCommon.IsTableExists("Customer", db));
+            Assert.False(SqlCommon.IsTableExists("Client", db));
+        }
+
+        [Fact]
         public void CatalogInit_CreatesAMissingDatabase()
         {
             string to = Db.ConnStr("cat" + Guid.NewGuid().ToString("N").Substring(0, 8));

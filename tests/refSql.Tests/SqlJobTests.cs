@@ -129,6 +129,33 @@ namespace refSql.Tests
         }
 
         [Fact]
+        public void Where_SignsNullsAndValueFormats()
+        {
+            var sql = People();
+            Guid bobCode = sql.GetListFromTable<Person>().Single(x => x.Name == "Bob").Code;
+            Func<string> names = () => string.Join(",", sql.GetListFromTable<Person>().Select(x => x.Name).OrderBy(x => x));
+            sql.AddCmdWhereAnd<Person>(x => x.Age, 30, Sign.Less);
+            Assert.Equal("Bob", names());
+            sql.AddCmdWhereAnd<Person>(x => x.TeamId, null, Sign.IsNotNull);
+            Assert.Equal("Ann,Bob", names());
+            sql.AddCmdWhereAnd<Person>(x => x.TeamId, (int?)null);
+            Assert.Equal("Cid", names());
+            sql.AddCmdWhereAnd<Person>(x => x.Born, Day.AddDays(1), Sign.GreaterOrEqual);
+            Assert.Equal("Bob,Cid", names());
+            sql.AddCmdWhereAnd<Person>(x => x.Code, bobCode);
+            Assert.Equal("Bob", names());
+            sql.AddCmdWhereAnd("Amount", 2.25m);
+            Assert.Equal("Bob", names());
+            sql.AddCmdWhereAnd<Person>(x => x.Name, "O'Neil");
+            Assert.Equal("", names());
+            sql.AddCmdWhereAndField("Age", "TeamId", Sign.Greater);
+            Assert.Equal("Ann,Bob", names());
+            sql.AddCmdWhereOr<Person>(x => x.Age, new List<int> { 20, 40 });
+            Assert.Equal("Bob,Cid", names());
+            Assert.Equal("", sql.ErrorStr);
+        }
+
+        [Fact]
         public void InsertObjects_ByColumnsAndParameterized()
         {
             var sql = People();
@@ -223,6 +250,10 @@ namespace refSql.Tests
             Assert.Equal(1, sql.GetCountFromTable<Product>());
             sql.Exe("SELECT * FROM Missing");
             Assert.Contains("Missing", sql.ErrorStr);
+            Assert.Contains("Cmd: SELECT * FROM Missing", sql.ErrorStr);
+            Assert.Contains("Password=tests", sql.ErrorStr);
+            Assert.DoesNotContain("Password=tests", sql.ErrorStrUser);
+            Assert.Equal(-1, sql.GetCountFromTable<Product>());
         }
 
         [Fact]
