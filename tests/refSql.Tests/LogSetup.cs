@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 
+// One test at a time: every log write of the library rewrites the whole log file.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method)]
