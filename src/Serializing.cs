@@ -78,13 +78,13 @@ namespace refSql {
 		}
 
 		/// <summary>
-		/// A bare name without a backslash is resolved against the application base directory; any
-		/// path containing a backslash is used as given.
+		/// A bare name without a path separator is resolved against the application base directory;
+		/// any path containing one is used as given.
 		/// </summary>
 		public static string SerInstanceFileName<T>(T t, string fileName) {
             ValidatePath(ref fileName);
             string path = fileName;
-            if(!fileName.Contains("\\"))
+            if(!fileName.Contains(Path.DirectorySeparatorChar.ToString()))
                 path = AppDomain.CurrentDomain.BaseDirectory + fileName;
 
 			var serializer = new XmlSerializer(typeof(T));

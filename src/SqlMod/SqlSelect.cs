@@ -1378,7 +1378,7 @@ namespace refSql.SqlMod
             var bakFile = Units.GetDataTime() + "_" + dbName + ".bak";
             PathFileTo = System.IO.Path.Combine(pathFolderOrFile, bakFile);
             
-            if (pathFolderOrFile.Contains(System.IO.Path.DirectorySeparatorChar))
+            if (pathFolderOrFile.Contains(System.IO.Path.DirectorySeparatorChar.ToString()))
                 PathFileTo = pathFolderOrFile;
             if (System.IO.File.Exists(PathFileTo))
                 return "File.Exists: " + pathFolderOrFile;

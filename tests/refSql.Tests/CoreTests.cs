@@ -309,6 +309,18 @@ namespace refSql.Tests
             Assert.False(File.Exists(Path.Combine(folder, "missing.xml")));
             Assert.StartsWith("File Doesn't Exist", Serializing.GetInstance<Item>(Path.Combine(folder, "none.xml")).Err);
             Assert.Null(Serializing.GetDeserInstanceFilePath<Item>(Path.Combine(folder, "none.xml")));
+            Assert.Equal("", Serializing.Save(new List<string> { "a", "b" }, listPath + ".xml"));
+            Assert.Equal(new[] { "a", "b" }, Serializing.GetInstance<List<object>>(listPath + ".xml").Ti);
+            string filePath = Path.Combine(folder, "sub", "inst.xml");
+            Serializing.SerInstanceFilePath(new Item { Id = 7 }, filePath);
+            Assert.Equal(7, Serializing.GetDeserInstanceFileName<Item>(filePath).Id);
+            Assert.Equal("", Serializing.SerInstanceFileName(new Item { Id = 8 }, Path.Combine(folder, "named")));
+            Assert.Equal(8, Serializing.GetDeserInstanceFilePath<Item>(Path.Combine(folder, "named.xml")).Id);
+            string bare = "bare" + Guid.NewGuid().ToString("N");
+            Assert.Equal("", Serializing.SerInstanceFileName(new Item { Id = 9 }, bare));
+            string inBase = AppDomain.CurrentDomain.BaseDirectory + bare + ".xml";
+            Assert.Equal(9, Serializing.GetDeserInstanceFilePath<Item>(inBase).Id);
+            File.Delete(inBase);
             File.WriteAllText(path, "not xml");
             Assert.NotNull(Serializing.GetInstance<Item>(path).Err);
             Assert.Null(Serializing.GetDeserInstanceFilePath<Item>(path).Name);
@@ -326,6 +338,14 @@ namespace refSql.Tests
             Assert.Equal("json.IsNullOrEmpty()", SerializingJson.GetJsonFromStr<Item>("").Error);
             Assert.NotNull(SerializingJson.GetJsonFromStr<Item>("{bad").Error);
             Assert.NotEmpty(SerializingJson.GetJsonT<Item>(path + ".none").Error);
+            File.WriteAllText(path, "{bad");
+            Assert.Contains("[from: " + path + "]", SerializingJson.GetJsonT<Item>(path).Error);
+            string rel = Path.Combine("refSqlTests", Guid.NewGuid().ToString("N") + ".json");
+            Assert.Equal("", SerializingJson.SaveJsonAppData(new Item { Id = 5 }, rel));
+            var fromAppData = SerializingJson.GetJsonTAppData<Item>(rel);
+            Assert.Equal(5, fromAppData.JsonT.Id);
+            Assert.EndsWith(Path.Combine("App_Data", rel), fromAppData.PathConfig);
+            File.Delete(fromAppData.PathConfig);
         }
     }
 
