@@ -346,6 +346,7 @@ namespace refSql.Tests
             Assert.Equal(5, fromAppData.JsonT.Id);
             Assert.EndsWith(Path.Combine("App_Data", rel), fromAppData.PathConfig);
             File.Delete(fromAppData.PathConfig);
+            Directory.Delete(Path.GetDirectoryName(fromAppData.PathConfig));
         }
     }
 
