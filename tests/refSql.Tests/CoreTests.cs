@@ -36,6 +36,7 @@ namespace refSql.Tests
         public void Parsing_ReadsLooseText()
         {
             Assert.Equal(4, Parsing.GetIntFromString("3.6"));
+            Assert.Equal(-1, Parsing.GetIntFromString("abc", -1));
             Assert.Equal(-1, Parsing.GetIntFromStringMaxVal("11", 10));
             Assert.Equal(10, Parsing.GetIntFromStringMaxVal("10", 10));
             Assert.Equal(1.5, Parsing.GetDoubleFromStr("1.5"));

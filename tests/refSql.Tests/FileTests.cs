@@ -33,6 +33,12 @@ namespace refSql.Tests
             Assert.Equal("", from.FileCopyPathFromTo(to, true));
             Assert.Equal(Old, File.GetLastWriteTime(to));
             Assert.StartsWith("from.FileDoesntExist()", (from + "x").FileCopyPathFromTo(to, true));
+            var big = new byte[10 * 1024 * 1024 + 7];
+            new Random(2).NextBytes(big);
+            string bigFrom = Path.Combine(dir, "big.bin");
+            File.WriteAllBytes(bigFrom, big);
+            Assert.Equal("", bigFrom.FileCopyPathFromTo(Path.Combine(dir, "out", "big.bin"), true));
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(dir, "out", "big.bin")));
             Assert.True(FileMod.CopyFile(from, Path.Combine(dir, "m"), false, false, true));
             Assert.Equal(Old, File.GetLastWriteTime(Path.Combine(dir, "m", "a.txt")));
             Assert.False(FileMod.CopyFile(from, Path.Combine(dir, "m")));
