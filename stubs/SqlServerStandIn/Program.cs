@@ -46,7 +46,7 @@ namespace SqlServerStandIn
         {
             var c = new SqliteConnection("Data Source=" + PathOf(name) + ";BinaryGUID=False;DateTimeFormat=ISO8601");
             c.Open();
-            Exec(c, "CREATE TABLE IF NOT EXISTS __procs(name TEXT PRIMARY KEY, params TEXT, body TEXT, definition TEXT, create_date TEXT)");
+            Exec(c, "CREATE TABLE IF NOT EXISTS __procs(name TEXT PRIMARY KEY, body TEXT, definition TEXT, create_date TEXT)");
             Exec(c, "CREATE TABLE IF NOT EXISTS __views(name TEXT PRIMARY KEY, definition TEXT, create_date TEXT, modify_date TEXT)");
             Exec(c, "CREATE TABLE IF NOT EXISTS __keys(name TEXT PRIMARY KEY COLLATE NOCASE)");
             return c;
@@ -165,7 +165,8 @@ namespace SqlServerStandIn
                 w.Done(0x02, 0, 0xFD);
                 return;
             }
-            UseDb(db);
+            _db = Catalog.Open(db);
+            _dbName = db;
             w.EnvChange(1, db, "master");
             w.EnvChangeCollation();
             w.EnvChange(4, PacketSize.ToString(), PacketSize.ToString());
@@ -173,13 +174,6 @@ namespace SqlServerStandIn
             ack.Byte(1); ack.Bytes(new byte[] { 0x74, 0, 0, 4 }); ack.BVarChar("SqlServerStandIn"); ack.Bytes(new byte[] { 12, 0, 0, 0 });
             w.Byte(0xAD); w.UShort(ack.Length); w.Bytes(ack.ToArray());
             w.Done(0, 0, 0xFD);
-        }
-
-        void UseDb(string db)
-        {
-            _db?.Dispose();
-            _db = Catalog.Open(db);
-            _dbName = db;
         }
 
         void Batch(byte[] msg, TdsWriter w)
@@ -317,27 +311,19 @@ namespace SqlServerStandIn
                 if (Catalog.Exists(name)) throw new Exception("Database '" + name + "' already exists. Choose a different database name.");
                 Catalog.Open(name).Dispose();
             }
-            else if ((m = Regex.Match(text, @"^\s*USE\s+\[?([^\]\s;]+)\]?\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            else if ((m = Regex.Match(text, @"^\s*CREATE\s+PROCEDURE\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
-                if (!Catalog.Exists(m.Groups[1].Value)) throw new Exception("Database '" + m.Groups[1].Value + "' does not exist.");
-                UseDb(m.Groups[1].Value);
-                w.EnvChange(1, _dbName, _dbName);
-            }
-            else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+PROC(?:EDURE)?\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
-            {
-                string procName = Sql.Unquote(m.Groups[2].Value);
-                bool exists = SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = '" + procName.Replace("'", "''") + "' COLLATE NOCASE").Count > 0;
-                if (exists && m.Groups[1].Value.Equals("CREATE", StringComparison.OrdinalIgnoreCase))
+                string procName = Sql.Unquote(m.Groups[1].Value);
+                if (SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = '" + procName.Replace("'", "''") + "' COLLATE NOCASE").Count > 0)
                     throw new Exception("There is already an object named '" + procName + "' in the database.");
-                string body = m.Groups[4].Value.Trim();
+                string body = m.Groups[3].Value.Trim();
                 var be = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (be.Success) body = be.Groups[1].Value;
-                using (var cmd = new SqliteCommand("INSERT OR REPLACE INTO __procs(name, params, body, definition, create_date) VALUES (@n, @p, @b, @d, COALESCE((SELECT create_date FROM __procs WHERE name = @n), datetime('now')))", _db))
+                using (var cmd = new SqliteCommand("INSERT INTO __procs(name, body, definition, create_date) VALUES (@n, @b, @d, datetime('now','localtime'))", _db))
                 {
-                    cmd.Parameters.AddWithValue("@n", Sql.Unquote(m.Groups[2].Value));
-                    cmd.Parameters.AddWithValue("@p", m.Groups[3].Value.Trim());
+                    cmd.Parameters.AddWithValue("@n", procName);
                     cmd.Parameters.AddWithValue("@b", body);
-                    cmd.Parameters.AddWithValue("@d", Regex.Replace(text.Trim(), @"^ALTER", "CREATE", RegexOptions.IgnoreCase));
+                    cmd.Parameters.AddWithValue("@d", text.Trim());
                     cmd.ExecuteNonQuery();
                 }
             }
@@ -361,7 +347,7 @@ namespace SqlServerStandIn
                 }
                 catch { Catalog.Exec(_db, "ROLLBACK"); throw; }
             }
-            else if ((m = Regex.Match(text, @"^\s*DROP\s+PROC(?:EDURE)?\s+(\S+?)\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            else if ((m = Regex.Match(text, @"^\s*DROP\s+PROCEDURE\s+(\S+?)\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
             {
                 using (var cmd = new SqliteCommand("DELETE FROM __procs WHERE name = @n COLLATE NOCASE", _db))
                 {
@@ -369,7 +355,7 @@ namespace SqlServerStandIn
                     if (cmd.ExecuteNonQuery() == 0) throw new Exception("Cannot drop the procedure '" + Sql.Unquote(m.Groups[1].Value) + "', because it does not exist.");
                 }
             }
-            else if ((m = Regex.Match(text, @"^\s*(?:EXEC\s+)?sp_rename\s+N?'([^']*)'\s*,\s*N?'([^']*)'\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
+            else if ((m = Regex.Match(text, @"^\s*sp_rename\s+'([^']*)'\s*,\s*'([^']*)'\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
             {
                 Catalog.Exec(_db, "ALTER TABLE \"" + Sql.Unquote(m.Groups[1].Value) + "\" RENAME TO \"" + Sql.Unquote(m.Groups[2].Value) + "\"");
             }
@@ -383,7 +369,7 @@ namespace SqlServerStandIn
                 w.Done((ushort)(0x10 | more), 0xC3, n, doneToken);
                 return true;
             }
-            else if ((m = Regex.Match(text, @"^\s*BACKUP\s+DATABASE\s+\[?([^\]\s]+)\]?\s+TO\s+DISK\s*=\s*N?'((?:[^']|'')*)'", RegexOptions.IgnoreCase)).Success)
+            else if ((m = Regex.Match(text, @"^\s*BACKUP\s+DATABASE\s+\[?([^\]\s]+)\]?\s+TO\s+DISK\s*=\s*'((?:[^']|'')*)'", RegexOptions.IgnoreCase)).Success)
             {
                 string name = m.Groups[1].Value, file = m.Groups[2].Value.Replace("''", "'");
                 if (!Catalog.Exists(name)) throw new Exception("Database '" + name + "' does not exist.");

@@ -77,9 +77,9 @@ namespace SqlServerStandIn
         {
             var tr = new Translation();
             if (sql.Contains("/*bit*/")) tr.BitResult = true;
-            sql = Regex.Replace(sql, @"CONVERT\s*\(\s*datetime\s*,\s*(N?'[^']*')\s*,\s*\d+\s*\)", "$1", I);
-            sql = Regex.Replace(sql, @"db_id\s*\(\s*N?'([^']*)'\s*\)", m => Catalog.Exists(m.Groups[1].Value) ? "1" : "NULL", I);
-            sql = Regex.Replace(sql, @"OBJECT_ID\s*\(\s*N?'([^']*)'\s*\)", m => "(SELECT object_id FROM sys_objects WHERE name = '" + Unquote(m.Groups[1].Value).Replace("'", "''") + "')", I);
+            sql = Regex.Replace(sql, @"CONVERT\s*\(\s*datetime\s*,\s*('[^']*')\s*,\s*\d+\s*\)", "$1", I);
+            sql = Regex.Replace(sql, @"db_id\s*\(\s*'([^']*)'\s*\)", m => Catalog.Exists(m.Groups[1].Value) ? "1" : "NULL", I);
+            sql = Regex.Replace(sql, @"OBJECT_ID\s*\(\s*'([^']*)'\s*\)", m => "(SELECT object_id FROM sys_objects WHERE name = '" + Unquote(m.Groups[1].Value).Replace("'", "''") + "')", I);
             sql = Regex.Replace(sql, @"^\s*TRUNCATE\s+TABLE\b", "DELETE FROM", I);
             sql = Regex.Replace(sql, @"^(\s*DROP\s+INDEX\s+\S+)\s+ON\s+\S+", "$1", I);
             sql = Regex.Replace(sql, @"\b(NON)?CLUSTERED\b", "", I);
@@ -91,7 +91,6 @@ namespace SqlServerStandIn
             {
                 string p = parts[i];
                 if (i % 2 == 1) { outSql.Append(p); continue; }
-                if (i + 1 < parts.Length) p = Regex.Replace(p, @"(?<![\w\]])N$", "");
                 outSql.Append(Code(p, currentDb, attach, tr));
             }
             string text = outSql.ToString();
@@ -179,9 +178,6 @@ namespace SqlServerStandIn
             p = Regex.Replace(p, @"\[([^\]]*)\]", m => "\"" + m.Groups[1].Value + "\"");
             // The trigger numbers the column after the row is in, so SQLite must take a NULL there.
             p = Regex.Replace(p, @"\bIDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?", "identity", I);
-            p = Regex.Replace(p, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", I);
-            p = Regex.Replace(p, @"\bISNULL\s*\(", "IFNULL(", I);
-            p = Regex.Replace(p, @"\bLEN\s*\(", "LENGTH(", I);
             // "SELECT Alias = a.b" is T-SQL for "a.b AS Alias".
             p = Regex.Replace(p, @"(?<=SELECT\s+|,\s*)(\w+)\s*=\s*(\w+\.\w+)(?=\s*,|\s+FROM)", "$2 AS $1", I);
             return p;
