@@ -215,7 +215,7 @@ namespace refSql.SqlMod
             if (!string.IsNullOrEmpty(sqlSelect.ErrorStr))
                 return sqlSelect.ErrorStr;
 
-            SqlUsing.Exe(sqlSelect, sqlSelect.Cmd, false);
+            SqlUsing.Exe(sqlSelect, sqlSelect.Cmd, true);
             if (!string.IsNullOrEmpty(sqlSelect.ErrorStr))
                 return sqlSelect.ErrorStr;
             return "";
@@ -227,6 +227,7 @@ namespace refSql.SqlMod
                 return;
 
             AddCmdInsert(sqlSelect._listAddCmdInsert, sqlSelect, tableName);
+            sqlSelect._listAddCmdInsert = new List<object>();
             if (!string.IsNullOrEmpty(sqlSelect.ErrorStr))
                 return;
 

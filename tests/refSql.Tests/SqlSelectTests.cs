@@ -29,5 +29,20 @@ namespace refSql.Tests
             Assert.Equal(new[] { "Coffee", "Tea" }, list.Select(x => x.Name));
             Assert.Equal(30, list[0].Price);
         }
+
+        [Fact]
+        public void SecondInsertAddsOnlyItsOwnObjects()
+        {
+            var sql = new SqlSelect(Db.NewCatalog("ins"));
+            sql.CreateTable<Product>();
+            sql.AddCmdInsert(new Product { Name = "Tea", Price = 12 });
+            sql.InsertIntoTable<Product>();
+            sql.AddCmdInsert(new Product { Name = "Coffee", Price = 30 });
+            sql.InsertIntoTable<Product>();
+            sql.AddCmdInsert("Name", "Water");
+            sql.AddCmdInsert("Price", 3);
+            sql.InsertIntoTable<Product>();
+            Assert.Equal(new[] { "Coffee", "Tea", "Water" }, sql.GetListFromTable<Product>().Select(x => x.Name).OrderBy(x => x));
+        }
     }
 }
