@@ -52,9 +52,17 @@ namespace SqlServerStandIn
             return c;
         }
 
-        public static void Exec(SqliteConnection c, string sql)
+        /// <summary>Runs a statement with its values bound as @v0, @v1, ...</summary>
+        public static void Exec(SqliteConnection c, string sql, params object[] values)
         {
-            using (var cmd = new SqliteCommand(sql, c)) cmd.ExecuteNonQuery();
+            using (var cmd = Command(c, sql, values)) cmd.ExecuteNonQuery();
+        }
+
+        public static SqliteCommand Command(SqliteConnection c, string sql, object[] values)
+        {
+            var cmd = new SqliteCommand(sql, c);
+            for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@v" + i, values[i] ?? DBNull.Value);
+            return cmd;
         }
     }
 
@@ -214,18 +222,13 @@ namespace SqlServerStandIn
 
         void CallProcedure(string name, Dictionary<string, object> pars, TdsWriter w)
         {
-            string body = null;
-            using (var cmd = new SqliteCommand("SELECT body FROM __procs WHERE name = @n COLLATE NOCASE", _db))
-            {
-                cmd.Parameters.AddWithValue("@n", name);
-                body = cmd.ExecuteScalar() as string;
-            }
-            if (body == null)
+            var rows = SysViews.Rows(_db, "SELECT body FROM __procs WHERE name = @v0 COLLATE NOCASE", name);
+            if (rows.Count == 0)
             {
                 w.Error(2812, "Could not find stored procedure '" + name + "'.");
                 return;
             }
-            Execute(body, pars, w, true);
+            Execute((string)rows[0][0], pars, w, true);
         }
 
         /// <summary>Runs a batch statement by statement; a failure ends it with an ERROR token.</summary>
@@ -275,6 +278,7 @@ namespace SqlServerStandIn
                         {
                             reader.Close();
                             foreach (var after in tr.After) Catalog.Exec(_db, after);
+                            foreach (var key in tr.Keys) Catalog.Exec(_db, Sql.KeyInsert, key);
                             long affected = Math.Max(0, reader.RecordsAffected);
                             w.Done((ushort)(0x10 | more), 0xC3, affected, doneToken);
                         }
@@ -292,13 +296,9 @@ namespace SqlServerStandIn
         void Attach(string catalog)
         {
             if (catalog.Equals(_dbName, StringComparison.OrdinalIgnoreCase)) return;
-            using (var cmd = new SqliteCommand("SELECT 1 FROM pragma_database_list WHERE name = @n COLLATE NOCASE", _db))
-            {
-                cmd.Parameters.AddWithValue("@n", catalog);
-                if (cmd.ExecuteScalar() != null) return;
-            }
+            if (SysViews.Rows(_db, "SELECT 1 FROM pragma_database_list WHERE name = @v0 COLLATE NOCASE", catalog).Count > 0) return;
             if (!Catalog.Exists(catalog)) throw new Exception("Database '" + catalog + "' does not exist.");
-            Catalog.Exec(_db, "ATTACH DATABASE '" + Catalog.PathOf(catalog).Replace("'", "''") + "' AS \"" + catalog + "\"");
+            Catalog.Exec(_db, "ATTACH DATABASE @v0 AS \"" + catalog + "\"", Catalog.PathOf(catalog));
         }
 
         /// <summary>Statements that are not SQL for SQLite: catalogs, procedures, bulk load, backup.</summary>
@@ -314,18 +314,12 @@ namespace SqlServerStandIn
             else if ((m = Regex.Match(text, @"^\s*CREATE\s+PROCEDURE\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
                 string procName = Sql.Unquote(m.Groups[1].Value);
-                if (SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = '" + procName.Replace("'", "''") + "' COLLATE NOCASE").Count > 0)
+                if (SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = @v0 COLLATE NOCASE", procName).Count > 0)
                     throw new Exception("There is already an object named '" + procName + "' in the database.");
                 string body = m.Groups[3].Value.Trim();
                 var be = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (be.Success) body = be.Groups[1].Value;
-                using (var cmd = new SqliteCommand("INSERT INTO __procs(name, body, definition, create_date) VALUES (@n, @b, @d, datetime('now','localtime'))", _db))
-                {
-                    cmd.Parameters.AddWithValue("@n", procName);
-                    cmd.Parameters.AddWithValue("@b", body);
-                    cmd.Parameters.AddWithValue("@d", text.Trim());
-                    cmd.ExecuteNonQuery();
-                }
+                Catalog.Exec(_db, "INSERT INTO __procs(name, body, definition, create_date) VALUES (@v0, @v1, @v2, datetime('now','localtime'))", procName, body, text.Trim());
             }
             else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+VIEW\s+((?:\[?\w+\]?\.)?\[?\w+\]?)\s+AS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
@@ -337,23 +331,18 @@ namespace SqlServerStandIn
                 {
                     if (alter) Catalog.Exec(_db, "DROP VIEW \"" + name + "\"");
                     Catalog.Exec(_db, "CREATE VIEW \"" + name + "\" AS " + tr.Text);
-                    using (var cmd = new SqliteCommand("INSERT OR REPLACE INTO __views(name, definition, create_date, modify_date) VALUES (@n, @d, COALESCE((SELECT create_date FROM __views WHERE name = @n), datetime('now','localtime')), datetime('now','localtime'))", _db))
-                    {
-                        cmd.Parameters.AddWithValue("@n", name);
-                        cmd.Parameters.AddWithValue("@d", Regex.Replace(text.Trim(), @"^ALTER", "CREATE", RegexOptions.IgnoreCase));
-                        cmd.ExecuteNonQuery();
-                    }
+                    Catalog.Exec(_db, "INSERT OR REPLACE INTO __views(name, definition, create_date, modify_date) VALUES (@v0, @v1, COALESCE((SELECT create_date FROM __views WHERE name = @v0), datetime('now','localtime')), datetime('now','localtime'))",
+                        name, Regex.Replace(text.Trim(), @"^ALTER", "CREATE", RegexOptions.IgnoreCase));
                     Catalog.Exec(_db, "COMMIT");
                 }
                 catch { Catalog.Exec(_db, "ROLLBACK"); throw; }
             }
             else if ((m = Regex.Match(text, @"^\s*DROP\s+PROCEDURE\s+(\S+?)\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
             {
-                using (var cmd = new SqliteCommand("DELETE FROM __procs WHERE name = @n COLLATE NOCASE", _db))
-                {
-                    cmd.Parameters.AddWithValue("@n", Sql.Unquote(m.Groups[1].Value));
-                    if (cmd.ExecuteNonQuery() == 0) throw new Exception("Cannot drop the procedure '" + Sql.Unquote(m.Groups[1].Value) + "', because it does not exist.");
-                }
+                string procName = Sql.Unquote(m.Groups[1].Value);
+                if (SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = @v0 COLLATE NOCASE", procName).Count == 0)
+                    throw new Exception("Cannot drop the procedure '" + procName + "', because it does not exist.");
+                Catalog.Exec(_db, "DELETE FROM __procs WHERE name = @v0 COLLATE NOCASE", procName);
             }
             else if ((m = Regex.Match(text, @"^\s*sp_rename\s+'([^']*)'\s*,\s*'([^']*)'\s*;?\s*$", RegexOptions.IgnoreCase)).Success)
             {
@@ -376,7 +365,7 @@ namespace SqlServerStandIn
                 using (var c = Catalog.Open(name))
                 {
                     if (File.Exists(file)) File.Delete(file);
-                    Catalog.Exec(c, "VACUUM INTO '" + file.Replace("'", "''") + "'");
+                    Catalog.Exec(c, "VACUUM INTO @v0", file);
                 }
             }
             else return false;
@@ -396,16 +385,17 @@ namespace SqlServerStandIn
             {
                 var k = Regex.Match(Regex.Replace(def, @"^CONSTRAINT\s+", "", RegexOptions.IgnoreCase), @"^""?(\w+)""?\s+PRIMARY\s+KEY\s*\((.*)\)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (!k.Success) throw new Exception("Unsupported constraint: " + rest);
-                foreach (var s in Sql.PrimaryKey(k.Groups[1].Value, table, k.Groups[2].Value)) Catalog.Exec(_db, s);
+                Catalog.Exec(_db, Sql.PrimaryKey(k.Groups[1].Value, table, k.Groups[2].Value));
+                Catalog.Exec(_db, Sql.KeyInsert, k.Groups[1].Value);
                 return true;
             }
             if (action == "DROP CONSTRAINT")
             {
                 string name = Sql.Unquote(def);
-                if (SysViews.Rows(_db, "SELECT 1 FROM __keys WHERE name = '" + name.Replace("'", "''") + "'").Count == 0)
+                if (SysViews.Rows(_db, "SELECT 1 FROM __keys WHERE name = @v0", name).Count == 0)
                     throw new Exception("'" + name + "' is not a constraint.");
                 Catalog.Exec(_db, "DROP INDEX \"" + name + "\"");
-                Catalog.Exec(_db, "DELETE FROM __keys WHERE name = '" + name.Replace("'", "''") + "'");
+                Catalog.Exec(_db, "DELETE FROM __keys WHERE name = @v0", name);
                 return true;
             }
             var col = Regex.Match(def, @"^""?(\w+)""?\s+(.*)$", RegexOptions.Singleline);
@@ -434,7 +424,7 @@ namespace SqlServerStandIn
         /// <summary>Replaces one column's definition in the table's stored CREATE TABLE text.</summary>
         void EditColumn(string table, string column, string def)
         {
-            var rows = SysViews.Rows(_db, "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = '" + table.Replace("'", "''") + "' COLLATE NOCASE");
+            var rows = SysViews.Rows(_db, "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @v0 COLLATE NOCASE", table);
             if (rows.Count == 0) throw new Exception("Cannot find the object \"" + table + "\".");
             string sql = (string)rows[0][0];
             int open = sql.IndexOf('('), close = sql.LastIndexOf(')');
@@ -448,12 +438,7 @@ namespace SqlServerStandIn
             string newSql = sql.Substring(0, open + 1) + string.Join(",", items) + sql.Substring(close);
             long version = (long)SysViews.Rows(_db, "PRAGMA schema_version")[0][0];
             Catalog.Exec(_db, "PRAGMA writable_schema = ON");
-            using (var cmd = new SqliteCommand("UPDATE sqlite_master SET sql = @s WHERE type = 'table' AND name = @t COLLATE NOCASE", _db))
-            {
-                cmd.Parameters.AddWithValue("@s", newSql);
-                cmd.Parameters.AddWithValue("@t", table);
-                cmd.ExecuteNonQuery();
-            }
+            Catalog.Exec(_db, "UPDATE sqlite_master SET sql = @v0 WHERE type = 'table' AND name = @v1 COLLATE NOCASE", newSql, table);
             Catalog.Exec(_db, "PRAGMA schema_version = " + (version + 1));
             Catalog.Exec(_db, "PRAGMA writable_schema = OFF");
         }
@@ -462,12 +447,7 @@ namespace SqlServerStandIn
         {
             var fm = Regex.Match(options, @"FIELDTERMINATOR\s*=\s*'([^']*)'", RegexOptions.IgnoreCase);
             string sep = fm.Success ? fm.Groups[1].Value : "\t";
-            var cols = new List<string>();
-            using (var cmd = new SqliteCommand("SELECT name FROM pragma_table_info(@t)", _db))
-            {
-                cmd.Parameters.AddWithValue("@t", table);
-                using (var r = cmd.ExecuteReader()) while (r.Read()) cols.Add(r.GetString(0));
-            }
+            var cols = SysViews.Rows(_db, "SELECT name FROM pragma_table_info(@v0)", table);
             if (cols.Count == 0) throw new Exception("Invalid object name '" + table + "'.");
             long n = 0;
             Catalog.Exec(_db, "BEGIN");
@@ -475,11 +455,9 @@ namespace SqlServerStandIn
             {
                 if (line.Length == 0) continue;
                 var fields = line.TrimEnd('\r').Split(new[] { sep }, StringSplitOptions.None);
-                using (var cmd = new SqliteCommand("INSERT INTO \"" + table + "\" VALUES (" + string.Join(",", cols.Select((c, i) => "@v" + i)) + ")", _db))
-                {
-                    for (int i = 0; i < cols.Count; i++) cmd.Parameters.AddWithValue("@v" + i, i < fields.Length ? fields[i] : null);
-                    n += cmd.ExecuteNonQuery();
-                }
+                Catalog.Exec(_db, "INSERT INTO \"" + table + "\" VALUES (" + string.Join(",", cols.Select((c, i) => "@v" + i)) + ")",
+                    cols.Select((c, i) => i < fields.Length ? (object)fields[i] : null).ToArray());
+                n++;
             }
             Catalog.Exec(_db, "COMMIT");
             return n;

@@ -16,6 +16,7 @@ namespace SqlServerStandIn
         public string CatalogSchema = "main";
         public string CatalogName;
         public List<string> After = new List<string>();
+        public List<string> Keys = new List<string>();
     }
 
     static class Sql
@@ -106,7 +107,8 @@ namespace SqlServerStandIn
                 // A primary key constraint is kept as a unique index that __keys marks as the key.
                 text = Regex.Replace(text, @",\s*CONSTRAINT\s+""?(\w+)""?\s+PRIMARY\s+KEY\s*\(([^)]*)\)(\s*WITH\s*\([^)]*\))?(\s*ON\s+""?\w+""?)?", m =>
                 {
-                    tr.After.AddRange(PrimaryKey(m.Groups[1].Value, table, m.Groups[2].Value));
+                    tr.After.Add(PrimaryKey(m.Groups[1].Value, table, m.Groups[2].Value));
+                    tr.Keys.Add(m.Groups[1].Value);
                     return "";
                 }, I);
                 text = Regex.Replace(text, @"\)\s*ON\s+""?PRIMARY""?\s*(TEXTIMAGE_ON\s+""?PRIMARY""?)?\s*$", ")", I);
@@ -122,13 +124,12 @@ namespace SqlServerStandIn
             return string.Format("CREATE TRIGGER \"__id_{0}_{1}\" AFTER INSERT ON \"{0}\" FOR EACH ROW WHEN NEW.\"{1}\" IS NULL BEGIN UPDATE \"{0}\" SET \"{1}\" = (SELECT IFNULL(MAX(\"{1}\"), 0) + 1 FROM \"{0}\") WHERE rowid = NEW.rowid; END", table, column);
         }
 
-        public static List<string> PrimaryKey(string name, string table, string columns)
+        public const string KeyInsert = "INSERT INTO __keys(name) VALUES (@v0)";
+
+        /// <summary>The unique index that stands for a primary key; KeyInsert marks it as the key.</summary>
+        public static string PrimaryKey(string name, string table, string columns)
         {
-            return new List<string>
-            {
-                "CREATE UNIQUE INDEX \"" + name + "\" ON \"" + table + "\" (" + columns + ")",
-                "INSERT INTO __keys(name) VALUES ('" + name.Replace("'", "''") + "')",
-            };
+            return "CREATE UNIQUE INDEX \"" + name + "\" ON \"" + table + "\" (" + columns + ")";
         }
 
         /// <summary>Splits a column list at commas outside parentheses and quotes.</summary>

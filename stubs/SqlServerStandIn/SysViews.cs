@@ -98,7 +98,7 @@ namespace SqlServerStandIn
 
         static void Columns(SqliteConnection db, string schema, string catalog, int id, string table, string createSql)
         {
-            foreach (var c in Rows(db, "SELECT cid, name, type, \"notnull\", dflt_value FROM \"" + schema + "\".pragma_table_info('" + table.Replace("'", "''") + "')"))
+            foreach (var c in Rows(db, "SELECT cid, name, type, \"notnull\", dflt_value FROM pragma_table_info(@v0, @v1)", table, schema))
             {
                 string declared = (string)c[2] ?? "";
                 var m = Regex.Match(declared, @"^\s*(\w+)(?:\s*\(\s*(\d+|max)\s*(?:,\s*(\d+)\s*)?\))?", RegexOptions.IgnoreCase);
@@ -135,7 +135,7 @@ namespace SqlServerStandIn
                 string table = (string)t[2];
                 if (!ids.TryGetValue(table, out int id)) continue;
                 int indexId = 1;
-                foreach (var ix in Rows(db, "SELECT name, \"unique\", origin FROM \"" + schema + "\".pragma_index_list('" + table.Replace("'", "''") + "') ORDER BY seq DESC"))
+                foreach (var ix in Rows(db, "SELECT name, \"unique\", origin FROM pragma_index_list(@v0, @v1) ORDER BY seq DESC", table, schema))
                 {
                     string ixName = (string)ix[0];
                     string origin = (string)ix[2];
@@ -148,7 +148,7 @@ namespace SqlServerStandIn
                     int thisId = pk ? 1 : ++indexId;
                     Insert(db, "sys_indexes", id, ixName, thisId, pk ? 1 : 2, pk ? "CLUSTERED" : "NONCLUSTERED", Convert.ToInt32(ix[1]), pk ? 1 : 0, origin == "u" ? 1 : 0);
                     int k = 1;
-                    foreach (var col in Rows(db, "SELECT cid, \"desc\" FROM \"" + schema + "\".pragma_index_xinfo('" + ((string)ix[0]).Replace("'", "''") + "') WHERE key = 1 ORDER BY seqno"))
+                    foreach (var col in Rows(db, "SELECT cid, \"desc\" FROM pragma_index_xinfo(@v0, @v1) WHERE key = 1 ORDER BY seqno", (string)ix[0], schema))
                     {
                         Insert(db, "sys_index_columns", id, thisId, k, Convert.ToInt32(col[0]) + 1, k, Convert.ToInt32(col[1]), 0);
                         k++;
@@ -157,10 +157,10 @@ namespace SqlServerStandIn
             }
         }
 
-        public static List<object[]> Rows(SqliteConnection db, string sql)
+        public static List<object[]> Rows(SqliteConnection db, string sql, params object[] values)
         {
             var list = new List<object[]>();
-            using (var cmd = new SqliteCommand(sql, db))
+            using (var cmd = Catalog.Command(db, sql, values))
             using (var r = cmd.ExecuteReader())
                 while (r.Read())
                 {
@@ -173,11 +173,7 @@ namespace SqlServerStandIn
 
         static void Insert(SqliteConnection db, string table, params object[] values)
         {
-            using (var cmd = new SqliteCommand("INSERT INTO temp." + table + " VALUES (" + string.Join(",", values.Select((v, i) => "@v" + i)) + ")", db))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@v" + i, values[i] ?? DBNull.Value);
-                cmd.ExecuteNonQuery();
-            }
+            Catalog.Exec(db, "INSERT INTO temp." + table + " VALUES (" + string.Join(",", values.Select((v, i) => "@v" + i)) + ")", values);
         }
     }
 }
