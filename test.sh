@@ -1,10 +1,11 @@
 #!/bin/bash
-# Builds src/, the SQL Server stand-in and the tests, starts the stand-in on a free port with a
+# Builds src/, the SQL Server stand-in, the example and the tests, starts the stand-in on a free port with a
 # fresh data folder, runs the tests under Mono and stops it; the last line is "N passed, N failed".
 set -o pipefail
 cd "$(dirname "$0")"
 PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 dotnet build stubs/SqlServerStandIn -nologo -v q || exit 1
+dotnet build example -nologo -v q || exit 1
 dotnet build tests/refSql.Tests -nologo -v q || exit 1
 source stubs/SqlServerStandIn/start.sh
 OUT=$(mktemp)
