@@ -63,20 +63,15 @@ namespace SqlServerStandIn
         public byte[] Take(int n) { var r = new byte[n]; Buffer.BlockCopy(_b, Pos, r, 0, n); Pos += n; return r; }
         public string Unicode(int chars) => Encoding.Unicode.GetString(Take(chars * 2));
 
-        /// <summary>Reads TYPE_INFO and then the value of an RPC parameter.</summary>
+        /// <summary>
+        /// Reads TYPE_INFO and then the value of an RPC parameter, in the nullable types SqlClient
+        /// sends parameters in.
+        /// </summary>
         public object TypedValue()
         {
             byte t = Byte();
             switch (t)
             {
-                case 0x1F: return null;
-                case 0x30: return (object)Take(1)[0];
-                case 0x32: return Take(1)[0] != 0;
-                case 0x34: return BitConverter.ToInt16(Take(2), 0);
-                case 0x38: return BitConverter.ToInt32(Take(4), 0);
-                case 0x7F: return BitConverter.ToInt64(Take(8), 0);
-                case 0x3E: return BitConverter.ToDouble(Take(8), 0);
-                case 0x3D: return DateTimeOf(Take(8));
                 case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24:
                     {
                         Byte();
