@@ -3,7 +3,6 @@
 // one database file per catalog in a data folder. Usage: SqlServerStandIn.exe <port> <dataFolder>
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -261,7 +260,7 @@ namespace SqlServerStandIn
             Catalog.Exec(_db, "BEGIN");
             try
             {
-                if (tr.UsesCatalog) SysViews.Refresh(_db, tr.CatalogSchema, tr.CatalogName ?? _dbName);
+                if (tr.UsesCatalog) SysViews.Refresh(_db, tr.Catalog ?? "main", tr.Catalog ?? _dbName);
                 using (var cmd = new SqliteCommand(tr.Text, _db))
                 {
                     foreach (var p in pars)
@@ -428,7 +427,7 @@ namespace SqlServerStandIn
             if (rows.Count == 0) throw new Exception("Cannot find the object \"" + table + "\".");
             string sql = (string)rows[0][0];
             int open = sql.IndexOf('('), close = sql.LastIndexOf(')');
-            var items = Sql.SplitTop(sql.Substring(open + 1, close - open - 1));
+            var items = Sql.SplitTop(sql.Substring(open + 1, close - open - 1), ',');
             int i = items.FindIndex(x => Regex.IsMatch(x.Trim(), @"^[""\[]?" + Regex.Escape(column) + @"[""\]]?(\s|$)", RegexOptions.IgnoreCase));
             if (i < 0) throw new Exception("Invalid column name '" + column + "'.");
             // ALTER COLUMN keeps a column's IDENTITY, as SQL Server does.

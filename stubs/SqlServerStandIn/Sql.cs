@@ -13,8 +13,8 @@ namespace SqlServerStandIn
         public string Text;
         public bool BitResult;
         public bool UsesCatalog;
-        public string CatalogSchema = "main";
-        public string CatalogName;
+        /// <summary>Another catalog whose INFORMATION_SCHEMA is read; null for the current one.</summary>
+        public string Catalog;
         public List<string> After = new List<string>();
         public List<string> Keys = new List<string>();
     }
@@ -48,30 +48,8 @@ namespace SqlServerStandIn
         public static List<string> Split(string batch)
         {
             batch = Regex.Replace(batch, @"DECLARE\s+@(\w+)\s+bit\s*=\s*(.*?);\s*select\s+@\1\b", "SELECT /*bit*/ ($2) AS [$1]", I | RegexOptions.Singleline);
-            var list = new List<string>();
-            if (Regex.IsMatch(batch, @"^\s*(CREATE|ALTER)\s+(PROC|PROCEDURE|VIEW)\b", I))
-            {
-                list.Add(batch);
-                return list;
-            }
-            var sb = new StringBuilder();
-            char quote = '\0';
-            foreach (char c in batch)
-            {
-                if (quote != '\0') { if (c == quote) quote = '\0'; }
-                else if (c == '\'' || c == '"') quote = c;
-                else if (c == '[') quote = ']';
-                else if (c == ';') { Add(list, sb); continue; }
-                sb.Append(c);
-            }
-            Add(list, sb);
-            return list;
-        }
-
-        static void Add(List<string> list, StringBuilder sb)
-        {
-            if (sb.ToString().Trim().Length > 0) list.Add(sb.ToString());
-            sb.Clear();
+            if (Regex.IsMatch(batch, @"^\s*(CREATE|ALTER)\s+(PROC|PROCEDURE|VIEW)\b", I)) return new List<string> { batch };
+            return SplitTop(batch, ';').Where(x => x.Trim().Length > 0).ToList();
         }
 
         public static Translation Translate(string sql, string currentDb, Action<string> attach)
@@ -132,8 +110,8 @@ namespace SqlServerStandIn
             return "CREATE UNIQUE INDEX \"" + name + "\" ON \"" + table + "\" (" + columns + ")";
         }
 
-        /// <summary>Splits a column list at commas outside parentheses and quotes.</summary>
-        public static List<string> SplitTop(string s)
+        /// <summary>Splits at sep where it stands outside quotes, brackets and parentheses.</summary>
+        public static List<string> SplitTop(string s, char sep)
         {
             var list = new List<string>();
             var sb = new StringBuilder();
@@ -143,9 +121,10 @@ namespace SqlServerStandIn
             {
                 if (quote != '\0') { if (c == quote) quote = '\0'; }
                 else if (c == '\'' || c == '"') quote = c;
+                else if (c == '[') quote = ']';
                 else if (c == '(') depth++;
                 else if (c == ')') depth--;
-                else if (c == ',' && depth == 0) { list.Add(sb.ToString()); sb.Clear(); continue; }
+                else if (c == sep && depth == 0) { list.Add(sb.ToString()); sb.Clear(); continue; }
                 sb.Append(c);
             }
             list.Add(sb.ToString());
@@ -163,7 +142,7 @@ namespace SqlServerStandIn
                 if (schema.Equals("information_schema", StringComparison.OrdinalIgnoreCase))
                 {
                     tr.UsesCatalog = true;
-                    if (other) { attach(cat); tr.CatalogSchema = cat; tr.CatalogName = cat; }
+                    if (other) { attach(cat); tr.Catalog = cat; }
                     return "information_schema_" + obj.ToLowerInvariant();
                 }
                 if (!other) return "[" + obj + "]";

@@ -70,7 +70,7 @@ namespace SqlServerStandIn
                 Insert(db, "information_schema_tables", catalog, "dbo", name, table ? "BASE TABLE" : "VIEW");
                 if (table) Insert(db, "sys_tables", id, name, 1, "U ", 0);
                 else Insert(db, "sys_sql_modules", id, def?[0] ?? (string)o[3]);
-                Columns(db, schema, catalog, id, name, (string)o[3] ?? "");
+                Columns(db, schema, catalog, id, name);
             }
             foreach (var p in Rows(db, "SELECT rowid, name, definition, create_date FROM \"" + schema + "\".__procs"))
             {
@@ -96,7 +96,7 @@ namespace SqlServerStandIn
             return d;
         }
 
-        static void Columns(SqliteConnection db, string schema, string catalog, int id, string table, string createSql)
+        static void Columns(SqliteConnection db, string schema, string catalog, int id, string table)
         {
             foreach (var c in Rows(db, "SELECT cid, name, type, \"notnull\", dflt_value FROM pragma_table_info(@v0, @v1)", table, schema))
             {
