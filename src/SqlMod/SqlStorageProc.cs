@@ -254,6 +254,7 @@ namespace refSql.SqlMod
                     da.SelectCommand = new SqlCommand(_storageProcName, sqlConnection);
                     da.SelectCommand.CommandType = CommandType.StoredProcedure;
                     foreach (var pVal in _listParamValue) da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
+                    foreach (var pVal in _listParamValueObj) da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
 
                     return SqlCommon.GetArrStr(da);
 

@@ -31,10 +31,10 @@ namespace refSql.SqlMod
                     // bytes allows 50 characters. A value of -1 (max) halves to 0 and skips
                     // truncation.
                     int max_length = col.max_length / 2;
-                    if (max_length > 0)
+                    if (max_length > 0 && columnNameData.ColumnData != null)
                     {
-                        // Text longer than the column is cut to fit, not rejected. ColumnData must
-                        // be non-null here, or ToString throws.
+                        // Text longer than the column is cut to fit, not rejected; a null value
+                        // passes as it is.
                         string str = columnNameData.ColumnData.ToString();
                         if (str.Length > max_length)
                             columnNameData.ColumnData = str.Substring(0, max_length);
@@ -62,7 +62,7 @@ namespace refSql.SqlMod
                     }
                 }
                 // ifType int
-                else if (col.user_type_id == 56)
+                else if (col.user_type_id == 56 && columnNameData.ColumnData != null)
                 {
                     string str = columnNameData.ColumnData.ToString();
 

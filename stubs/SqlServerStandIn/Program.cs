@@ -270,7 +270,9 @@ namespace SqlServerStandIn
                     {
                         if (reader.FieldCount > 0)
                         {
-                            long count = ResultWriter.Write(reader, w, tr.BitResult);
+                            var declared = tr.Aggregated.ToDictionary(a => a.Key, a => SysViews.Rows(_db, "SELECT type FROM pragma_table_info(@v0) WHERE name = @v1 COLLATE NOCASE", a.Value[0], a.Value[1])
+                                .Select(r => (string)r[0]).FirstOrDefault(), StringComparer.OrdinalIgnoreCase);
+                            long count = ResultWriter.Write(reader, w, tr.BitResult, declared);
                             w.Done((ushort)(0x10 | more), 0xC1, count, doneToken);
                         }
                         else

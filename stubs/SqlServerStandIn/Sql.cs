@@ -17,6 +17,8 @@ namespace SqlServerStandIn
         public string Catalog;
         public List<string> After = new List<string>();
         public List<string> Keys = new List<string>();
+        /// <summary>Result name of a max()/min() of a column, with that column's table and name.</summary>
+        public Dictionary<string, string[]> Aggregated = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
     }
 
     static class Sql
@@ -76,6 +78,11 @@ namespace SqlServerStandIn
             text = Regex.Replace(text, @"\(\s*SELECT\s+(DISTINCT\s+)?TOP\s*\(?\s*(\d+)\s*\)?\s+([^()]*)\)", "(SELECT $1$3 LIMIT $2)", I);
             var top = Regex.Match(text, @"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?", I);
             if (top.Success) text = top.Groups[1].Value + text.Substring(top.Length) + " LIMIT " + top.Groups[2].Value;
+            // SQLite declares no type for an aggregate: the result of max()/min() takes its column's.
+            var from = Regex.Match(text, @"\bFROM\s+""?(\w+)""?", I);
+            if (from.Success)
+                foreach (Match m in Regex.Matches(text, @"\b(?:max|min)\s*\(\s*""?(\w+)""?\s*\)\s+(?:AS\s+)?(?!FROM\b)""?(\w+)""?", I))
+                    tr.Aggregated[m.Groups[2].Value] = new[] { from.Groups[1].Value, m.Groups[1].Value };
             var create = Regex.Match(text, @"^\s*CREATE\s+TABLE\s+(?:""?\w+""?\.)?""?(\w+)""?", I);
             if (create.Success)
             {

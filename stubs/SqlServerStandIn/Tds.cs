@@ -160,7 +160,8 @@ namespace SqlServerStandIn
     {
         enum Kind { Int, BigInt, SmallInt, TinyInt, Bit, Text, DateTime, Guid, Decimal, Float, Binary }
 
-        public static long Write(SqliteDataReader reader, TdsWriter w, bool bitResult)
+        /// <summary>declared gives the type of a result that SQLite declares none for, by its name.</summary>
+        public static long Write(SqliteDataReader reader, TdsWriter w, bool bitResult, Dictionary<string, string> declared)
         {
             int n = reader.FieldCount;
             var rows = new List<object[]>();
@@ -174,7 +175,9 @@ namespace SqlServerStandIn
             var scales = new byte[n];
             for (int i = 0; i < n; i++)
             {
-                kinds[i] = bitResult ? Kind.Bit : KindOf(reader.GetDataTypeName(i), rows.Select(r => r[i]).FirstOrDefault(v => v != null));
+                string type;
+                if (!declared.TryGetValue(reader.GetName(i) ?? "", out type)) type = reader.GetDataTypeName(i);
+                kinds[i] = bitResult ? Kind.Bit : KindOf(type, rows.Select(r => r[i]).FirstOrDefault(v => v != null));
                 if (kinds[i] == Kind.Int && rows.Any(r => r[i] != null && !FitsInt(r[i]))) kinds[i] = Kind.BigInt;
                 if (kinds[i] == Kind.Decimal)
                     scales[i] = (byte)rows.Where(r => r[i] != null).Select(r => (int)(decimal.GetBits(ToDecimal(r[i]))[3] >> 16 & 0xFF)).DefaultIfEmpty(0).Max();

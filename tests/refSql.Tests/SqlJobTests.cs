@@ -25,6 +25,11 @@ namespace refSql.Tests
         public string TeamName { get; set; }
     }
 
+    public class Birth
+    {
+        public DateTime? Born { get; set; }
+    }
+
     public class Member
     {
         public string Name { get; set; }
@@ -97,6 +102,8 @@ namespace refSql.Tests
             var maxMin = sql.GetListFromTable<Person>().Single();
             Assert.Equal(30, maxMin.Age);
             Assert.Equal(1, maxMin.Id);
+            sql.SetCmdMaxMin<Birth>(x => x.Born);
+            Assert.Equal(Day.AddDays(2), sql.GetListFromTable<Birth>("Person").Single().Born);
             sql.AddCmdGroupBy<Person>(x => x.Age);
             Assert.Equal(new[] { 20, 30 }, sql.GetListFromTable<Person>().Select(x => x.Age).OrderBy(x => x));
             Assert.Equal(3, sql.GetListFromTable<Person>().Count);
@@ -191,13 +198,20 @@ namespace refSql.Tests
             var sql = People();
             sql.AddCmdUpdate<Person>(x => x.Amount, 3.5m);
             sql.AddCmdUpdate<Person>(x => x.Active, false);
+            sql.AddCmdUpdate<Person>(x => x.TeamId, (int?)null);
             sql.AddCmdWhereAnd<Person>(x => x.Name, "Ann");
             sql.UpdateTable<Person>();
             Assert.Equal("", sql.ErrorStr);
             sql.AddCmdWhereAnd<Person>(x => x.Name, "Ann");
+            sql.IsSetNull = true;
             var ann = sql.GetItem<Person>();
             Assert.Equal(3.5m, ann.Amount);
             Assert.False(ann.Active);
+            Assert.Null(ann.TeamId);
+            sql.AddCmdUpdate<Person>(x => x.Name, (string)null);
+            sql.AddCmdWhereAnd<Person>(x => x.Name, "Cid");
+            sql.UpdateTable<Person>();
+            Assert.Equal(1, sql.GetIntFromCmd("SELECT COUNT(*) FROM Person WHERE Name IS NULL"));
             Assert.Equal(2.25m, sql.GetListFromTable<Person>().Single(x => x.Name == "Bob").Amount);
         }
 
@@ -271,6 +285,9 @@ namespace refSql.Tests
             var grid = new SqlStorageProc(conn, "PeopleOlder");
             grid.AddParamValue("@minAge", 35);
             Assert.Equal("Cid", grid.GetArrStr()[1, 1]);
+            var gridObj = new SqlStorageProc(conn, "PeopleOlder");
+            gridObj.AddParamValueObj("minAge", 35);
+            Assert.Equal("Cid", gridObj.GetArrStr()[1, 1]);
             string name = "Bob";
             int age = 21;
             var set = new SqlStorageProc(conn, "SetAge");
