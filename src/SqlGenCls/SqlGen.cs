@@ -22,9 +22,9 @@ namespace refSql.SqlGenCls
                     z.Err = re.Err;
                     return z;
                 }
-                // Items flagged IsDel are skipped; when only those remain the loop ends without
-                // error.
-                var a1 = re.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false);
+                // Items flagged IsDel, and items with no command, are skipped; when only those
+                // remain the loop ends without error.
+                var a1 = re.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false && x.ListCmd.Count > 0);
 
                 if (a1 == null) return z;
                 z.Err = Update(a1, connStrTo);
@@ -52,7 +52,7 @@ namespace refSql.SqlGenCls
                 return z;
             }
 
-            var a1 = re.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false);
+            var a1 = re.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false && x.ListCmd.Count > 0);
 
             if (a1 == null) return z;
             z.Err = Update(a1, connStrTo);

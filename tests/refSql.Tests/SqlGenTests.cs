@@ -123,7 +123,7 @@ namespace refSql.Tests
         }
 
         [Fact]
-        public void Update_AddsANotNullColumnToATableWithRows()
+        public void Update_AddsANotNullColumnToATableWithRows_PastAChangedColumnType()
         {
             string from = Source();
             string to = Db.ConnStr("nn" + Guid.NewGuid().ToString("N").Substring(0, 8));
@@ -133,11 +133,18 @@ namespace refSql.Tests
             sql.Exe("CREATE TABLE [dbo].[Tag]([Code] [nvarchar](10) NOT NULL)");
             sql.Exe("ALTER TABLE [dbo].[Customer] ADD [Level] [int] NULL");
             sql.Exe("ALTER TABLE [dbo].[Tag] ADD [Rank] [int] NOT NULL");
+            sql.Exe("CREATE VIEW [dbo].[vTag] AS SELECT [Code] FROM [dbo].[Tag]");
             Assert.Equal("", sql.ErrorStr);
             new SqlSelect(to).Exe("CREATE TABLE [dbo].[Tag]([Code] [nvarchar](10) NOT NULL)");
             new SqlSelect(to).Exe("INSERT INTO [Tag] ([Code]) VALUES ('a')");
-            Assert.Equal("", SqlGen.Update(from, to).Err);
-            Assert.Empty(SqlGen.GetSqlGenDataRes(from, to, true).ListSqlGenRes.Where(x => !x.IsDel));
+            new SqlSelect(to).Exe("ALTER TABLE [dbo].[Customer] ALTER COLUMN [City] [int] NULL");
+            var up = SqlGen.Update(from, to);
+            Assert.Equal("", up.Err);
+            Assert.False(up.IsNotDone);
+            var left = SqlGen.GetSqlGenDataRes(from, to, true).ListSqlGenRes.Where(x => !x.IsDel).ToList();
+            Assert.Contains("Table: [Customer]>>add/change type column [City](DATA_TYPE_nvarchar)", left.SelectMany(x => x.ListInfo));
+            Assert.Empty(left.SelectMany(x => x.ListCmd));
+            Assert.Equal("a", new SqlSelect(to).GetStr("SELECT [Code] FROM [vTag]"));
             Assert.Equal(0, new SqlSelect(to).GetIntFromCmd("SELECT [Rank] FROM [Tag]"));
             Assert.False(SqlGenData.GetDbData(to, false).ListCOLUMNS.Single(x => x.COLUMN_NAME == "Rank").IS_NULLABLE);
         }
