@@ -845,8 +845,8 @@ namespace refSql
         #region NAME
         public static long ToLong(this string name, int resFailed = -1)
         {
-            // resFailed is not passed on; the failure value comes from Parsing.GetLongFromStr.
-            return Parsing.GetLongFromStr(name);
+            long res;
+            return long.TryParse(name, out res) ? res : resFailed;
         }
 
         public static int ToInt(this string name, int resFailed = -1)

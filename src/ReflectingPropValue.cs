@@ -1,6 +1,7 @@
 using refSql.Cl;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -121,6 +122,11 @@ namespace refSql {
                     if(decSep == ",")
                         re = re.Replace(",", ".");
                     str = re;
+                }
+
+                // Dates are written in a format that DateTimeCl.GetDateTime reads back.
+                if(val is DateTime) {
+                    str = ((DateTime)val).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 }
                 // Types without an explicit branch fall back to ToString, so a false bool becomes
                 // "False".

@@ -12,21 +12,11 @@ namespace refSql {
 	public class Serializing {
 
 		/// <summary>
-		/// A list-shaped value is copied into a List&lt;object&gt; and saved as a list; anything
-		/// else is serialized as a single instance. Returns an error message, or an empty string on
-		/// success.
+		/// A value, a list too, is serialized as its own type, so GetInstance of that type reads
+		/// it back. Returns an error message, or an empty string on success.
 		/// </summary>
 		public static string Save<T>(T t, string path) {
-			List<object> listCopy = ReflectingCopy.GetListObject<T>(t);
-
-			if(listCopy != null) {
-				var re1 = SaveList<object>(path, listCopy);
-				return re1;
-   		   } else {
-				var re2 = SaveInstance<T>(path, t);
-				return re2;
-			}
-
+			return SaveInstance<T>(path, t);
 		}
 
         public static void SerList<T>(List<T> list, string path) {

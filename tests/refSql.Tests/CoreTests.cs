@@ -68,6 +68,7 @@ namespace refSql.Tests
             Assert.Equal(-1, "x".ToInt());
             Assert.Equal(5, "x".GetInt(5));
             Assert.Equal(99L, "99".ToLong());
+            Assert.Equal(-7L, "abc".ToLong(-7));
             Assert.True("12".IsInt());
             Assert.False("abc".IsInt());
             Assert.True(" 1.25 ".IsDouble());
@@ -272,6 +273,8 @@ namespace refSql.Tests
             var back = ReflectingPropValue.GetInstance<Item>(list);
             Assert.Equal(7, back.Ti.Id);
             Assert.True(back.Ti.Active);
+            item.When = new DateTime(2024, 3, 15, 14, 30, 25);
+            Assert.Equal(item.When, ReflectingPropValue.GetInstance<Item>(ReflectingPropValue.GetListPropValue(item)).Ti.When);
             var bad = ReflectingPropValue.GetInstance<Item>(new List<PropValue> { new PropValue { Prop = "Id", Value = "x" } });
             Assert.Equal("[Id] should be number : x", bad.Err);
         }
@@ -311,7 +314,9 @@ namespace refSql.Tests
             Assert.StartsWith("File Doesn't Exist", Serializing.GetInstance<Item>(Path.Combine(folder, "none.xml")).Err);
             Assert.Null(Serializing.GetDeserInstanceFilePath<Item>(Path.Combine(folder, "none.xml")));
             Assert.Equal("", Serializing.Save(new List<string> { "a", "b" }, listPath + ".xml"));
-            Assert.Equal(new[] { "a", "b" }, Serializing.GetInstance<List<object>>(listPath + ".xml").Ti);
+            Assert.Equal(new[] { "a", "b" }, Serializing.GetInstance<List<string>>(listPath + ".xml").Ti);
+            Assert.Equal("", Serializing.Save(new List<Item> { new Item { Id = 4 } }, listPath + ".xml"));
+            Assert.Equal(4, Serializing.GetInstance<List<Item>>(listPath + ".xml").Ti.Single().Id);
             string filePath = Path.Combine(folder, "sub", "inst.xml");
             Serializing.SerInstanceFilePath(new Item { Id = 7 }, filePath);
             Assert.Equal(7, Serializing.GetDeserInstanceFileName<Item>(filePath).Id);
