@@ -39,12 +39,12 @@ namespace refSql
             }
         }
         /// <summary>
-        /// Walks the path one backslash-separated segment at a time and returns the first folder,
+        /// Walks the path one separator-separated segment at a time and returns the first folder,
         /// or the final file, that does not exist; "" if all exist.
         /// </summary>
         string GetLineRed(string path)
         {
-            string[] dirChain = path.Split(new char[] { '\\' });
+            string[] dirChain = path.Split(new char[] { Path.DirectorySeparatorChar });
             string pathCurrent = "";
             string StrRed = "";
             for (int i = 0; i < dirChain.Length; i++)
@@ -52,7 +52,7 @@ namespace refSql
                 bool dirNull = true;
                 if (i != dirChain.Length - 1)
                 {
-                    // The trailing backslash keeps the segments joined, e.g. "C:" becomes "C:\".
+                    // The trailing separator keeps the segments joined, e.g. "C:" becomes "C:\".
                     pathCurrent = pathCurrent + dirChain[i] + Path.DirectorySeparatorChar;
                     dirNull = Directory.Exists(pathCurrent);
                 }

@@ -31,7 +31,9 @@ namespace refSql
 
             // This first check is case-sensitive while the loop below ignores case, so a case
             // mismatch only matches after moving up one level.
-            bool res = list.All(x => x.Contains(pathMin));
+            // A folder counts only when followed by a separator, so "web" is not a folder of "web2".
+            char sep = Path.DirectorySeparatorChar;
+            bool res = list.All(x => x.Contains(pathMin.TrimEnd(sep) + sep));
 
             while (!res)
             {
@@ -41,7 +43,7 @@ namespace refSql
                 if (parrent == null) return "";
                 
                 pathMin = parrent.FullName;
-                res = list.All(x => x.ToLower().Contains(pathMin.ToLower()));
+                res = list.All(x => x.ToLower().Contains(pathMin.ToLower().TrimEnd(sep) + sep));
             }
             return pathMin ;
         }

@@ -314,19 +314,18 @@ namespace refSql.FileCls {
         var c2 = ls2.Count;
         if (c2 > 0 && c1 > 0) {
           var xi = -1;
-          for (var i = 0; i < c2; i++) {
-            var v1 = ls2[i].ToLower();
-            // Segment i of pathEnd is compared against segment c1-1-i of pathToBase, walking
-            // backward through the base.
-            var i2 = c1 - i - 1;
-            if (ls1.Count - 1 < i2) {
-              break;
-            }
-            var v2 = ls1[i2].ToLower();
+          // For an overlap of k segments, longest first, segment i of pathEnd is compared against
+          // segment c1-k+i of pathToBase, so the overlap ends at the tail of the base.
+          for (var k = Math.Min(c1, c2); k > 0 && xi < 0; k--) {
+            for (var i = 0; i < k; i++) {
+              var v1 = ls2[i].ToLower();
+              var i2 = c1 - k + i;
+              var v2 = ls1[i2].ToLower();
 
-            if (v1 == v2) {
-              xi = i;
-            } else { break; }
+              if (v1 == v2) {
+                if (i == k - 1) xi = i;
+              } else { break; }
+            }
           }
           if (xi >= 0) {
             xi++;
@@ -470,7 +469,8 @@ namespace refSql.FileCls {
       } else return "";
     }
     /// <summary>
-    /// Parent of "C:\a\b.txt" is "C:\a"; a single segment gives "".
+    /// Parent of "C:\a\b.txt" is "C:\a"; a single segment gives "", and a file under the root
+    /// gives the root.
     /// </summary>
     public static string GetParent(string pathFile) {
       if (string.IsNullOrEmpty(pathFile)) return "";
@@ -481,7 +481,7 @@ namespace refSql.FileCls {
       var ls3 = ls.GetRange(0, ls.Count - 1);
       ls2.AddRange(ls3);
       var st = string.Join(Sep, ls2);
-      return st;
+      return st == "" ? Sep : st;
     }
     public static List<string> GetListFileFromDir(string pathDir, List<string> listFile) {
       if (string.IsNullOrEmpty(pathDir)) return new List<string>();

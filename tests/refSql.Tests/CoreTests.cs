@@ -370,12 +370,14 @@ namespace refSql.Tests
             LogException.AddLog(() => value, () => other, new System.Diagnostics.StackFrame());
             var log = new LogException();
             log.AddException("appended", "at the end");
-            new LogException().FileException(Path.Combine(LogSetup.Folder, "missing.txt"));
+            string gone = "gone" + Guid.NewGuid().ToString("N");
+            new LogException().FileException(Path.Combine(LogSetup.Folder, gone, "missing.txt"));
             Assert.True(log.IfExceptionExist());
             var lines = File.ReadAllLines(path);
             Assert.Contains("[value] = 42 : [other] = x", lines[0]);
             int appended = Array.FindIndex(lines, l => l.EndsWith(": appended : at the end"));
             Assert.True(appended > 0 && lines.Skip(appended).Any(l => l.Contains("FileNotFoundException")));
+            Assert.Contains(lines, l => l.Contains("!>>>" + gone + "<<<"));
             int first = Array.FindIndex(lines, l => l.Contains("first entry"));
             int second = Array.FindIndex(lines, l => l.Contains("second entry, [value] = 42"));
             int props = Array.FindIndex(lines, l => l.Contains("[Id]=9 [Name]=p"));

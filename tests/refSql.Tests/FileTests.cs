@@ -149,10 +149,12 @@ namespace refSql.Tests
             Assert.Equal("", FileDirPath.GetDirSub(@"C:\a\b\c", @"x"));
             char s = Path.DirectorySeparatorChar;
             Assert.Equal($"{s}a{s}b", FileDirPath.GetParent("/a/b/c.txt"));
+            Assert.Equal($"{s}", FileDirPath.GetParent("/readme.txt"));
             Assert.Equal("c.txt", FileDirPath.GetFileName("/a/b/c.txt"));
             Assert.Equal($"{s}a{s}b{s}c", FileDirPath.Combine("/a/b/", "c"));
             Assert.Equal($"C:{s}a{s}b{s}c", FileDirPath.GetDirCombined(@"C:\a\b", @"b\c", true));
             Assert.Equal($"C:{s}a{s}b{s}b{s}c", FileDirPath.GetDirCombined(@"C:\a\b", @"b\c", false));
+            Assert.Equal($"{s}srv{s}www{s}site{s}img", FileDirPath.GetDirCombined("/srv/www/site", "www/site/img", true));
             Assert.True(FileDirPath.IsInsideUp(@"C:\a\b\c.txt", @"C:\a\d.txt"));
             Assert.False(FileDirPath.IsInsideUp(@"C:\x\c.txt", @"C:\a\d.txt"));
             Assert.Equal(new List<string> { @"C:\a\d.txt" }, FileDirPath.GetListUp(new List<string> { @"C:\a\b\c.txt", @"C:\a\d.txt" }, false));
@@ -162,6 +164,7 @@ namespace refSql.Tests
             Make(dir, "a/x.txt", "1");
             Make(dir, "b/y.txt", "2");
             Assert.Equal(dir, FilePathCl.GetFolderRoot(Directory.GetFiles(dir, "*", SearchOption.AllDirectories).ToList()));
+            Assert.Equal(dir, FilePathCl.GetFolderRoot(new List<string> { Path.Combine(dir, "web", "i.html"), Path.Combine(dir, "web2", "i.html") }));
         }
 
         [Fact]
