@@ -27,7 +27,7 @@ namespace refSql
         public static string GetFolderRoot(List<string> list)
         {
             string pathMin = Path.GetDirectoryName(list.Min(x => x));
-            if(pathMin==null) return "";
+            if(string.IsNullOrEmpty(pathMin)) return "";
 
             // This first check is case-sensitive while the loop below ignores case, so a case
             // mismatch only matches after moving up one level.

@@ -165,6 +165,7 @@ namespace refSql.Tests
             Make(dir, "b/y.txt", "2");
             Assert.Equal(dir, FilePathCl.GetFolderRoot(Directory.GetFiles(dir, "*", SearchOption.AllDirectories).ToList()));
             Assert.Equal(dir, FilePathCl.GetFolderRoot(new List<string> { Path.Combine(dir, "web", "i.html"), Path.Combine(dir, "web2", "i.html") }));
+            Assert.Equal("", FilePathCl.GetFolderRoot(new List<string> { "notes.txt", "map.txt" }));
         }
 
         [Fact]
