@@ -115,8 +115,9 @@ namespace refSql.SqlMod
                 sqlSel.Exe(exp);
             }
             // The path is read by the SQL Server process, so it must be reachable from the server.
-            // Fields are split on commas only, so quoted fields containing commas split apart.
-            string exp2 = "BULK INSERT " + QuoteName(tableName) + " FROM '" + (pathFileFrom ?? "").Replace("'", "''") + "' WITH (FIELDTERMINATOR = ',', ROWTERMINATOR = '\n', CODEPAGE = 'ACP')";
+            // Fields are split on commas only, so quoted fields containing commas split apart; rows
+            // end with the line break the temp file was written with.
+            string exp2 = "BULK INSERT " + QuoteName(tableName) + " FROM '" + (pathFileFrom ?? "").Replace("'", "''") + "' WITH (FIELDTERMINATOR = ',', ROWTERMINATOR = '" + Environment.NewLine + "', CODEPAGE = 'ACP')";
             sqlSel.Exe(exp2);
         }
         private static string QuoteName(string name)

@@ -114,7 +114,7 @@ namespace refSql.SqlMod
 
             if (_connStr == null)
             {
-                _strConnection = _strConnection.Replace(_initCatalog, initCatalog);
+                _strConnection = string.IsNullOrEmpty(_initCatalog) ? _strConnection.TrimEnd(';') + ";Initial Catalog=" + initCatalog + ";" : _strConnection.Replace("Initial Catalog=" + _initCatalog, "Initial Catalog=" + initCatalog);
                 _initCatalog = initCatalog;
             }
             else
@@ -1378,7 +1378,7 @@ namespace refSql.SqlMod
             var bakFile = Units.GetDataTime() + "_" + dbName + ".bak";
             PathFileTo = System.IO.Path.Combine(pathFolderOrFile, bakFile);
             
-            if (pathFolderOrFile.Contains(System.IO.Path.DirectorySeparatorChar.ToString()))
+            if (System.IO.Path.HasExtension(pathFolderOrFile))
                 PathFileTo = pathFolderOrFile;
             if (System.IO.File.Exists(PathFileTo))
                 return "File.Exists: " + pathFolderOrFile;
@@ -1674,7 +1674,7 @@ namespace refSql.SqlMod
                     var command = new SqlCommand(cmdStr, conn);
                     command.CommandTimeout = 600;
                     conn.Open();
-                    var r = command.ExecuteScalar().ToString();
+                    var r = Convert.ToString(command.ExecuteScalar());
                     return r;
                 }
             }
@@ -1717,7 +1717,7 @@ namespace refSql.SqlMod
                     var command2 = new SqlCommand(command, conn);
                     command2.CommandTimeout = 600;
                     conn.Open();
-                    var r = command2.ExecuteScalar().ToString();
+                    var r = Convert.ToString(command2.ExecuteScalar());
                     return r;
                 }
             }
@@ -1745,14 +1745,13 @@ namespace refSql.SqlMod
         /// </summary>
         internal void CreateLog(Exception ex, StackFrame sf)
         {
-            if (IsLogDisabled) return;
-
             var m = "";
             if (!string.IsNullOrEmpty(MethodName)) {
                 m = string.Format("[{0}] ", MethodName);
             }
             ErrorStr = m + ex.Message + string.Format(", (_strConnection: {0}, Cmd: {1})", _strConnection, Cmd);
             ErrorStrCmd = m + ex.Message + string.Format(", Cmd: {0}",  Cmd);
+            if (IsLogDisabled) return;
 
             LogException.AddLog(ErrorStrUser, sf);
         }

@@ -108,6 +108,7 @@ namespace refSql.SqlMod
             }
 
             // update 
+            if (string.IsNullOrEmpty(columnNameData)) return "";
 
             var set = string.Format("SET {0}", columnNameData);
 
@@ -152,8 +153,8 @@ namespace refSql.SqlMod
             if (sqlSelect.ListGroupBy.Count > 0)
             {
                 columnName = string.Join(",", sqlSelect.ListGroupBy);
-                string caseSql = "SELECT {0} {1} FROM {2} GROUP BY {1} {3}";
-                string sql = string.Format(caseSql, top, columnName, tableName, sqlSelect._orderBy);
+                string caseSql = "SELECT {0} {1} FROM {2} {4} GROUP BY {1} {3}";
+                string sql = string.Format(caseSql, top, columnName, tableName, sqlSelect._orderBy, GetWhere(sqlSelect));
                 return sql;
             }
             else

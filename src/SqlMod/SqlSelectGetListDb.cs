@@ -22,8 +22,9 @@ namespace refSql.SqlMod
 							CommandTimeout = sqlSelect.TimeOutSec
 						}
 					};
+					var list = SqlCommon.GetList<T>(da, false);
 					sqlSelect.StopWatchStop();
-					return SqlCommon.GetList<T>(da, false);
+					return list;
 				}
 			}
 			catch (Exception ex)

@@ -99,7 +99,7 @@ namespace refSql.SqlMod
                     listWhere.Add(new ColumnNameData
                     {
                         ColumnName = columnName,
-                        ColumnData = i,
+                        ColumnData = i?.Replace("'", "''"),
                         Sign = sign,
                         RowGuid = rowGuid
                     });
@@ -141,7 +141,7 @@ namespace refSql.SqlMod
                     RowGuid = rowGuid
                 });
             }
-            else if (columnData is int || columnData is long || columnData is Guid || columnData is string)
+            else if (columnData is int || columnData is long || columnData is short || columnData is byte || columnData is Guid || columnData is string)
             {
                 if (columnData is string)
                 {
@@ -174,7 +174,7 @@ namespace refSql.SqlMod
                 SetColumnDataDateTime(columnName, columnData, sign, listWhere, rowGuid);
             }
 
-            else if (columnData is Double || columnData is decimal)
+            else if (columnData is Double || columnData is decimal || columnData is float)
             {
                 var columnDataConvert = columnData.ToString().Replace(",", ".");
                 listWhere.Add(new ColumnNameData

@@ -55,7 +55,7 @@ namespace refSql.SqlMod
 
         public void AddParamValue(string param, DateTime value)
         {
-            AddParamValue(param, value.ToString());
+            AddParamValue(param, value.ToString("yyyy-MM-ddTHH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public void AddParamValueObj<T, TE, TA, TB, TC, TD>(Expression<Func<T>> expr1, Expression<Func<TE>> expr2, Expression<Func<TA>> expr3, Expression<Func<TB>> expr4, Expression<Func<TC>> expr5, Expression<Func<TD>> expr6)
@@ -170,7 +170,7 @@ namespace refSql.SqlMod
                 {
                     if (IsScalar)
                     {
-                        ScalarValue = sqlCommand.ExecuteScalar().ToString();
+                        ScalarValue = Convert.ToString(sqlCommand.ExecuteScalar());
                     }
                     else
                     {
@@ -224,12 +224,9 @@ namespace refSql.SqlMod
                     {
                         foreach (var pVal in _listParamValue) da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
                     }
-                    else
+                    foreach (var pVal in _listParamValueObj)
                     {
-                        foreach (var pVal in _listParamValueObj)
-                        {
-                            da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
-                        }
+                        da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value ?? DBNull.Value));
                     }
                     return SqlCommon.GetList<T>(da, false);
                 }
@@ -254,7 +251,7 @@ namespace refSql.SqlMod
                     da.SelectCommand = new SqlCommand(_storageProcName, sqlConnection);
                     da.SelectCommand.CommandType = CommandType.StoredProcedure;
                     foreach (var pVal in _listParamValue) da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
-                    foreach (var pVal in _listParamValueObj) da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
+                    foreach (var pVal in _listParamValueObj) da.SelectCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value ?? DBNull.Value));
 
                     return SqlCommon.GetArrStr(da);
 

@@ -105,12 +105,12 @@ namespace refSql.SqlMod
                     da.SelectCommand = new SqlCommand(sqlSelect.Cmd, con);
                     da.SelectCommand.CommandTimeout = sqlSelect.TimeOutSec;
 
-                    // Settings are cleared and the time is taken before the query runs in GetList,
-                    // so MiliSecDb does not include the fetch.
+                    // Settings are cleared before the query runs in GetList; MiliSecDb includes the fetch.
                     sqlSelect.ClearSettings();
+                    var list = SqlCommon.GetList<T>(da, isSetNull);
                     sqlSelect.StopWatchStop();
                     SaveCmd(sqlSelect);
-                    return SqlCommon.GetList<T>(da, isSetNull);
+                    return list;
                 }
             }
             catch (Exception ex)

@@ -196,6 +196,11 @@ namespace refSql.Tests
             Assert.Equal(file, sql.PathFileTo);
             Assert.True(File.Exists(file));
             Assert.Equal("File.Exists: " + file, new SqlSelect(Db.ConnStr(catalog)).BackupDb(file));
+            string folder = LogSetup.NewFolder("bakdir");
+            Assert.Equal("", sql.BackupDb(folder));
+            Assert.Equal(folder, Path.GetDirectoryName(sql.PathFileTo));
+            Assert.EndsWith("_" + catalog + ".bak", sql.PathFileTo);
+            Assert.True(File.Exists(sql.PathFileTo));
         }
 
         [Fact]

@@ -107,6 +107,9 @@ namespace refSql.Tests
             sql.AddCmdGroupBy<Person>(x => x.Age);
             Assert.Equal(new[] { 20, 30 }, sql.GetListFromTable<Person>().Select(x => x.Age).OrderBy(x => x));
             Assert.Equal(3, sql.GetListFromTable<Person>().Count);
+            sql.AddCmdGroupBy<Person>(x => x.Age);
+            sql.AddCmdWhereAnd<Person>(x => x.Age, 25, Sign.Greater);
+            Assert.Equal(30, sql.GetListFromTable<Person>().Single().Age);
         }
 
         [Fact]
@@ -159,6 +162,12 @@ namespace refSql.Tests
             Assert.Equal("Ann,Bob", names());
             sql.AddCmdWhereOr<Person>(x => x.Age, new List<int> { 20, 40 });
             Assert.Equal("Bob,Cid", names());
+            sql.AddCmdWhereOr("Name", new List<string> { "O'Neil", "Bob" });
+            Assert.Equal("Bob", names());
+            sql.AddCmdWhereAnd("Age", (short)20);
+            Assert.Equal("Bob", names());
+            sql.AddCmdWhereAnd("Amount", 2.25f);
+            Assert.Equal("Bob", names());
             Assert.Equal("", sql.ErrorStr);
         }
 
@@ -262,6 +271,9 @@ namespace refSql.Tests
             Assert.True(SqlCommon.IsTableExists("Product", Db.ConnStr(name)));
             sql.Exe("INSERT INTO Product (Name, Price) VALUES ('x', 1)");
             Assert.Equal(1, sql.GetCountFromTable<Product>());
+            var noCatalog = new SqlSelect($"Data Source={Db.Server};User ID=tests;Password=tests;");
+            noCatalog.SetInitialCatalog(name);
+            Assert.Equal(1, noCatalog.GetCountFromTable<Product>());
             sql.Exe("SELECT * FROM Missing");
             Assert.Contains("Missing", sql.ErrorStr);
             Assert.Contains("Cmd: SELECT * FROM Missing", sql.ErrorStr);
@@ -298,6 +310,22 @@ namespace refSql.Tests
             Assert.Equal("", count.Exe());
             Assert.Equal("3", count.ScalarValue);
             Assert.Contains("CountPeoplex", new SqlStorageProc(conn, "CountPeoplex").Exe());
+            var none = new SqlStorageProc(conn, "PeopleOlder") { IsScalar = true };
+            none.AddParamValue("minAge", 99);
+            Assert.Equal("", none.Exe());
+            Assert.Equal("", none.ScalarValue);
+            sql.Exe("CREATE PROCEDURE [dbo].[PeopleInTeam] @minAge int, @team int AS SELECT * FROM [Person] WHERE [Age] > @minAge AND [TeamId] = @team");
+            var inTeam = new SqlStorageProc(conn, "PeopleInTeam");
+            inTeam.AddParamValue("minAge", 25);
+            inTeam.AddParamValueObj("team", 1);
+            Assert.Equal("Ann", inTeam.GetList<Person>().Single().Name);
+            sql.Exe("CREATE PROCEDURE [dbo].[BornAfter] @day datetime AS SELECT * FROM [Person] WHERE [Born] > @day");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            var bornAfter = new SqlStorageProc(conn, "BornAfter");
+            bornAfter.AddParamValue("day", Day.AddDays(1).AddHours(5));
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            Assert.Equal("Cid", bornAfter.GetList<Person>().Single().Name);
         }
 
         [Fact]
