@@ -98,6 +98,12 @@ namespace refSql.SqlGenCls
                             s1 = s1 + s2;
                         }
                     }
+                    // A batch left after the last "GO" runs as well.
+                    if (s1.IsNullOrEmptyFalse())
+                    {
+                        e1 = SqlGenData.ExeCmd(connStrTo, s1, fd.IsMaster);
+                        if (e1.IsNullOrEmptyFalse()) return e1;
+                    }
                 }
                 else if (fd.ListCmd.Count == 1)
                 {

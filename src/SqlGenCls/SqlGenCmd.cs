@@ -277,8 +277,15 @@ namespace refSql.SqlGenCls
                     z1.Add(z4);
                     return z1;
                 }
-                // Other NOT NULL types are added directly as NOT NULL.
-                s += " NOT";
+                // Other NOT NULL types are filled the same way: '' reads as the zero of dates,
+                // times and text, '0' as that of numbers.
+                string zero = c.DATA_TYPE.Contains("date") || c.DATA_TYPE.Contains("time") || c.DATA_TYPE.Contains("char") || c.DATA_TYPE.Contains("text") ? "" : "0";
+                z1.Add(s + " NULL");
+                z1.Add("GO");
+                z1.Add(GetCmdUpdateTable(c, catalog, "SET", zero));
+                z1.Add("GO");
+                z1.Add(GetCmdAlterTable(c, catalog, "ALTER COLUMN") + GetType(c) + " NOT NULL");
+                return z1;
             }
             s += "  NULL";
             z1.Add(s);

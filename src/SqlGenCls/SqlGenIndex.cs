@@ -162,13 +162,16 @@ namespace refSql.SqlGenCls
             List<SqlGenRes> listSqlGenRes = new List<SqlGenRes>();
             string initialCatalog = dbDataTo.InitialCatalog;
 
+            // An index of several columns is dropped once, at its first column missing in the source.
+            List<string> listDropped = new List<string>();
             foreach (var item in dbDataTo.ListIndexDef)
             {
                 IndexDef indDbFrom = dbDataFrom.ListIndexDef.
                     FirstOrDefault(x => x.TableName == item.TableName
                     && x.ColumnName == item.ColumnName);
-                if (indDbFrom == null)
+                if (indDbFrom == null && !listDropped.Contains(item.TableName + "." + item.IndexName))
                 {
+                    listDropped.Add(item.TableName + "." + item.IndexName);
                     SqlGenRes res = new SqlGenRes();
                     res.ListInfo.Add("Del Index [" + item.TableName + "] >> "
                         + item.IndexName + " >> " + item.ColumnName);

@@ -41,9 +41,8 @@ namespace refSql.SqlGenCls
                         {
                             var res = new SqlGenRes();
                             res.ListInfo.Add("Change_" + t1.type_desc + "_[" + t1.name + "]");
-                            // Only "CREATE VIEW" in exact case is rewritten; other object types
-                            // and other casings keep their CREATE text.
-                            var strCmd = t1.definition.Replace("CREATE VIEW", "ALTER VIEW");
+                            // The object exists in the target, so its CREATE, in any casing, becomes ALTER.
+                            var strCmd = new System.Text.RegularExpressions.Regex(@"\bCREATE(\s+(VIEW|PROCEDURE|PROC|FUNCTION|TRIGGER)\b)", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace(t1.definition, "ALTER$1", 1);
                             res.ListCmd.Add(strCmd);
                             list.Add(res);
                         }

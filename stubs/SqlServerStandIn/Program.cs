@@ -312,15 +312,17 @@ namespace SqlServerStandIn
                 if (Catalog.Exists(name)) throw new Exception("Database '" + name + "' already exists. Choose a different database name.");
                 Catalog.Open(name).Dispose();
             }
-            else if ((m = Regex.Match(text, @"^\s*CREATE\s+PROCEDURE\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+PROCEDURE\s+((?:\[?\w+\]?\.)?\[?\w+\]?)(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
-                string procName = Sql.Unquote(m.Groups[1].Value);
-                if (SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = @v0 COLLATE NOCASE", procName).Count > 0)
-                    throw new Exception("There is already an object named '" + procName + "' in the database.");
-                string body = m.Groups[3].Value.Trim();
+                string procName = Sql.Unquote(m.Groups[2].Value);
+                bool alter = m.Groups[1].Value.Equals("ALTER", StringComparison.OrdinalIgnoreCase);
+                if (SysViews.Rows(_db, "SELECT 1 FROM __procs WHERE name = @v0 COLLATE NOCASE", procName).Count != (alter ? 1 : 0))
+                    throw new Exception(alter ? "Could not find stored procedure '" + procName + "'." : "There is already an object named '" + procName + "' in the database.");
+                string body = m.Groups[4].Value.Trim();
                 var be = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (be.Success) body = be.Groups[1].Value;
-                Catalog.Exec(_db, "INSERT INTO __procs(name, body, definition, create_date) VALUES (@v0, @v1, @v2, datetime('now','localtime'))", procName, body, text.Trim());
+                Catalog.Exec(_db, "INSERT OR REPLACE INTO __procs(name, body, definition, create_date) VALUES (@v0, @v1, @v2, COALESCE((SELECT create_date FROM __procs WHERE name = @v0), datetime('now','localtime')))",
+                    procName, body, Regex.Replace(text.Trim(), @"^ALTER", "CREATE", RegexOptions.IgnoreCase));
             }
             else if ((m = Regex.Match(text, @"^\s*(CREATE|ALTER)\s+VIEW\s+((?:\[?\w+\]?\.)?\[?\w+\]?)\s+AS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {

@@ -100,7 +100,9 @@ namespace refSql.Tests
             sql.Exe("ALTER TABLE [dbo].[Customer] DROP COLUMN [Name]");
             sql.Exe("ALTER TABLE [dbo].[Customer] DROP CONSTRAINT [PK_Customer]");
             sql.Exe("ALTER TABLE [dbo].[Customer] ADD CONSTRAINT [PK_Other] PRIMARY KEY ([City])");
-            sql.Exe("CREATE INDEX [IX_Old] ON [dbo].[Customer] ([Nm])");
+            sql.Exe("CREATE INDEX [IX_Old] ON [dbo].[Customer] ([Nm], [Id])");
+            sql.Exe("DROP PROCEDURE [dbo].[pCustomer]");
+            sql.Exe("CREATE PROCEDURE [dbo].[pCustomer] @city nvarchar(30) AS SELECT [Id] FROM [dbo].[Customer]");
             Assert.Equal("", sql.ErrorStr);
 
             var res = SqlGen.GetSqlGenDataRes(snapshot, db, false).ListSqlGenRes;
@@ -111,6 +113,8 @@ namespace refSql.Tests
             Assert.EndsWith("DROP CONSTRAINT PK_Other;", res.Single(x => x.ListInfo.Contains("Delete Primary key for table: Customer")).ListCmd.Single());
             var dropIndex = res.Single(x => x.ListInfo.Contains("Del Index [Customer] >> IX_Old >> Nm"));
             Assert.False(dropIndex.IsDel);
+            Assert.Single(res, x => x.ListCmd.Any(c => c.StartsWith("DROP INDEX \"IX_Old\"")));
+            Assert.StartsWith("ALTER PROCEDURE", res.Single(x => x.ListInfo.Contains("Change_SQL_STORED_PROCEDURE_[pCustomer]")).ListCmd.Single());
 
             foreach (var cmd in dropIndex.ListCmd.Concat(rename.ListCmd).Where(x => x != "GO"))
                 Assert.Equal("", SqlGenData.ExeCmd(db, cmd, false));
@@ -133,6 +137,7 @@ namespace refSql.Tests
             sql.Exe("CREATE TABLE [dbo].[Tag]([Code] [nvarchar](10) NOT NULL)");
             sql.Exe("ALTER TABLE [dbo].[Customer] ADD [Level] [int] NULL");
             sql.Exe("ALTER TABLE [dbo].[Tag] ADD [Rank] [int] NOT NULL");
+            sql.Exe("ALTER TABLE [dbo].[Tag] ADD [Since] [datetime] NOT NULL");
             sql.Exe("CREATE VIEW [dbo].[vTag] AS SELECT [Code] FROM [dbo].[Tag]");
             Assert.Equal("", sql.ErrorStr);
             new SqlSelect(to).Exe("CREATE TABLE [dbo].[Tag]([Code] [nvarchar](10) NOT NULL)");
@@ -147,6 +152,7 @@ namespace refSql.Tests
             Assert.Equal("a", new SqlSelect(to).GetStr("SELECT [Code] FROM [vTag]"));
             Assert.Equal(0, new SqlSelect(to).GetIntFromCmd("SELECT [Rank] FROM [Tag]"));
             Assert.False(SqlGenData.GetDbData(to, false).ListCOLUMNS.Single(x => x.COLUMN_NAME == "Rank").IS_NULLABLE);
+            Assert.False(SqlGenData.GetDbData(to, false).ListCOLUMNS.Single(x => x.COLUMN_NAME == "Since").IS_NULLABLE);
         }
 
         [Fact]
