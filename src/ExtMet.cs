@@ -304,8 +304,8 @@ namespace refSql
                 // the same text is tried as a download. Any response counts as reachable.
                 try
                 {
-                    System.Net.WebClient CLIENT = new System.Net.WebClient();
-                    CLIENT.DownloadData(nameOrAddress);
+                    using (System.Net.WebClient CLIENT = new System.Net.WebClient())
+                        CLIENT.DownloadData(nameOrAddress);
                     return true;
                 }
                 catch
@@ -1010,7 +1010,7 @@ namespace refSql
             {
                 return false;
             }
-            return true;
+            return Guid.TryParse(str, out _);
         }
 
         public static string MaxLenEnd(this string s, int maxLen, string dotPrefix)

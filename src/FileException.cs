@@ -24,6 +24,7 @@ namespace refSql
                _listStrCl.AddToListException(_listStr, "FileNotFoundException", e.ToString());
                // The part between the markers names the first missing segment of the path.
                _listStrCl.AddToListException(_listStr, "FileNotFoundException", "!>>>" + GetLineRed(path) + "<<<");
+               return;
             }
             string strError = "";
             try

@@ -21,7 +21,7 @@ namespace refSql
         List<string> _listLines = new List<string>();
         ListStrCl _listStrCl = new ListStrCl();
         /// <summary>
-        /// Static flag used only so the config info line is written once per process, by the path
+        /// Static flag used only so the config info line is written once per process, by the first
         /// constructor.
         /// </summary>
         private static int IaddInfo;
@@ -39,6 +39,7 @@ namespace refSql
             if (IaddInfo == 0)
             {
                 IaddInfo++;
+                AddInfoConfigHomePage();
             }
         }
 
@@ -143,6 +144,10 @@ namespace refSql
         }
         public void FileException(string path)
         {
+            // A fresh list, as for each logged line, so only this check's lines are looked at.
+            _listLines = new List<string>();
+            _fileException.InitSetListStr(_listLines);
+            _saveException.InitSetListStr(_listLines);
             _fileException.FileException0(path);
             // A non-empty list here means FileException0 found a problem; the lines are appended
             // to the end of the log.

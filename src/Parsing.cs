@@ -380,9 +380,8 @@ namespace refSql
                 var httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
                 // HEAD fetches only the headers, not the file body.
                 httpWebRequest.Method = "HEAD";
-                var httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-
-                return httpWebResponse.StatusCode == HttpStatusCode.OK;
+                using (var httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse)
+                    return httpWebResponse.StatusCode == HttpStatusCode.OK;
             }
             catch
             {

@@ -94,8 +94,8 @@ namespace refSql
                 propVal.Value = value;
             }
 
-            // Entries without exactly one "=" were dropped while parsing, so the rebuilt string
-            // can be shorter than the input.
+            // Entries without "=" were dropped while parsing, so the rebuilt string can be
+            // shorter than the input.
             string s = GetString(listProp);
             return s;
         }
@@ -129,12 +129,12 @@ namespace refSql
             {
                 List<string> listInternal = ParsingConn.GetListItemFromString(itemInternal, "=");
 
-                // An entry with no "=" or with several, such as a value containing "=", is
-                // skipped, and so is an empty entry from a trailing ";".
-                if (listInternal.Count != 2) continue;
+                // An entry with no "=", such as an empty one from a trailing ";", is skipped; the
+                // value runs from the first "=", so it may hold "=" itself.
+                if (listInternal.Count < 2) continue;
 
                 string prop = listInternal[0];
-                string val = listInternal[1];
+                string val = string.Join("=", listInternal.Skip(1));
 
                 listProp.Add(new PropValue {Prop = prop, Value = val});
             }
@@ -190,10 +190,10 @@ namespace refSql
             {
                 List<string> listInternal = ParsingConn.GetListItemFromString(itemInternal, "=");
                 
-                if (listInternal.Count != 2) continue;
+                if (listInternal.Count < 2) continue;
 
                 string prop = listInternal[0];
-                string val = listInternal[1];
+                string val = string.Join("=", listInternal.Skip(1));
                 Reflecting.SetPropValue(t, prop, val);
             }
             return t;

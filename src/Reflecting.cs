@@ -695,8 +695,7 @@ namespace refSql
                         Parsing.SetPropertyInfoDoubleFromString(propertyInfo, strV, instance);
                     if (propertyInfo.PropertyType == typeof(double?))
                         Parsing.SetPropertyInfoDoubleFromString(propertyInfo, strV, instance);
-                    // The DateTime? branch assigns the original obj, not parsed text. A non-empty
-                    // obj that is not a DateTime, for example a string, makes SetValue throw.
+                    // The DateTime? branch assigns a DateTime as it is and parses any other value's text.
                     if (propertyInfo.PropertyType == typeof(DateTime?))
                     {
                         if (string.IsNullOrEmpty(strV))
@@ -706,7 +705,7 @@ namespace refSql
                         else
 
                         {
-                            propertyInfo.SetValue(instance, obj, null);
+                            propertyInfo.SetValue(instance, obj is DateTime ? obj : DateTimeCl.GetDateTime(strV), null);
 
                         }
 

@@ -161,14 +161,14 @@ namespace refSql {
 
             var res = new SerRes<T>();
 
-            using(Stream reader = new FileStream(path, FileMode.Open, FileAccess.Read)) {
-				try {
+            try {
+				using(Stream reader = new FileStream(path, FileMode.Open, FileAccess.Read)) {
 					var serializer = new XmlSerializer(typeof(T));
 					T obj = (T)serializer.Deserialize(reader);
 					res.Ti = obj;
-				} catch(Exception e1) {
-                    res.Err = e1.Message + " : " + path;
 				}
+			} catch(Exception e1) {
+                res.Err = e1.Message + " : " + path;
             }
             return res;
         }

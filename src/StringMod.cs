@@ -151,9 +151,10 @@ namespace refSql
                 List<int> indMatch = strMatch.AllIndexesOf(passFindEnd).ToList();
                 if (indMatch.Count > 0)
                 {
-                    // With no end marker after the key, nothing is masked for that match.
                     password = strMatch.Substring(passFindStart.Length, indMatch[0] - passFindStart.Length);
                 }
+                // With no end marker after the key, the rest of the line is masked.
+                else password = strMatch.Substring(passFindStart.Length);
                 string asterix = GetAsterix(password);
 
                 string sBefore = strBefore + passFindStart + asterix;
@@ -282,12 +283,12 @@ namespace refSql
             var err4 = GetStartEndErr(email, ".");
             if (err4.Length > 0)
             {
-                return GetNameValidErrStr(err4);
+                return GetEmailValidErrStr(err4);
             }
             var err5 = GetStartEndErr(email, "-");
             if (err5.Length > 0)
             {
-                return GetNameValidErrStr(err5);
+                return GetEmailValidErrStr(err5);
             } 
 
             var indCom = email.AllIndexesOf("@").ToList();
@@ -354,12 +355,12 @@ namespace refSql
             }
             foreach (var item in li)
             {
-                // A bracket that is never closed makes IndexOf return -1, and Substring then
-                // throws.
                 if (item.Length > 2)
                 {
                     string str1 = item.Substring(1, (item.Length - 1));
                     int index = str1.IndexOf("]");
+                    // A bracket that is never closed, or closed at once, names no field.
+                    if (index < 1) continue;
                     string field = str1.Substring(0, index);
                     ListFields.Add(field);
                 }
@@ -383,16 +384,16 @@ namespace refSql
         public static void RemoveSpaces(ref string valStr)
         {
             if (valStr == null) return;
-            string valStrHelper = ""; ;
-            string valStrTrimmed = valStr.Trim();
+            string valStrHelper = valStr.Trim();
+            string valStrTrimmed = "";
             while (valStrTrimmed != valStrHelper)
             {
                 valStrTrimmed = valStrHelper;
-                valStrHelper = valStr.Replace("  ", "");
+                valStrHelper = valStrTrimmed.Replace("  ", " ");
             }
             valStr = valStrHelper;
             valStr = valStr.Replace(Environment.NewLine, "");
-            valStr = valStr.Replace(Environment.CommandLine, "");
+            valStr = valStr.Replace("\n", "").Replace("\r", "");
         }
         public static void NormalizeNewLine(ref string str)
         {
@@ -544,7 +545,7 @@ namespace refSql
             if (ind >= 0)
             {
                 string sHelper = path.Substring(0, ind);
-                if (sHelper.Substring(sHelper.Length - 1, 1) == @"\")
+                if (sHelper.Length > 0 && sHelper.Substring(sHelper.Length - 1, 1) == @"\")
                 {
                     return sHelper.Substring(0, ind - 1);
                 }

@@ -46,8 +46,9 @@ namespace refSql {
             if(_coreCount == -1) {
                 try {
                     int coreCount = 0;
-                    var mos = new ManagementObjectSearcher("Select * from Win32_Processor");
-                    foreach(ManagementBaseObject item in mos.Get()) {
+                    using(var mos = new ManagementObjectSearcher("Select * from Win32_Processor"))
+                    using(var items = mos.Get())
+                    foreach(ManagementBaseObject item in items) {
                         // Cores are summed across all processor sockets, so a two-socket machine
                         // with 8 cores each counts 16.
                         coreCount += int.Parse(item["NumberOfCores"].ToString());

@@ -144,6 +144,7 @@ namespace refSql.Tests
             Assert.Equal("Data Source=srv,1433;Initial Catalog=Other;User ID=app;Password=secret",
                 ParsingConn.UpdateValue(Conn, "Initial Catalog", "Other"));
             Assert.Equal(4, ParsingConn.GetListPropVal(Conn).Count);
+            Assert.Equal("a=b", ParsingConn.GetConnStr("Data Source=s;Password=a=b").Ti.Password);
             Assert.Equal("str.IsNullOrEmpty()", ParsingConn.GetConnStr("").Err);
             Assert.Equal("Data Source=h;Initial Catalog=c;Integrated Security=True", new ConnStr { DataSource = "h", InitialCatalog = "c" }.GetConnStr());
         }
@@ -153,6 +154,7 @@ namespace refSql.Tests
         {
             Assert.Equal("Data Source=srv,1433;Initial Catalog=Shop;User ID=***;Password=******;", Conn.NoIdPassword());
             Assert.Equal("abc", StringMod.GetStrWithoutIdAndPass("abc"));
+            Assert.Equal("Data Source=x;Password=***", StringMod.GetStrWithoutIdAndPass("Data Source=x;Password=abc"));
         }
     }
 
@@ -181,6 +183,13 @@ namespace refSql.Tests
             Assert.Equal(new[] { "Name" }, sm.ListFields);
             Assert.Contains("abc", sm.ListWords);
             Assert.Contains("x y", sm.ListWords);
+            sm.SetListFieldsWords("[Name abc");
+            Assert.Empty(sm.ListFields);
+            sm.SetListFieldsWords("[] abc");
+            Assert.Equal(new[] { "abc" }, sm.ListWords);
+            string spaced = "  a   b  c ";
+            StringMod.RemoveSpaces(ref spaced);
+            Assert.Equal("a b c", spaced);
             string csv = "a,\"b\"";
             StringMod.NormalizeCsv(ref csv);
             Assert.Equal("\"a,'b'\"", csv);
@@ -255,6 +264,8 @@ namespace refSql.Tests
             Assert.Equal("g", te.Name);
             Reflecting.SetPropValue(te, "Name", "h");
             Assert.Equal("h", Reflecting.GetPropertyValue(te, "Name"));
+            Reflecting.SetPropValueParsingObj(te, "When", "2024-03-15 14:30:25", typeof(Item).GetProperty("When"));
+            Assert.Equal(new DateTime(2024, 3, 15, 14, 30, 25), te.When);
             var list = new List<Item> { new Item { Id = 2, Name = "b" }, new Item { Id = 1, Name = "a" } };
             Reflecting.SetListOrderBy(list, "Name");
             Assert.Equal("a", list[0].Name);
@@ -371,7 +382,7 @@ namespace refSql.Tests
             var log = new LogException();
             log.AddException("appended", "at the end");
             string gone = "gone" + Guid.NewGuid().ToString("N");
-            new LogException().FileException(Path.Combine(LogSetup.Folder, gone, "missing.txt"));
+            log.FileException(Path.Combine(LogSetup.Folder, gone, "missing.txt"));
             Assert.True(log.IfExceptionExist());
             var lines = File.ReadAllLines(path);
             Assert.Contains("[value] = 42 : [other] = x", lines[0]);
