@@ -221,7 +221,7 @@ namespace refSql
             {
                 // A null item is swapped for a default instance, which writes the type's default
                 // values, not an empty row.
-                t = Activator.CreateInstance<T>();
+                t = typeof(T) == typeof(string) ? (T)(object)"" : Activator.CreateInstance<T>();
             }
 
             List<string> listStr = new List<string>();
@@ -294,7 +294,7 @@ namespace refSql
                     if (prop.PropertyType == typeof(Uri)) //URI
                     {
                         Uri ss = (Uri)val;
-                        strRow = ss.ToString();
+                        strRow = ss?.ToString();
                     }
 
                     if (prop.PropertyType == typeof(DateTime))

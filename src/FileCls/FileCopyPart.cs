@@ -140,6 +140,7 @@ namespace refSql.FileCls
                     // CreateNew fails if the target appeared after the checks above, and the error
                     // is returned as a message.
                     FileStream fs = new FileStream(pathFileTo, FileMode.CreateNew, FileAccess.Write);
+                    using (fs)
                     while ((iternNo = fsFrom.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         fs.Write(buffer, 0, iternNo);
@@ -187,12 +188,15 @@ namespace refSql.FileCls
             if (!Directory.Exists(pathFile)){ if (isFileMod) Directory.CreateDirectory(pathFolderTo);}
 
             byte[] buffer = new byte[BufferFactor*1024*1024];
-
+            // Each copy starts again at the first block, so SaveByte opens its own target.
+            IternNo = -1;
 
             using (FileStream fsFrom = new FileStream(pathFileFrom, FileMode.Open, FileAccess.Read))
             {
                 var fileLength = fsFrom.Length;
                 FileSizeMb =   Units.GetFileSize(fileLength);
+                // An empty source has no block, so its empty copy is made here.
+                if (fileLength == 0) new FileStream(pathFile, FileMode.CreateNew, FileAccess.Write).Close();
 
                 long countBytes = 0;
                 // Progress example: after 30 MB of a 120 MB file, d is 25, so PCent becomes "25%".
@@ -252,12 +256,12 @@ namespace refSql.FileCls
 
             try
             {
-                using (FileStream fsFrom = new FileStream(pathFile, FileMode.Open))
+                using (FileStream fsFrom = new FileStream(pathFile, FileMode.Open, FileAccess.Read))
                 {
                     using (BinaryReader reader = new BinaryReader(fsFrom))
                     {
-                        // Both factors are int, so past about 2 GB the start offset overflows.
-                        var startIndex = iternNo * buffer.Length;
+                        // Taken as long, so blocks past 2 GB start at the right offset.
+                        var startIndex = (long)iternNo * buffer.Length;
                         reader.BaseStream.Seek(startIndex, SeekOrigin.Begin);
                         var bytesRead = reader.Read(buffer, 0, buffer.Length);
                         response.CurrentBlockSize = bytesRead;

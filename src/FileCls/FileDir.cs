@@ -48,8 +48,9 @@ namespace refSql.FileCls
             // Empty folders hold no files and are missed by the copy loop, so they are recreated
             // here with their original times.
             var resEmptyDir = CreateEmptyDir(listFileDirEmptyData, parentCopy, dirPaste);
+            if (resEmptyDir.Count > 0) return string.Join("; ", resEmptyDir);
 
-            // With isCut, the source is deleted only when every file copied.
+            // With isCut, the source is deleted only when every file and empty folder copied.
             if (isCut)      err = DeleteDir(dirCopy);
 
             return err;

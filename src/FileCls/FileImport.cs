@@ -25,6 +25,7 @@ namespace refSql.FileCls
         {
             //"dkdkdk","kfkdl","",""dkdkdk,kfkdl,kkk""
             //"dkdkdk","kfkdl","",""""","jjdjkdk","uuuuuu"
+            if (line.Length < 2) return new List<string> { line };
             return Regex.Split(line.Substring(1, line.Length - 2), "\"\\s*,\\s*\"").ToList(); //separator is "," 
         }
 
@@ -50,8 +51,8 @@ namespace refSql.FileCls
 
             int rows = list.Count;
             // Rows can have different lengths, so the grid takes the widest row and shorter rows
-            // leave null cells. An empty file makes Max throw.
-            int columns = list.Max(x => x.Count);
+            // leave null cells. An empty file gives an empty grid.
+            int columns = list.Count == 0 ? 0 : list.Max(x => x.Count);
             string[,] res = new string[rows, columns];
             for (int j = 0; j < list.Count; j++)
             {

@@ -19,7 +19,7 @@ namespace refSql.FileCls
         /// exist at construction time.
         /// </summary>
         string _filePath;
-        private static List<string> _listInvalidChar = new List<string>() { "<", ">", ":", "*", "\"\"", "/", @"\", "|", "?" };
+        private static List<string> _listInvalidChar = new List<string>() { "<", ">", ":", "*", "\"", "/", @"\", "|", "?" };
 
         public List<string> ListLines = new List<string>();
         public FileTxt(string path)

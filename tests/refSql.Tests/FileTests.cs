@@ -7,6 +7,12 @@ using Xunit;
 
 namespace refSql.Tests
 {
+    public class Link
+    {
+        public string Name { get; set; }
+        public Uri Url { get; set; }
+    }
+
     public class FileJobTests
     {
         static readonly DateTime Old = new DateTime(2020, 5, 6, 7, 8, 9);
@@ -231,6 +237,8 @@ namespace refSql.Tests
                 Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "out", "big.bin")));
                 Assert.Equal(4, progress.Count);
                 Assert.Equal("100% (3 MB of total 3 MB)", progress.Last());
+                part.Copy(from, Path.Combine(dir, "again"), true);
+                Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "again", "big.bin")));
                 var cancel = new FileCopyPart();
                 cancel.UpdateState += (s, e) => cancel.Break();
                 cancel.Copy(from, Path.Combine(dir, "cut"), true);
@@ -238,6 +246,14 @@ namespace refSql.Tests
                 var block = FileCopyPart.GetBlockData(new BlockRequest { PathFile = from, IternNo = 3 });
                 Assert.Equal(5, block.CurrentBlockSize);
                 Assert.Equal(100, block.PerCentInt);
+                using (new FileStream(from, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    Assert.Null(FileCopyPart.GetBlockData(new BlockRequest { PathFile = from, IternNo = 3 }).Err);
+                string huge = Path.Combine(dir, "huge.bin");
+                using (var fs = new FileStream(huge, FileMode.Create)) fs.SetLength(2500L * 1024 * 1024);
+                var far = FileCopyPart.GetBlockData(new BlockRequest { PathFile = huge, IternNo = 2100 });
+                File.Delete(huge);
+                Assert.Null(far.Err);
+                Assert.Equal(1024 * 1024, far.CurrentBlockSize);
                 string target = Path.Combine(dir, "blocks", "one.bin");
                 new FileCopyPart().Copy(block.BufferFile.Take(block.CurrentBlockSize).ToArray(), target, true);
                 Assert.Equal(data.Skip(3 * 1024 * 1024).ToArray(), File.ReadAllBytes(target));
@@ -257,6 +273,9 @@ namespace refSql.Tests
             Assert.Equal(3, FileImport.GetListWordsFromCsv(csv).Count);
             string quoted = Make(dir, "q.csv", "\"x, y\",\"z\"\n", false);
             Assert.Equal(new List<string> { "x, y", "z" }, FileImport.GetListWordsFromCsvWithQuotes(quoted).Single());
+            string blankLine = Make(dir, "q2.csv", "\"x\",\"z\"\n\n", false);
+            Assert.Equal(new List<string> { "" }, FileImport.GetListWordsFromCsvWithQuotes(blankLine)[1]);
+            Assert.Empty(FileImport.GetArrStrFromCsv(Make(dir, "empty.csv", "", false)));
             string[,] arr = FileImport.GetArrStrFromCsv(csv, false);
             Assert.Equal("b", arr[0, 1]);
             Assert.Null(arr[1, 1]);
@@ -298,6 +317,12 @@ namespace refSql.Tests
             Assert.Equal(2, lines.Length);
             Assert.Contains("Name", lines[0]);
             Assert.Contains("a", lines[1]);
+            string links = LogSetup.NewFolder("links") + Path.DirectorySeparatorChar;
+            new FileExport().ExportToCsv(new List<Link> { new Link { Name = "none" } }, links);
+            Assert.StartsWith("none", File.ReadAllLines(Directory.GetFiles(links, "*.csv").Single())[1]);
+            string texts = LogSetup.NewFolder("texts") + Path.DirectorySeparatorChar;
+            new FileExport().ExportToCsv(new List<string>(), texts);
+            Assert.Equal(new[] { "" }, File.ReadAllLines(Directory.GetFiles(texts, "*.csv").Single()));
             new FileExport().ExportToCsv(new[,] { { "h1", "h2" }, { "1", "2" } }, dir, "grid.csv", ";");
             Assert.Equal(new[] { "h1;h2", "1;2" }, File.ReadAllLines(Path.Combine(dir, "grid.csv")));
             var xml = new FileExport { PathFolder = dir + Path.DirectorySeparatorChar, FileNameOut = "items" };
