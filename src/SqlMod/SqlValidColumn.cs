@@ -34,10 +34,11 @@ namespace refSql.SqlMod
                     if (max_length > 0 && columnNameData.ColumnData != null)
                     {
                         // Text longer than the column is cut to fit, not rejected; a null value
-                        // passes as it is.
-                        string str = columnNameData.ColumnData.ToString();
+                        // passes as it is. The text is measured and cut with its quotes single,
+                        // so a cut never splits a doubled quote.
+                        string str = columnNameData.ColumnData.ToString().Replace("''", "'");
                         if (str.Length > max_length)
-                            columnNameData.ColumnData = str.Substring(0, max_length);
+                            columnNameData.ColumnData = str.Substring(0, max_length).Replace("'", "''");
                     }
                 }
                 // ifType decimal

@@ -222,6 +222,12 @@ namespace refSql.Tests
             sql.UpdateTable<Person>();
             Assert.Equal(1, sql.GetIntFromCmd("SELECT COUNT(*) FROM Person WHERE Name IS NULL"));
             Assert.Equal(2.25m, sql.GetListFromTable<Person>().Single(x => x.Name == "Bob").Amount);
+            string quoted = new string('x', 49) + "'";
+            sql.AddCmdUpdate<Person>(x => x.Name, quoted + "y");
+            sql.AddCmdWhereAnd<Person>(x => x.Name, "Bob");
+            sql.UpdateTable<Person>();
+            Assert.Equal("", sql.ErrorStr);
+            Assert.Equal(2, sql.GetListFromTable<Person>().Single(x => x.Name == quoted).Id);
         }
 
         [Fact]
