@@ -163,15 +163,14 @@ namespace refSql.SqlGenCls
             string initialCatalog = dbDataTo.InitialCatalog;
 
             // An index of several columns is dropped once, at its first column missing in the source.
-            List<string> listDropped = new List<string>();
+            HashSet<string> setDropped = new HashSet<string>();
             foreach (var item in dbDataTo.ListIndexDef)
             {
                 IndexDef indDbFrom = dbDataFrom.ListIndexDef.
                     FirstOrDefault(x => x.TableName == item.TableName
                     && x.ColumnName == item.ColumnName);
-                if (indDbFrom == null && !listDropped.Contains(item.TableName + "." + item.IndexName))
+                if (indDbFrom == null && setDropped.Add(item.TableName + "." + item.IndexName))
                 {
-                    listDropped.Add(item.TableName + "." + item.IndexName);
                     SqlGenRes res = new SqlGenRes();
                     res.ListInfo.Add("Del Index [" + item.TableName + "] >> "
                         + item.IndexName + " >> " + item.ColumnName);
