@@ -101,8 +101,8 @@ namespace refSql
 
            // The file is created empty first because SaveToFile opens it with FileMode.Open, which
            // fails on a file that doesn't exist.
-           FileStream fwe = File.Create(pathFile);
-            fwe.Close();
+           FileStream fs = File.Create(pathFile);
+            fs.Close();
 
             if (string.IsNullOrEmpty(decimalSeparator))
             {
@@ -112,8 +112,6 @@ namespace refSql
             {
                 _separatorList = decimalSeparator; //set
             }
-            List<string> listStr = new List<string>();
-
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i <= arrStr.GetUpperBound(0); i++)
             {
@@ -126,7 +124,6 @@ namespace refSql
                     lineRow = lineRow + comma + arrStr[i, j];
                 }
                 builder.Append(lineRow).AppendLine();
-                listStr.Add(lineRow); //add to list
             }
             SaveToFile(builder, pathFile);
         }
@@ -172,8 +169,8 @@ namespace refSql
             bool isOk = FileMod.CreateFolderIfNotExists(PathFolder);
             if (!isOk) return;//might check first in  METHOD GUI
 
-            FileStream fwe = File.Create(pathFile);
-            fwe.Close();
+            FileStream fs = File.Create(pathFile);
+            fs.Close();
 
 
             //variables:             
@@ -194,7 +191,6 @@ namespace refSql
 
         private void SaveToFile(StringBuilder builder, string filePathOut)
         {
-            Encoding encoding = Encoding.Default;
             try
             {
                 if (!IsUtf8)
@@ -266,10 +262,7 @@ namespace refSql
                     if (prop.PropertyType == typeof(decimal?)) //NULL-DECIMAL
                     {
                         decimal? ss = (decimal?)val;
-
-                        string s = ss.ToString();
-
-                        strRow = s;
+                        strRow = ss.ToString();
                     }
 
                     if (prop.PropertyType == typeof(bool)) //BOOL
@@ -326,11 +319,11 @@ namespace refSql
                     if(isPropMode) listStrName.Add(name); //change 2018 OK
                 }
             }
-            List<string> list2= listStr;
+            List<string> listOut = listStr;
             // In header mode the property names are returned instead of the values, in the same
             // order, so the columns match.
-            if (isPropMode) list2 = listStrName; //change 2018 OK
-            return String.Join(_separatorList, list2);
+            if (isPropMode) listOut = listStrName; //change 2018 OK
+            return String.Join(_separatorList, listOut);
         }
 
         public string FileNameOut = "FileExportOut";

@@ -37,20 +37,20 @@ namespace refSql
         /// </summary>
         public static string GetFileSize(List<string> list)
         {
-            long filSize = 0;
+            long fileSize = 0;
             foreach (string s in list)
             {
                 try
                 {
                     FileInfo info = new FileInfo(s);
-                    filSize += info.Length;
+                    fileSize += info.Length;
                 }
                 catch (Exception )
                 {
                     return "";
                 }
             }
-            string res = Units.GetFileSize(filSize);
+            string res = Units.GetFileSize(fileSize);
             return res;
         }
 
@@ -63,20 +63,20 @@ namespace refSql
         /// </summary>
         public static long GetFileSizeLong(List<string> list)
         {
-            long filSize = 0;
+            long fileSize = 0;
             foreach (string s in list)
             {
                 try
                 {
                     FileInfo info = new FileInfo(s);
-                    filSize += info.Length;
+                    fileSize += info.Length;
                 }
                 catch (Exception )
                 {
                     return 0;
                 }
             }
-            return filSize;
+            return fileSize;
         }
 
 
@@ -89,16 +89,14 @@ namespace refSql
             FileInfo fi = new FileInfo(path);
             string drive = Path.GetPathRoot(fi.FullName);
 
-            List<DriveInfo> l = DriveInfo.GetDrives().ToList();
-
             // Drive names are compared case-insensitively, so a root of "c:\" still matches the
             // drive "C:\".
-            DriveInfo v = DriveInfo.GetDrives().FirstOrDefault(x => drive != null && x.Name.ToLower() == drive.ToLower());
+            DriveInfo driveInfo = DriveInfo.GetDrives().FirstOrDefault(x => drive != null && x.Name.ToLower() == drive.ToLower());
             
-            if (v != null)
+            if (driveInfo != null)
             {
-                if (string.IsNullOrEmpty(v.VolumeLabel)) return "NoName";
-                return v.VolumeLabel;
+                if (string.IsNullOrEmpty(driveInfo.VolumeLabel)) return "NoName";
+                return driveInfo.VolumeLabel;
             }
             return "";
         }
@@ -169,14 +167,14 @@ namespace refSql
 
             foreach (string newPath in Directory.GetFiles(folderFrom, "*.*", SearchOption.AllDirectories))
             {   
-                string newPath2 = newPath.Replace(folderFrom, folderTo);
+                string newPathTo = newPath.Replace(folderFrom, folderTo);
                 // The existing target file is deleted before copying; the result of the delete is
                 // ignored, and File.Copy with overwrite still runs.
-                if (newPath2.FileExists())
+                if (newPathTo.FileExists())
                 {
-                    string xxx = FileDel.DeleteFile(newPath2);
+                    FileDel.DeleteFile(newPathTo);
                 }
-                File.Copy(newPath, newPath2, true);
+                File.Copy(newPath, newPathTo, true);
             }
         }
 
@@ -280,7 +278,7 @@ namespace refSql
             List<string> listPathFile = Directory.GetFiles(pathForlderFrom).ToList();
             foreach (string pathFileFrom in listPathFile)
             {
-                bool copyOk = FileMod.CopyFile(pathFileFrom, pathFolderTo, isReplaced);
+                FileMod.CopyFile(pathFileFrom, pathFolderTo, isReplaced);
             }
         }
 
@@ -311,11 +309,11 @@ namespace refSql
                 // the source when requested.
                 if (isDatePreserved)
                 {
-                    DateTime cr = File.GetCreationTime(pathFileFrom);
-                    DateTime edit = File.GetLastWriteTime(pathFileFrom);
+                    DateTime creationTime = File.GetCreationTime(pathFileFrom);
+                    DateTime lastWriteTime = File.GetLastWriteTime(pathFileFrom);
 
-                    File.SetCreationTime(pathFileTo, cr);
-                    File.SetLastWriteTime(pathFileTo, edit);
+                    File.SetCreationTime(pathFileTo, creationTime);
+                    File.SetLastWriteTime(pathFileTo, lastWriteTime);
                 }
                 
             }

@@ -14,8 +14,8 @@ namespace refSql
         /// </summary>
         public static string GetPathAppData(string fileName)
         {
-            string projectpath = HostingEnvironment.ApplicationPhysicalPath ?? "";
-            string pathData = Path.Combine(projectpath, "App_Data", fileName);
+            string projectPath = HostingEnvironment.ApplicationPhysicalPath ?? "";
+            string pathData = Path.Combine(projectPath, "App_Data", fileName);
             return pathData;
         }
 
@@ -38,11 +38,11 @@ namespace refSql
             while (!res)
             {
                 DirectoryInfo d= new DirectoryInfo(pathMin);
-                DirectoryInfo parrent = d.Parent;
+                DirectoryInfo parent = d.Parent;
 
-                if (parrent == null) return "";
+                if (parent == null) return "";
                 
-                pathMin = parrent.FullName;
+                pathMin = parent.FullName;
                 res = list.All(x => x.ToLower().Contains(pathMin.ToLower().TrimEnd(sep) + sep));
             }
             return pathMin ;

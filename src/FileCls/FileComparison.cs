@@ -34,24 +34,24 @@ namespace refSql.FileCls
         {
            // Every file in both lists is hashed here, so the cost grows with total file size and
            // the comparison is quadratic in file count.
-           var List1ComparisonList= GetListFileComparisonListFile(ListFileFrom);
-           var List2ComparisonList= GetListFileComparisonListFile(ListFileTo);
+           var listFromComparison= GetListFileComparisonListFile(ListFileFrom);
+           var listToComparison= GetListFileComparisonListFile(ListFileTo);
 
-            foreach ( var comparison in List1ComparisonList)
+            foreach ( var comparison in listFromComparison)
             {
                 // A source file is "not copied" only when no destination file at all has the same
                 // hash.
-                var any =List2ComparisonList.Any(x => x.Hash == comparison.Hash);
+                var any =listToComparison.Any(x => x.Hash == comparison.Hash);
                 if(!any) ListNotCopied.Add(comparison);
             }
 
 
 
-            foreach (var comparison in List1ComparisonList)
+            foreach (var comparison in listFromComparison)
             {
                 // Reports destination files with the same content but a different name; one source
                 // can match several, and identical sources add the same destination twice.
-                var comparisonList = List2ComparisonList.Where(x => x.Hash == comparison.Hash&& x.FileName != comparison.FileName).ToList();
+                var comparisonList = listToComparison.Where(x => x.Hash == comparison.Hash&& x.FileName != comparison.FileName).ToList();
                
                 if (comparisonList.Count > 0)
                 {
@@ -65,16 +65,16 @@ namespace refSql.FileCls
 
         public static List<FileComp> GetListFileComparisonFolder(string path, bool isSubFolders=false)
         {
-            var listDir = new List<string>();
+            var listFile = new List<string>();
             if (isSubFolders)
             {
-                listDir = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).ToList();
+                listFile = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).ToList();
             }
             else
             {
-                listDir = Directory.GetFiles(path).ToList();
+                listFile = Directory.GetFiles(path).ToList();
             }
-            return GetListFileComparisonListFile(listDir);
+            return GetListFileComparisonListFile(listFile);
         }
 
 
@@ -108,11 +108,11 @@ namespace refSql.FileCls
             foreach (var path in listFile)
             {
                 var comp = new FileComp();
-                var d = ExtMet.GetFileHash(path, "", false);
+                var hash = ExtMet.GetFileHash(path, "", false);
                 var fileInfo = path.GetFileInfoExt();
 
                 comp.PathFile = path;
-                comp.Hash = d;
+                comp.Hash = hash;
                 comp.DateModified = fileInfo.LastWriteTime;
                 comp.FileName = fileInfo.GetFileName();
 

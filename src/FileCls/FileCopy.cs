@@ -14,41 +14,41 @@ namespace refSql.FileCls
                 ExtMet.CreateDirectory(dirTo);
                 // When the target already matches the source, the byte copy is skipped but
                 // timestamps and attributes are still applied below.
-                bool IsTheSame = false;
+                bool isTheSame = false;
                 if (to.FileExists())
                 {
-                    IsTheSame = from.IsFileTheSame(to);
-                    if (!IsTheSame)
+                    isTheSame = from.IsFileTheSame(to);
+                    if (!isTheSame)
                     {
                         // An existing target that differs is deleted first, so the copy never
                         // lands on a stale or read-only file.
-                        string r1 = FileDel.DeleteFile(to);
-                        if (r1.IsNullOrEmptyFalse()) return r1;
+                        string errDel = FileDel.DeleteFile(to);
+                        if (errDel.IsNullOrEmptyFalse()) return errDel;
                     }
                 }
 
                 // copy attributes of from file
-                FileInfoExt f1 = FileExt.GetFileInfoExt(from);
-                if (f1.IsErr) return f1.Err;
-                if (!IsTheSame)
+                FileInfoExt infoFrom = FileExt.GetFileInfoExt(from);
+                if (infoFrom.IsErr) return infoFrom.Err;
+                if (!isTheSame)
                 {
-                    string r2 = FileCopyPart.CopyFromTo(from, to, isOverWrite, f1.FileLength);
-                    if (r2.IsNullOrEmptyFalse()) return r2;
+                    string errCopy = FileCopyPart.CopyFromTo(from, to, isOverWrite, infoFrom.FileLength);
+                    if (errCopy.IsNullOrEmptyFalse()) return errCopy;
                 }
 
-                FileInfoExt f2 = FileExt.GetFileInfoExt(to);
+                FileInfoExt infoTo = FileExt.GetFileInfoExt(to);
                 // A read-only target would make the timestamp setters fail, so the flag is cleared
                 // before them and restored from the source last.
-                if (f2.IsReadOnly)
+                if (infoTo.IsReadOnly)
                 {
                     FileExt.SetAttrTrue(to, false, false);
                 }
 
                 // Creation time is set before last-write time; both come from the source info read
                 // before the copy.
-                System.IO.File.SetCreationTime(to, f1.CreationTime);
-                System.IO.File.SetLastWriteTime(to, f1.LastWriteTime);
-                FileExt.SetAttrTrue(to, f1.IsReadOnly, f1.IsHidden);
+                System.IO.File.SetCreationTime(to, infoFrom.CreationTime);
+                System.IO.File.SetLastWriteTime(to, infoFrom.LastWriteTime);
+                FileExt.SetAttrTrue(to, infoFrom.IsReadOnly, infoFrom.IsHidden);
             }
             catch (System.Exception ex)
             {
@@ -80,8 +80,8 @@ namespace refSql.FileCls
                     string dFrom = FileDirPath.GetParent(folderFrom);
                     // Replace removes every occurrence of the parent path, not only the leading
                     // one.
-                    string pathTmp1 = pathFileFrom.Replace(dFrom, "");
-                    pathFileTo = pathDirTo + pathTmp1;
+                    string pathRel = pathFileFrom.Replace(dFrom, "");
+                    pathFileTo = pathDirTo + pathRel;
 
                 }
                 // Create sub DIR if not exists
@@ -91,12 +91,11 @@ namespace refSql.FileCls
                 // does file exists?
                 if (ExtMet.FileExists(pathFileTo))
                 {
-                    string r1 = FileDel.DeleteFile(pathFileTo);
-                    if (r1.IsNullOrEmptyFalse()) return r1;
+                    string errDel = FileDel.DeleteFile(pathFileTo);
+                    if (errDel.IsNullOrEmptyFalse()) return errDel;
                 }
 
-                string r = PathFromTo(pathFileFrom, pathFileTo, true);
-                return r;
+                return PathFromTo(pathFileFrom, pathFileTo, true);
             }
             catch (System.Exception ex)
             {

@@ -133,7 +133,7 @@ namespace refSql.FileCls
             {
                 using (FileStream fsFrom = new FileStream(pathFileFrom, FileMode.Open, FileAccess.Read))
                 {
-                    int iternNo = 0;
+                    int bytesRead = 0;
 
 
 
@@ -141,9 +141,9 @@ namespace refSql.FileCls
                     // is returned as a message.
                     FileStream fs = new FileStream(pathFileTo, FileMode.CreateNew, FileAccess.Write);
                     using (fs)
-                    while ((iternNo = fsFrom.Read(buffer, 0, buffer.Length)) > 0)
+                    while ((bytesRead = fsFrom.Read(buffer, 0, buffer.Length)) > 0)
                     {
-                        fs.Write(buffer, 0, iternNo);
+                        fs.Write(buffer, 0, bytesRead);
 
                         // Pause after each 10 MB block, SleepCopy milliseconds long.
                         Thread.Sleep(SleepCopy);
@@ -199,15 +199,14 @@ namespace refSql.FileCls
                 if (fileLength == 0) new FileStream(pathFile, FileMode.CreateNew, FileAccess.Write).Close();
 
                 long countBytes = 0;
-                // Progress example: after 30 MB of a 120 MB file, d is 25, so PCent becomes "25%".
+                // Progress example: after 30 MB of a 120 MB file, percent is 25, so PCent becomes "25%".
                 while ((CurrentBlockSize = fsFrom.Read(buffer, 0, buffer.Length)) > 0 )
                 {
                     countBytes += CurrentBlockSize;
                     FileSizeCopiedMb =Units.GetFileSize(countBytes) ;
-                    var d = countBytes * 100d / fileLength;
-                    var pCent = Convert.ToInt32(d) + "%";
-                    PCent = pCent;
-                    PerCentInt =Convert.ToInt32(d);
+                    var percent = countBytes * 100d / fileLength;
+                    PCent = Convert.ToInt32(percent) + "%";
+                    PerCentInt =Convert.ToInt32(percent);
 
                     // IternNo starts at -1, so the first block increments it to 0 and SaveByte
                     // opens the target.
@@ -269,7 +268,7 @@ namespace refSql.FileCls
                         var fileSize = fsFrom.Length;
                         // Creation and write times are sent only with the block that reaches 100%,
                         // which is also the last block.
-                        response.PerCentInt = Convert.ToInt32(((double) ((startIndex + bytesRead)) / (double) fileSize) * 100);
+                        response.PerCentInt = Convert.ToInt32((double)(startIndex + bytesRead) / fileSize * 100);
 
                         if (response.PerCentInt == 100)
                         {

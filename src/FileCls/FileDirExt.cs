@@ -75,12 +75,12 @@ namespace refSql.FileCls {
       if (!Directory.Exists(path)) { v.Err = "!Directory.Exists(path) : " + path; return v; }
       v.LastWriteTime = Directory.GetLastWriteTime(path);
 
-      var ti = GetDirLength(path);
+      var resLength = GetDirLength(path);
       // On a size error a fresh object is returned, so Path and LastWriteTime already read are
       // dropped.
-      if (ti.Err.IsNullOrEmptyFalse()) { return new DirInfoExt() { Err = ti.Err }; }
+      if (resLength.Err.IsNullOrEmptyFalse()) { return new DirInfoExt() { Err = resLength.Err }; }
 
-      var db = ti.Ti;
+      var db = resLength.Ti;
       v.DirLength = db.Length;
       v.FileCount = db.FileCount;
 
@@ -99,9 +99,9 @@ namespace refSql.FileCls {
         try {
           // Counts files in all subdirectories; one unreadable subfolder makes the whole call fail
           // with its message.
-          var ls = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).ToList();
-          db.FileCount += ls.Count;
-          foreach (var file in ls) {
+          var listFile = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).ToList();
+          db.FileCount += listFile.Count;
+          foreach (var file in listFile) {
             db.Length += new FileInfo(file).Length;
           }
         } catch (Exception ex) {
@@ -116,13 +116,13 @@ namespace refSql.FileCls {
     /// </summary>
     public static List<FileDirEmptyData> GetListFileDirEmptyData(string folderFrom, List<string> listExcluded) {
       var ls = new List<FileDirEmptyData>();
-      var ls2 = GetListDirEmpty(folderFrom, listExcluded);
-      foreach (var v in ls2) {
-        var v2 = GetDirExtInfo(v);
+      var listDirEmpty = GetListDirEmpty(folderFrom, listExcluded);
+      foreach (var v in listDirEmpty) {
+        var dirInfo = GetDirExtInfo(v);
         ls.Add(new FileDirEmptyData() {
           Path = v,
-          CreationTime = v2.CreationTime,
-          LastWriteTime = v2.LastWriteTime,
+          CreationTime = dirInfo.CreationTime,
+          LastWriteTime = dirInfo.LastWriteTime,
 
         });
       }

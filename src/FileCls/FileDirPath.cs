@@ -192,23 +192,23 @@ namespace refSql.FileCls {
       foreach (var v in listPathFile) {
         // Appending a dummy segment to each side makes IsInsideUp compare the whole paths instead
         // of their parents.
-        var aaa = IsInsideUp(v + "\\aaa", pathFileUp + "\\bbb");
-        if (aaa) return true;
+        var isInside = IsInsideUp(v + "\\aaa", pathFileUp + "\\bbb");
+        if (isInside) return true;
       }
       return false;
     }
     public static bool IsInsideUp(List<string> listPathFile, string pathFileUp) {
       foreach (var v in listPathFile) {
-        var aaa = IsInsideUp(v, pathFileUp);
-        if (aaa) return true;
+        var isInside = IsInsideUp(v, pathFileUp);
+        if (isInside) return true;
       }
       return false;
     }
     public static string GetRoot(string path) {
       if (path.IsNullOrEmpty()) return "";
-      var getIndexIfP2 = path.AllIndexesOf("\\").ToList();
-      if (getIndexIfP2.Count > 0) {
-        var s = path.Substring(0, getIndexIfP2[0]);
+      var listIndex = path.AllIndexesOf("\\").ToList();
+      if (listIndex.Count > 0) {
+        var s = path.Substring(0, listIndex[0]);
         return s;
       } else return "";
     }
@@ -218,12 +218,12 @@ namespace refSql.FileCls {
     /// </summary>
     public static bool IsInsideUp(string pathFile1, string pathFileUp) {
       if (pathFile1 == pathFileUp) return false;
-      var dirTempList2 = FileDirPath.GetListDir(pathFile1);
-      if (dirTempList2.Count < 2) return true;
+      var dirList = FileDirPath.GetListDir(pathFile1);
+      if (dirList.Count < 2) return true;
       var mainDirList = FileDirPath.GetListDir(pathFileUp);
       if (mainDirList.Count < 2) return true;
-      if (dirTempList2.Count < mainDirList.Count) return false;
-      var ls1 = dirTempList2.GetRange(0, dirTempList2.Count - 1);
+      if (dirList.Count < mainDirList.Count) return false;
+      var ls1 = dirList.GetRange(0, dirList.Count - 1);
       var ls2 = mainDirList.GetRange(0, mainDirList.Count - 1);
 
       var lCount = 0;
@@ -259,10 +259,7 @@ namespace refSql.FileCls {
       if (Parsing.IsUrl(pathFile)) return pathFile;
       var ls = GetListDir(pathFile);
       if (ls.Count < 2) return "";
-      var ls2 = new List<string>();
-      var ls3 = ls.GetRange(0, ls.Count - 1);
-      ls2.AddRange(ls3);
-      var st = string.Join(Sep, ls2);
+      var st = string.Join(Sep, ls.GetRange(0, ls.Count - 1));
       return st == "" ? Sep : st;
     }
     public static List<string> GetListFileFromDir(string pathDir, List<string> listFile) {

@@ -91,18 +91,18 @@ namespace refSql.FileCls {
     /// reflection.
     /// </summary>
     public static FileInfoExt GetFileInfoExt<T>(string path, StackFrame sf, T t, string Err = "Err") {
-      var fex = GetFileInfoExt(path, sf);
+      var infoExt = GetFileInfoExt(path, sf);
 
-      if (fex.IsErr) {
-        var prsT = typeof(T).GetProperties();
-        foreach (var pr in prsT) {
-          if (pr.PropertyType == typeof(string) && pr.Name == Err) {
-            pr.SetValue(t, fex.Err);
+      if (infoExt.IsErr) {
+        var props = typeof(T).GetProperties();
+        foreach (var prop in props) {
+          if (prop.PropertyType == typeof(string) && prop.Name == Err) {
+            prop.SetValue(t, infoExt.Err);
           }
         }
       }
 
-      return fex;
+      return infoExt;
     }
     /// <summary>
     /// Stops at the first failing path and returns only the entries read before it.

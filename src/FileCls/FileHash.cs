@@ -25,9 +25,8 @@ namespace refSql.FileCls
             // The hash covers only the modification ticks and the length, so a change that keeps
             // both leaves the result the same. Example: ticks 636000000000000000 and length 42
             // hash the text "63600000000000000042".
-            string tx = res.Ticks + res.FileLength.ToString();
-            string h = GetHashMd5FromInput(tx);
-            return h;
+            string text = res.Ticks + res.FileLength.ToString();
+            return GetHashMd5FromInput(text);
         }
 
         /// <summary>
@@ -83,11 +82,10 @@ namespace refSql.FileCls
                     builder.Append(pathRelative);
                     builder.Append(hashName);
                 }
-                string sTot = builder.ToString();
-                if (!string.IsNullOrEmpty(sTot))
+                string textAll = builder.ToString();
+                if (!string.IsNullOrEmpty(textAll))
                 {
-                    string h = GetHashMd5FromInput(sTot);
-                    return h;
+                    return GetHashMd5FromInput(textAll);
                 }
             }
             catch (Exception exception)

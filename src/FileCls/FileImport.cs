@@ -84,11 +84,11 @@ namespace refSql.FileCls
         public static List<string> GetListFrom(string file, int lineCount)
         {
             if (!File.Exists(file)) return new List<string>();
-            List<string> list = ReadFrom0(file, lineCount, Encoding.UTF8).ToList();
+            List<string> list = ReadFirstLines(file, lineCount, Encoding.UTF8).ToList();
             return list;
         }
 
-        private static IEnumerable<string> ReadFrom0(string file, int lineCount, Encoding encoding)
+        private static IEnumerable<string> ReadFirstLines(string file, int lineCount, Encoding encoding)
         {
             //with pattern Enumerable
             string line;
@@ -100,8 +100,8 @@ namespace refSql.FileCls
                 // and a negative value reads none.
                 while ((line = reader.ReadLine()) != null && (lineCount == 0 || lineCount > 0 && k < lineCount))
                 {
-                    string lc = line;  k++;
-                    yield return lc;
+                    k++;
+                    yield return line;
                 }
             }
         }
@@ -132,8 +132,7 @@ namespace refSql.FileCls
             {
                 while ((line = reader.ReadLine()) != null)
                 {
-                    string c = line;
-                    yield return c;
+                    yield return line;
                 }
             }
         }

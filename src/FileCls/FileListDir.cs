@@ -23,11 +23,11 @@ namespace refSql.FileCls
                return new List<string>();
            }
 
-           var so = isTopOnly ? SearchOption.TopDirectoryOnly : SearchOption.AllDirectories;
+           var searchOption = isTopOnly ? SearchOption.TopDirectoryOnly : SearchOption.AllDirectories;
 
            try
            {
-               var files = Directory.GetFiles(str, pattern, so);
+               var files = Directory.GetFiles(str, pattern, searchOption);
               return files.ToList();
                
            }
@@ -54,7 +54,7 @@ namespace refSql.FileCls
            try
            {
                listDir= Directory.GetDirectories(path).ToList();
-               var listForOtherDires = new List<string>();
+               var listDirIncluded = new List<string>();
 
                foreach (var dir in listDir)
                {
@@ -62,12 +62,12 @@ namespace refSql.FileCls
                    var  s= listDirExcluded.FirstOrDefault(x => dir.ContainsIgnoreCase(x));
                    if (s == null)
                    {
-                       listForOtherDires.Add(dir);
+                       listDirIncluded.Add(dir);
                    }
                }
 
               
-               foreach (var d in listForOtherDires)
+               foreach (var d in listDirIncluded)
                {
                    // Only the top-level subfolders are filtered; an excluded name deeper down is
                    // caught only by the key filter below.

@@ -138,7 +138,7 @@ namespace refSql.FileCls
                 string dir = Path.GetDirectoryName(_filePath);
                 if (dir != null && !Directory.Exists(dir))
                 {
-                    DirectoryInfo dI = Directory.CreateDirectory(dir);
+                    Directory.CreateDirectory(dir);
                 }
                 FileStream fs = File.Create(_filePath);
                 fs.Close();
