@@ -10,9 +10,9 @@ namespace refSql.SqlGenCls
     public class DbData
     {
         string _CmdCatInit;
-        List<SysObj> _lSysObj;
-        List<COLUMNS> _lCOLUMNS;
-        List<SysObj> _lListTableSysObj;
+        List<SysObj> _ListSysObj;
+        List<COLUMNS> _ListCOLUMNS;
+        List<SysObj> _ListTableSysObj;
         List<SysObj> _ListKeyObj;
         List<SysObj> _ListDefObj;
         List<IndexDef> _ListIndexDef;
@@ -24,9 +24,9 @@ namespace refSql.SqlGenCls
             Reflecting.ConstructorInitValWeb(this);
         }
         public string CmdCatInit { get => _CmdCatInit; set => _CmdCatInit = value; }
-        public List<SysObj> ListSysObj { get { return _lSysObj; } set { _lSysObj = value; } }
-        public List<COLUMNS> ListCOLUMNS { get { return _lCOLUMNS; } set { _lCOLUMNS = value; } }
-        public List<SysObj> ListTableSysObj { get { return _lListTableSysObj; } set { _lListTableSysObj = value; } }
+        public List<SysObj> ListSysObj { get { return _ListSysObj; } set { _ListSysObj = value; } }
+        public List<COLUMNS> ListCOLUMNS { get { return _ListCOLUMNS; } set { _ListCOLUMNS = value; } }
+        public List<SysObj> ListTableSysObj { get { return _ListTableSysObj; } set { _ListTableSysObj = value; } }
         public List<SysObj> ListKeyObj { get { return _ListKeyObj; } set { _ListKeyObj = value; } }
         public List<SysObj> ListDefObj { get { return _ListDefObj; } set { _ListDefObj = value; } }
         public List<IndexDef> ListIndexDef { get { return _ListIndexDef; } set { _ListIndexDef = value; } }

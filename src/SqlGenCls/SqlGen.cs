@@ -10,31 +10,31 @@ namespace refSql.SqlGenCls
         /// <returns></returns>
         public static SqlGenUPdateRes Update(string connStrFrom, string connStrTo)
         {
-            var z = new SqlGenUPdateRes();
+            var res = new SqlGenUPdateRes();
 
             // Capped at 100 passes; reaching the cap sets IsNotDone so the caller knows
             // differences may remain.
-            while (z.IterCount < 100)
+            while (res.IterCount < 100)
             {
-                SqlGenDataRes re = GetSqlGenDataRes(connStrFrom, connStrTo, true);
-                if (re.Err.IsNullOrEmptyFalse())
+                SqlGenDataRes dataRes = GetSqlGenDataRes(connStrFrom, connStrTo, true);
+                if (dataRes.Err.IsNullOrEmptyFalse())
                 {
-                    z.Err = re.Err;
-                    return z;
+                    res.Err = dataRes.Err;
+                    return res;
                 }
                 // Items flagged IsDel, and items with no command, are skipped; when only those
                 // remain the loop ends without error.
-                var a1 = re.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false && x.ListCmd.Count > 0);
+                var sqlGenRes = dataRes.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false && x.ListCmd.Count > 0);
 
-                if (a1 == null) return z;
-                z.Err = Update(a1, connStrTo);
-                if (z.Err.IsNullOrEmptyFalse()) return z;
-                z.IterCount++;
+                if (sqlGenRes == null) return res;
+                res.Err = Update(sqlGenRes, connStrTo);
+                if (res.Err.IsNullOrEmptyFalse()) return res;
+                res.IterCount++;
 
                 System.Threading.Thread.Sleep(5);
             }
-            z.IsNotDone = true;
-            return z;
+            res.IsNotDone = true;
+            return res;
         }
 
         /// <summary>
@@ -43,72 +43,72 @@ namespace refSql.SqlGenCls
         /// <returns></returns>
         public static SqlGenUPdateRes UpdateOne(string connStrFrom, string connStrTo)
         {
-            var z = new SqlGenUPdateRes();
+            var res = new SqlGenUPdateRes();
 
-            SqlGenDataRes re = GetSqlGenDataRes(connStrFrom, connStrTo, true);
-            if (re.Err.IsNullOrEmptyFalse())
+            SqlGenDataRes dataRes = GetSqlGenDataRes(connStrFrom, connStrTo, true);
+            if (dataRes.Err.IsNullOrEmptyFalse())
             {
-                z.Err = re.Err;
-                return z;
+                res.Err = dataRes.Err;
+                return res;
             }
 
-            var a1 = re.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false && x.ListCmd.Count > 0);
+            var sqlGenRes = dataRes.ListSqlGenRes.FirstOrDefault(x => x.IsDel == false && x.ListCmd.Count > 0);
 
-            if (a1 == null) return z;
-            z.Err = Update(a1, connStrTo);
-            if (z.Err.IsNullOrEmptyFalse()) return z;
-            return z;
+            if (sqlGenRes == null) return res;
+            res.Err = Update(sqlGenRes, connStrTo);
+            if (res.Err.IsNullOrEmptyFalse()) return res;
+            return res;
         }
 
         /// <summary>
         /// Commands are batched until a "GO" entry and then run as one batch, since GO is a client
         /// separator and not T-SQL.
         /// </summary>
-        private static string Update(SqlGenRes fd, string connStrTo)
+        private static string Update(SqlGenRes sqlGenRes, string connStrTo)
         {
-            if (fd == null) return "";
-            string e1 = "";
-            if (fd.ListCmd.Count > 0)
+            if (sqlGenRes == null) return "";
+            string err = "";
+            if (sqlGenRes.ListCmd.Count > 0)
             {
-                var s1 = "";
+                var batch = "";
 
                 // Multi command
-                if (fd.ListCmd.Count > 1)
+                if (sqlGenRes.ListCmd.Count > 1)
                 {
-                    foreach (var s2 in fd.ListCmd)
+                    foreach (var cmd in sqlGenRes.ListCmd)
                     {
                         // The first command of a batch is taken as-is with no leading line break;
                         // a "GO" arriving while the batch is empty is appended as text.
-                        if (s1.IsNullOrEmptyFalse())
+                        if (batch.IsNullOrEmptyFalse())
                         {
-                            if (s2 == "GO")
+                            if (cmd == "GO")
                             {
-                                e1 = SqlGenData.ExeCmd(connStrTo, s1, fd.IsMaster);
-                                if (e1.IsNullOrEmptyFalse()) return e1;
-                                s1 = "";
+                                err = SqlGenData.ExeCmd(connStrTo, batch, sqlGenRes.IsMaster);
+                                if (err.IsNullOrEmptyFalse()) return err;
+                                batch = "";
                             }
                             else
                             {
-                                s1 = s1 + "\r\n";
-                                s1 = s1 + s2;
+                                batch = batch + "\r\n";
+                                batch = batch + cmd;
                             }
                         }
                         else
                         {
-                            s1 = s1 + s2;
+                            batch = batch + cmd;
                         }
                     }
                     // A batch left after the last "GO" runs as well.
-                    if (s1.IsNullOrEmptyFalse())
+                    if (batch.IsNullOrEmptyFalse())
                     {
-                        e1 = SqlGenData.ExeCmd(connStrTo, s1, fd.IsMaster);
-                        if (e1.IsNullOrEmptyFalse()) return e1;
+                        err = SqlGenData.ExeCmd(connStrTo, batch, sqlGenRes.IsMaster);
+                        if (err.IsNullOrEmptyFalse()) return err;
                     }
                 }
-                else if (fd.ListCmd.Count == 1)
+                else if (sqlGenRes.ListCmd.Count == 1)
                 {
-                    e1 = SqlGenData.ExeCmd(connStrTo, fd.ListCmd[0], fd.IsMaster);
-                    if (e1.IsNullOrEmptyFalse()) return e1;
+                    err = SqlGenData.ExeCmd(connStrTo, sqlGenRes.ListCmd[0], sqlGenRes.IsMaster);
+                    if (err.IsNullOrEmptyFalse()) return err;
                 }
             }
 
@@ -121,19 +121,19 @@ namespace refSql.SqlGenCls
         /// </summary>
         public static SqlGenDataRes GetSqlGenDataRes(string connStrFrom, string connStrTo, bool isCatInitCheckTo)
         {
-            DbData gDbDataFrom = SqlGenData.GetDbDataComparison(connStrFrom, false);
-            if (gDbDataFrom.Err.IsNullOrEmptyFalse()) return new SqlGenDataRes { Err = gDbDataFrom.Err };
-            DbData gDbDataTo = SqlGenData.GetDbDataComparison(connStrTo, isCatInitCheckTo);
-            if (gDbDataTo.Err.IsNullOrEmptyFalse()) return new SqlGenDataRes { Err = gDbDataTo.Err };
+            DbData dbDataFrom = SqlGenData.GetDbDataComparison(connStrFrom, false);
+            if (dbDataFrom.Err.IsNullOrEmptyFalse()) return new SqlGenDataRes { Err = dbDataFrom.Err };
+            DbData dbDataTo = SqlGenData.GetDbDataComparison(connStrTo, isCatInitCheckTo);
+            if (dbDataTo.Err.IsNullOrEmptyFalse()) return new SqlGenDataRes { Err = dbDataTo.Err };
 
-            if (isCatInitCheckTo && gDbDataTo.CmdCatInit.IsNullOrEmptyFalse())
+            if (isCatInitCheckTo && dbDataTo.CmdCatInit.IsNullOrEmptyFalse())
             {
-                var a1 = new System.Collections.Generic.List<SqlGenRes>();
-                a1.Add(new SqlGenRes
+                var listCatInit = new System.Collections.Generic.List<SqlGenRes>();
+                listCatInit.Add(new SqlGenRes
                 {
                     ListCmd = new System.Collections.Generic.List<string>
                     {
-                        gDbDataTo.CmdCatInit
+                        dbDataTo.CmdCatInit
                     },
                     ListInfo = new System.Collections.Generic.List<string>
                     {
@@ -143,34 +143,30 @@ namespace refSql.SqlGenCls
                 });
                 return new SqlGenDataRes
                 {
-                    ListSqlGenRes = a1,
-                    DbDataFrom = gDbDataFrom,
-                    DbDataTo = gDbDataTo
+                    ListSqlGenRes = listCatInit,
+                    DbDataFrom = dbDataFrom,
+                    DbDataTo = dbDataTo
                 };
             }
 
-            var b1 = new System.Collections.Generic.List<SqlGenRes>();
+            var listSqlGenRes = new System.Collections.Generic.List<SqlGenRes>();
 
             // Index drops come first so later column changes are not blocked by indexes on those
             // columns; new indexes are added last, after columns and views exist.
-            System.Collections.Generic.List<SqlGenRes> listSqlGenRes2 = SqlGenIndex.GetListSqlGenResDel(gDbDataFrom, gDbDataTo);
-            b1.AddRange(listSqlGenRes2);
+            listSqlGenRes.AddRange(SqlGenIndex.GetListSqlGenResDel(dbDataFrom, dbDataTo));
 
-            System.Collections.Generic.List<SqlGenRes> listSqlGenRes1 = SqlGenColumn.GetListSqlGenRes(gDbDataFrom, gDbDataTo);
-            b1.AddRange(listSqlGenRes1);
+            listSqlGenRes.AddRange(SqlGenColumn.GetListSqlGenRes(dbDataFrom, dbDataTo));
 
-            System.Collections.Generic.List<SqlGenRes> listSqlGenRes3 = SqlGenView.GetListSqlGenRes(gDbDataFrom, gDbDataTo);
-            b1.AddRange(listSqlGenRes3);
+            listSqlGenRes.AddRange(SqlGenView.GetListSqlGenRes(dbDataFrom, dbDataTo));
 
-            System.Collections.Generic.List<SqlGenRes> listSqlGenRes4 = SqlGenIndex.GetListSqlGenRes(gDbDataFrom, gDbDataTo);
-            b1.AddRange(listSqlGenRes4);
+            listSqlGenRes.AddRange(SqlGenIndex.GetListSqlGenRes(dbDataFrom, dbDataTo));
 
             return new SqlGenDataRes
             {
-                ListSqlGenRes = b1,
+                ListSqlGenRes = listSqlGenRes,
 
-                DbDataFrom = gDbDataFrom,
-                DbDataTo = gDbDataTo
+                DbDataFrom = dbDataFrom,
+                DbDataTo = dbDataTo
             };
         }
     }

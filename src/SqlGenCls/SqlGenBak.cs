@@ -14,9 +14,9 @@ namespace refSql.SqlGenCls
         {
             var sqlSelect = new SqlMod.SqlSelect(connStr);
 
-            PathErr re1 = GetPathFileBackUp(connStr, "bak");
-            if (re1.Err.IsNullOrEmptyFalse()) return new SqlGenBakRes { Err = re1.Err };
-            string pathFileBackup = re1.Path;
+            PathErr pathErr = GetPathFileBackUp(connStr, "bak");
+            if (pathErr.Err.IsNullOrEmptyFalse()) return new SqlGenBakRes { Err = pathErr.Err };
+            string pathFileBackup = pathErr.Path;
 
             sqlSelect.BackupDb(pathFileBackup);
             if (!string.IsNullOrEmpty(sqlSelect.ErrorStr))
@@ -24,10 +24,10 @@ namespace refSql.SqlGenCls
                 return new SqlGenBakRes { Err = sqlSelect.ErrorStr };
             }
 
-            string len1 = ExtMet.GetFileLength(sqlSelect.PathFileTo).ToSize();
+            string size = ExtMet.GetFileLength(sqlSelect.PathFileTo).ToSize();
             return new SqlGenBakRes
                    {
-                       Info = sqlSelect.PathFileTo + " | Size: " + len1
+                       Info = sqlSelect.PathFileTo + " | Size: " + size
                    };
         }
 
@@ -37,20 +37,20 @@ namespace refSql.SqlGenCls
         /// </summary>
         public static PathErr GetPathFileBackUp(string connStr, string ext)
         {
-            string sdbname = "";
-            string sFilename = "";
-            System.Collections.Generic.List<string> listZ;
+            string dbName = "";
+            string instanceName = "";
+            System.Collections.Generic.List<string> listPart;
 
             try
             {
-                listZ = connStr.Split(';').ToList();
+                listPart = connStr.Split(';').ToList();
                 // Takes everything after the first "=" of the second segment.
-                sdbname = listZ[1].Substring(listZ[1].AllIndexesOf("=").ToList()[0] + 1,
-                    listZ[1].Length - listZ[1].AllIndexesOf("=").ToList()[0] - 1);
-                sdbname = sdbname.Replace("\\", "");
-                sFilename = listZ[0].Substring(listZ[0].AllIndexesOf(@"\").ToList()[0] + 1,
-                    listZ[0].Length - listZ[0].AllIndexesOf(@"\").ToList()[0] - 1);
-                sFilename = sFilename.Replace("\\", "");
+                dbName = listPart[1].Substring(listPart[1].AllIndexesOf("=").ToList()[0] + 1,
+                    listPart[1].Length - listPart[1].AllIndexesOf("=").ToList()[0] - 1);
+                dbName = dbName.Replace("\\", "");
+                instanceName = listPart[0].Substring(listPart[0].AllIndexesOf(@"\").ToList()[0] + 1,
+                    listPart[0].Length - listPart[0].AllIndexesOf(@"\").ToList()[0] - 1);
+                instanceName = instanceName.Replace("\\", "");
             }
             catch (Exception ex)
             {
@@ -59,9 +59,8 @@ namespace refSql.SqlGenCls
 
             // Yields "instance_database.ext", then a date is added to the name; GetFullPath makes
             // it relative to the process current directory.
-            string fileName = $@"{sFilename}_{sdbname}.{ext}";
-            string z1 = fileName.ToFileNameDate();
-            string pathDirFile = System.IO.Path.GetFullPath(z1);
+            string fileName = $@"{instanceName}_{dbName}.{ext}";
+            string pathDirFile = System.IO.Path.GetFullPath(fileName.ToFileNameDate());
             return new PathErr { Path = pathDirFile };
         }
 

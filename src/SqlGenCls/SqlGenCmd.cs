@@ -11,9 +11,8 @@ namespace refSql.SqlGenCls
         /// </summary>
         public static System.Collections.Generic.List<string> GetListColumnPrimaryKey(DbData dbData, string tableName)
         {
-            System.Collections.Generic.List<IndexDef> z1 = dbData.ListIndexDefAll.Where(x => x.is_primary_key).ToList();
-            System.Collections.Generic.List<string> z2 = z1.Where(x => x.TableName.ToLower() == tableName.ToLower()).Select(x => x.ColumnName).ToList();
-            return z2;
+            System.Collections.Generic.List<IndexDef> listPrimaryKey = dbData.ListIndexDefAll.Where(x => x.is_primary_key).ToList();
+            return listPrimaryKey.Where(x => x.TableName.ToLower() == tableName.ToLower()).Select(x => x.ColumnName).ToList();
         }
 
         /// <summary>
@@ -57,11 +56,11 @@ namespace refSql.SqlGenCls
 
         public static System.Collections.Generic.List<string> GetListDropProcedure(string catalog, string procName)
         {
-            var a1 = new System.Collections.Generic.List<string>();
+            var listCmd = new System.Collections.Generic.List<string>();
 
-            string s1 = string.Format("DROP PROCEDURE {0}", procName);
-            a1.Add(s1);
-            return a1;
+            string cmd = string.Format("DROP PROCEDURE {0}", procName);
+            listCmd.Add(cmd);
+            return listCmd;
         }
 
         public static System.Collections.Generic.List<string> GetListDropTable(string catalog, string schema, string tableName)
@@ -70,12 +69,12 @@ namespace refSql.SqlGenCls
         }
 
 
-        private static string GetColumnTypeCmd(System.Collections.Generic.List<COLUMNS> listCoumns)
+        private static string GetColumnTypeCmd(System.Collections.Generic.List<COLUMNS> listColumns)
         {
             string s1 = "";
 
 
-            foreach (COLUMNS c in listCoumns)
+            foreach (COLUMNS c in listColumns)
             {
                 if (s1.IsNullOrEmptyFalse()) s1 += ", ";
 
@@ -114,16 +113,16 @@ namespace refSql.SqlGenCls
 
         private static string GetCmdDropTable(string catalog, string schema, string tableName)
         {
-            string gCommandText = string.Format("DROP TABLE [{0}].[{1}].[{2}] ", catalog, schema, tableName);
-            return gCommandText;
+            string commandText = string.Format("DROP TABLE [{0}].[{1}].[{2}] ", catalog, schema, tableName);
+            return commandText;
         }
 
 
         public static string GetCmdAlterTableAlterColumn(COLUMNS c, string catalog)
         {
-            string gCommandText = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
-            SetColumnDataType(ref gCommandText, c, false);
-            return gCommandText;
+            string commandText = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
+            SetColumnDataType(ref commandText, c, false);
+            return commandText;
         }
 
         public static System.Collections.Generic.List<string> GetListDropPrimaryKeyCmd(string catalog, string schema, TableColumnKey t,
@@ -131,20 +130,20 @@ namespace refSql.SqlGenCls
         {
             if (listName.Count == 0) return new System.Collections.Generic.List<string>();
 
-            var z1 = new System.Collections.Generic.List<string>();
+            var listCmd = new System.Collections.Generic.List<string>();
             foreach (string s in listName)
             {
                 string tableName = string.Format("[{0}].[{1}].[{2}]", catalog, schema, t.TableName);
-                string z2 = string.Format("ALTER TABLE {0} DROP CONSTRAINT {1};", tableName, s);
-                z1.Add(z2);
+                string cmd = string.Format("ALTER TABLE {0} DROP CONSTRAINT {1};", tableName, s);
+                listCmd.Add(cmd);
             }
 
-            return z1;
+            return listCmd;
         }
 
         public static System.Collections.Generic.List<string> GetListPrimaryKeyCmd(string catalog, string schema, TableColumnKey t)
         {
-            var z1 = new System.Collections.Generic.List<string>();
+            var listCmd = new System.Collections.Generic.List<string>();
             if (t.ListIndexDef.Count == 0) return new System.Collections.Generic.List<string>();
 
             string indKey = string.Join(", ", t.ListIndexDef.Select(x => "[" + x.ColumnName + "]").ToList());
@@ -152,9 +151,9 @@ namespace refSql.SqlGenCls
             // share it.
             string name = t.ListIndexDef[0].name;
             string tableName = string.Format("[{0}].[{1}].[{2}]", catalog, schema, t.TableName);
-            string z2 = string.Format("ALTER TABLE {0} ADD CONSTRAINT [{1}] PRIMARY KEY ({2});", tableName, name, indKey);
-            z1.Add(z2);
-            return z1;
+            string cmd = string.Format("ALTER TABLE {0} ADD CONSTRAINT [{1}] PRIMARY KEY ({2});", tableName, name, indKey);
+            listCmd.Add(cmd);
+            return listCmd;
         }
 
 
@@ -165,10 +164,10 @@ namespace refSql.SqlGenCls
         /// </summary>
         public static System.Collections.Generic.List<string> GetCmdAlterTableAddColumn(COLUMNS c, string catalog, bool isNotNull = false)
         {
-            string s1 = GetCmdAlterTable(c, catalog, "ADD");
-            var z2 = GetListColumnDataType(s1, c, isNotNull, catalog);
-            z2.Add("GO");
-            return z2;
+            string cmdAdd = GetCmdAlterTable(c, catalog, "ADD");
+            var listCmd = GetListColumnDataType(cmdAdd, c, isNotNull, catalog);
+            listCmd.Add("GO");
+            return listCmd;
         }
 
         private static string GetNvarCharType(COLUMNS c)
@@ -203,7 +202,7 @@ namespace refSql.SqlGenCls
 
         private static System.Collections.Generic.List<string> GetListColumnDataType(string s, COLUMNS c, bool isNotNull, string catalog)
         {
-            var z1 = new System.Collections.Generic.List<string>();
+            var listCmd = new System.Collections.Generic.List<string>();
 
             s += GetType(c);
             // A NOT NULL column cannot be added to a table with rows, so for these types it is
@@ -213,17 +212,17 @@ namespace refSql.SqlGenCls
             {
                 if (c.DATA_TYPE == "nvarchar")
                 {
-                    string z2 = s + " NULL";
-                    z1.Add(z2);
-                    z1.Add("GO");
-                    string z3 = GetCmdUpdateTable(c, catalog, "SET", "");
-                    z1.Add(z3);
-                    z1.Add("GO");
-                    string z4 = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
-                    z4 += GetNvarCharType(c);
-                    z4 += " NOT NULL";
-                    z1.Add(z4);
-                    return z1;
+                    string cmdAdd = s + " NULL";
+                    listCmd.Add(cmdAdd);
+                    listCmd.Add("GO");
+                    string cmdUpdate = GetCmdUpdateTable(c, catalog, "SET", "");
+                    listCmd.Add(cmdUpdate);
+                    listCmd.Add("GO");
+                    string cmdAlter = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
+                    cmdAlter += GetNvarCharType(c);
+                    cmdAlter += " NOT NULL";
+                    listCmd.Add(cmdAlter);
+                    return listCmd;
                 }
                 else if (c.DATA_TYPE == "int")
                 {
@@ -231,65 +230,65 @@ namespace refSql.SqlGenCls
                     {
                         // An identity column fills itself, so it can be added as NOT NULL in one
                         // step.
-                        string z2 = s + " IDENTITY(1,1) NOT NULL";
-                        z1.Add(z2);
-                        return z1;
+                        string cmdAddIdentity = s + " IDENTITY(1,1) NOT NULL";
+                        listCmd.Add(cmdAddIdentity);
+                        return listCmd;
                     }
 
-                    string z2_2 = s + " NULL";
-                    z1.Add(z2_2);
-                    z1.Add("GO");
+                    string cmdAdd = s + " NULL";
+                    listCmd.Add(cmdAdd);
+                    listCmd.Add("GO");
                     // The value goes in quotes; SQL Server converts '0' to int or bit implicitly.
-                    string z3 = GetCmdUpdateTable(c, catalog, "SET", "0");
-                    z1.Add(z3);
-                    z1.Add("GO");
-                    string z4 = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
-                    z4 += " int";
-                    z4 += " NOT NULL";
-                    z1.Add(z4);
-                    return z1;
+                    string cmdUpdate = GetCmdUpdateTable(c, catalog, "SET", "0");
+                    listCmd.Add(cmdUpdate);
+                    listCmd.Add("GO");
+                    string cmdAlter = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
+                    cmdAlter += " int";
+                    cmdAlter += " NOT NULL";
+                    listCmd.Add(cmdAlter);
+                    return listCmd;
                 }
                 else if (c.DATA_TYPE == "bit")
                 {
-                    string z2 = s + " NULL";
-                    z1.Add(z2);
-                    z1.Add("GO");
-                    string z3 = GetCmdUpdateTable(c, catalog, "SET", "0");
-                    z1.Add(z3);
-                    z1.Add("GO");
-                    string z4 = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
-                    z4 += " " + c.DATA_TYPE;
-                    z4 += " NOT NULL";
-                    z1.Add(z4);
-                    return z1;
+                    string cmdAdd = s + " NULL";
+                    listCmd.Add(cmdAdd);
+                    listCmd.Add("GO");
+                    string cmdUpdate = GetCmdUpdateTable(c, catalog, "SET", "0");
+                    listCmd.Add(cmdUpdate);
+                    listCmd.Add("GO");
+                    string cmdAlter = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
+                    cmdAlter += " " + c.DATA_TYPE;
+                    cmdAlter += " NOT NULL";
+                    listCmd.Add(cmdAlter);
+                    return listCmd;
                 }
                 else if (c.DATA_TYPE == "uniqueidentifier")
                 {
-                    string z2 = s + " NULL";
-                    z1.Add(z2);
-                    z1.Add("GO");
-                    string z3 = GetCmdUpdateTable(c, catalog, "SET", Guid.Empty.ToString());
-                    z1.Add(z3);
-                    z1.Add("GO");
-                    string z4 = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
-                    z4 += " " + c.DATA_TYPE;
-                    z4 += " NOT NULL";
-                    z1.Add(z4);
-                    return z1;
+                    string cmdAdd = s + " NULL";
+                    listCmd.Add(cmdAdd);
+                    listCmd.Add("GO");
+                    string cmdUpdate = GetCmdUpdateTable(c, catalog, "SET", Guid.Empty.ToString());
+                    listCmd.Add(cmdUpdate);
+                    listCmd.Add("GO");
+                    string cmdAlter = GetCmdAlterTable(c, catalog, "ALTER COLUMN");
+                    cmdAlter += " " + c.DATA_TYPE;
+                    cmdAlter += " NOT NULL";
+                    listCmd.Add(cmdAlter);
+                    return listCmd;
                 }
                 // Other NOT NULL types are filled the same way: '' reads as the zero of dates,
                 // times and text, '0' as that of numbers.
                 string zero = c.DATA_TYPE.Contains("date") || c.DATA_TYPE.Contains("time") || c.DATA_TYPE.Contains("char") || c.DATA_TYPE.Contains("text") ? "" : "0";
-                z1.Add(s + " NULL");
-                z1.Add("GO");
-                z1.Add(GetCmdUpdateTable(c, catalog, "SET", zero));
-                z1.Add("GO");
-                z1.Add(GetCmdAlterTable(c, catalog, "ALTER COLUMN") + GetType(c) + " NOT NULL");
-                return z1;
+                listCmd.Add(s + " NULL");
+                listCmd.Add("GO");
+                listCmd.Add(GetCmdUpdateTable(c, catalog, "SET", zero));
+                listCmd.Add("GO");
+                listCmd.Add(GetCmdAlterTable(c, catalog, "ALTER COLUMN") + GetType(c) + " NOT NULL");
+                return listCmd;
             }
             s += "  NULL";
-            z1.Add(s);
-            return z1;
+            listCmd.Add(s);
+            return listCmd;
         }
 
         private static void SetColumnDataType(ref string s, COLUMNS c, bool isNotNull)
@@ -318,20 +317,20 @@ namespace refSql.SqlGenCls
 
         public static string GetCmdRenameTable(SysObj from, SysObj to)
         {
-            string gCommandText = string.Format("sp_rename '[{0}].[{1}]', '{2}'", from.schema_name, from.name, to.name);
-            return gCommandText;
+            string commandText = string.Format("sp_rename '[{0}].[{1}]', '{2}'", from.schema_name, from.name, to.name);
+            return commandText;
         }
 
         public static string GetCmdUpdateTable(COLUMNS c, string catalog, string action, string val)
         {
-            string gCommandText = string.Format("UPDATE [{0}].[{1}].[{2}] {3} [{4}] ='{5}'", catalog, c.TABLE_SCHEMA, c.TABLE_NAME, action, c.COLUMN_NAME, val);
-            return gCommandText;
+            string commandText = string.Format("UPDATE [{0}].[{1}].[{2}] {3} [{4}] ='{5}'", catalog, c.TABLE_SCHEMA, c.TABLE_NAME, action, c.COLUMN_NAME, val);
+            return commandText;
         }
 
         public static string GetCmdAlterTable(COLUMNS c, string catalog, string action)
         {
-            string gCommandText = string.Format("ALTER TABLE [{0}].[{1}].[{2}] {3} [{4}] ", catalog, c.TABLE_SCHEMA, c.TABLE_NAME, action, c.COLUMN_NAME);
-            return gCommandText;
+            string commandText = string.Format("ALTER TABLE [{0}].[{1}].[{2}] {3} [{4}] ", catalog, c.TABLE_SCHEMA, c.TABLE_NAME, action, c.COLUMN_NAME);
+            return commandText;
         }
 
         public static string GetCmdAlterTableDropColumn(COLUMNS c, string catalog)
@@ -349,14 +348,14 @@ namespace refSql.SqlGenCls
 
         public static string GetCmdNormalized(string s1)
         {
-            var ai = s1.AllIndexesOf("/*").ToList();
-            var ai2 = s1.AllIndexesOf("*/\r\n").ToList();
+            var listCommentStart = s1.AllIndexesOf("/*").ToList();
+            var listCommentEnd = s1.AllIndexesOf("*/\r\n").ToList();
 
-            if (ai.Count > 0 && ai2.Count > 0)
+            if (listCommentStart.Count > 0 && listCommentEnd.Count > 0)
             {
-                if (ai[0] == 0 && ai[0] < ai2[0])
+                if (listCommentStart[0] == 0 && listCommentStart[0] < listCommentEnd[0])
                 {
-                    return s1.Substring(ai2[0] + 4, s1.Length - ai2[0] - 4);
+                    return s1.Substring(listCommentEnd[0] + 4, s1.Length - listCommentEnd[0] - 4);
                 }
             }
             return s1;

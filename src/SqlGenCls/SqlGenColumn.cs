@@ -18,11 +18,11 @@ namespace refSql.SqlGenCls
         {
             // This is computed up front because SqlGenRecreate receives it for tables that have to
             // be rebuilt. Its scripts are still appended only at the end.
-            var lresSyScript = SqlGenMod.GetListToRemoveSqlGenRes(dbDataFrom, dbDataTo);
+            var listToRemove = SqlGenMod.GetListToRemoveSqlGenRes(dbDataFrom, dbDataTo);
             var initCatalog = dbDataTo.InitialCatalog;
             var listColumnToAdd = new List<COLUMNS>();
             var listColumnToRemove = new List<COLUMNS>();
-            var ListSqlGenRes = new List<SqlGenRes>();
+            var listRes = new List<SqlGenRes>();
             foreach (var t in dbDataFrom.ListTableSysObj)
             {
                 var resSql = new SqlGenRes();
@@ -51,8 +51,8 @@ namespace refSql.SqlGenCls
                             str += "[" + c.COLUMN_NAME + "]";
                             listColumnToAdd.Add(c);
                             //select cmd
-                            var listSqAlterTableAddColumn = SqlGenCmd.GetCmdAlterTableAddColumn(c, initCatalog, false);
-                            listSql.AddRange(listSqAlterTableAddColumn);
+                            var listCmdAddColumn = SqlGenCmd.GetCmdAlterTableAddColumn(c, initCatalog, false);
+                            listSql.AddRange(listCmdAddColumn);
                         }
                         else
                         {
@@ -71,7 +71,7 @@ namespace refSql.SqlGenCls
                     {
                         resSql.ListInfo.Add("Table: [" + tableName + "]>>" + "add/change type column " + str);
                         resSql.ListCmd.AddRange(listSql);
-                        ListSqlGenRes.Add(resSql);
+                        listRes.Add(resSql);
                     }
 
                     str = "";
@@ -96,13 +96,13 @@ namespace refSql.SqlGenCls
                         resSql.ListInfo.Add("Table: [" + tableName + "]>>" + "remove column " + str);
                         resSql.ListCmd.AddRange(listSqlToRemove);
                         resSql.IsDel = true;
-                        ListSqlGenRes.Add(resSql);
+                        listRes.Add(resSql);
                     }
                 }
                 else
                 {
-                    var resSqlHerite = SqlGenRecreate.GetSqlGenRes(dbDataFrom, dbDataTo, t, objectId, lresSyScript);
-                    ListSqlGenRes.Add(resSqlHerite);
+                    var resSqlRecreate = SqlGenRecreate.GetSqlGenRes(dbDataFrom, dbDataTo, t, objectId, listToRemove);
+                    listRes.Add(resSqlRecreate);
                 }
             }
 
@@ -122,8 +122,8 @@ namespace refSql.SqlGenCls
                     resSql.IsRename = true;
                     resSql.ListInfo.Add("Rename Column " + SqlGenCmd.GetColumn(columnTo) + " >> " +
                                         SqlGenCmd.GetColumn(column) + " >> " + SqlGenCmd.GetFullColumn(column));
-                    var listSqAlterTableAddColumn = SqlGenCmd.GetCmdAlterTableAddColumn(column, initCatalog, true);
-                    resSql.ListCmd.AddRange(listSqAlterTableAddColumn);
+                    var listCmdAddColumn = SqlGenCmd.GetCmdAlterTableAddColumn(column, initCatalog, true);
+                    resSql.ListCmd.AddRange(listCmdAddColumn);
                     var strUpdateInto = SqlGenCmd.GetCmdUpdateRename(columnTo, column, dbDataTo);
                     resSql.ListCmd.Add(strUpdateInto);
                     // A "GO" separator follows each command only when that command is non-empty.
@@ -134,12 +134,11 @@ namespace refSql.SqlGenCls
                     var strRemove = SqlGenCmd.GetCmdAlterTableDropColumn(columnTo, initCatalog);
                     resSql.ListCmd.Add(strRemove);
                     if (strRemove.Length > 0) resSql.ListCmd.Add("GO");
-                    ListSqlGenRes.Add(resSql);
+                    listRes.Add(resSql);
                 }
             }
-            var listSqlGenRes = lresSyScript.Select(x => x.SqlGenRes).ToList();
-            ListSqlGenRes.AddRange(listSqlGenRes);
-            return ListSqlGenRes;
+            listRes.AddRange(listToRemove.Select(x => x.SqlGenRes));
+            return listRes;
         }
     }
 }

@@ -50,9 +50,9 @@ namespace refSql.SqlGenCls
         /// </summary>
         public static CmdCatInit GetCmdCatInit(string connStr)
         {
-            var lpropValue = ParsingConn.GetListPropVal(connStr);
+            var listPropValue = ParsingConn.GetListPropVal(connStr);
             var initialCatalog = "";
-            var propValue = lpropValue.FirstOrDefault(x => x.Prop == "Initial Catalog");
+            var propValue = listPropValue.FirstOrDefault(x => x.Prop == "Initial Catalog");
             if (propValue != null) initialCatalog = propValue.Value;
             if (initialCatalog.IsNullOrEmpty())
                 return new CmdCatInit()
@@ -62,12 +62,12 @@ namespace refSql.SqlGenCls
             var connString = ParsingConn.UpdateValue(connStr, "Initial Catalog", "master");
             var sql = new refSql.SqlMod.SqlSelect(connString);
             sql.AddCmdWhereAnd("name", initialCatalog, Sign.Equal);
-            var ltable = sql.GetListStrFromTable("master.dbo.sysdatabases", "name");
+            var listName = sql.GetListStrFromTable("master.dbo.sysdatabases", "name");
             if (ExtMet.IsNullOrEmptyFalse(sql.ErrorStr)) return new CmdCatInit()
             {
                 Err = sql.ErrorStr
             };
-            if (ltable.Count == 0)
+            if (listName.Count == 0)
             {
                 // Any "]" in the name is doubled so the bracketed identifier stays intact. For
                 // example, a]b becomes [a]]b].
@@ -118,10 +118,10 @@ namespace refSql.SqlGenCls
 
             sql = new refSql.SqlMod.SqlSelect(connStr);
             cmd = "select object_name(object_id) TABLE_NAME,name COLUMN_NAME,object_id,is_identity from sys.columns where is_identity=1";
-            var liscolident = sql.GetListFromCmd<COLUMNSIDENTITY>(cmd);
+            var listColumnIdentity = sql.GetListFromCmd<COLUMNSIDENTITY>(cmd);
             // INFORMATION_SCHEMA.COLUMNS has no identity flag, so it is merged in here from
             // sys.columns by table and column name.
-            foreach (var c in liscolident)
+            foreach (var c in listColumnIdentity)
             {
                 var col = dbData.ListCOLUMNS.FirstOrDefault(x => x.COLUMN_NAME == c.COLUMN_NAME && x.TABLE_NAME == c.TABLE_NAME);
                 if (col != null) col.IsIdentity = true;

@@ -30,18 +30,18 @@ namespace refSql.SqlGenCls
                     res.ListInfo.Add("NewIndex [" + item.TableName + "] >> "
                         + item.IndexName + " >> " + item.ColumnName);
 
-                    SysObj fdSchema = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
-                    if (fdSchema != null)
+                    SysObj tableTo = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
+                    if (tableTo != null)
                     {
-                        string schema = fdSchema.schema_name;
+                        string schema = tableTo.schema_name;
                         // A four-character GUID prefix keeps the new name from clashing with an
                         // existing index of the same name in the target.
                         string sid = Guid.NewGuid().ToString().Substring(0, 4);
                         string newName = item.IndexName + "_" + sid;
-                        string createString = string.Format("CREATE NONCLUSTERED INDEX");
+                        string createString = "CREATE NONCLUSTERED INDEX";
                         if (item.is_unique)
                         {
-                            createString = string.Format("CREATE UNIQUE NONCLUSTERED INDEX");
+                            createString = "CREATE UNIQUE NONCLUSTERED INDEX";
                         }
                         // The index covers the single ColumnName of this entry; multi-column
                         // indexes arrive as separate entries and each gets its own one-column
@@ -62,9 +62,9 @@ namespace refSql.SqlGenCls
 
             // Groups the source primary-key entries by table, case-insensitively, so a composite
             // key becomes one TableColumnKey holding all its columns.
-            var listIndDeltTo = dbDataFrom.ListIndexDefAll.Where(x => x.is_primary_key).ToList();
+            var listPrimaryKeyFrom = dbDataFrom.ListIndexDefAll.Where(x => x.is_primary_key).ToList();
             List<TableColumnKey> listTableColumnKey = new List<TableColumnKey>();
-            foreach (var item in listIndDeltTo)
+            foreach (var item in listPrimaryKeyFrom)
             {
                 TableColumnKey tableColumnKey = listTableColumnKey.
                     FirstOrDefault(x => x.TableName.IsEqualIgnoreCase( item.TableName));
@@ -92,15 +92,15 @@ namespace refSql.SqlGenCls
                 // provided the table exists there.
                 if (listWhere.Count == 0)
                 {
-                    SysObj fdSchema = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
-                    if (fdSchema != null)
+                    SysObj tableTo = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
+                    if (tableTo != null)
                     {
-                        var sATble = SqlGenCmd.GetListPrimaryKeyCmd(initialCatalog, fdSchema.schema_name, item);
+                        var listCmd = SqlGenCmd.GetListPrimaryKeyCmd(initialCatalog, tableTo.schema_name, item);
                         string info = string.Format("Primary key(s) for table: {0}, column(s): {1}",
                             item.TableName,
                             string.Join(", ", item.ListIndexDef.Select(x=>x.ColumnName))
                             );
-                        listSqlGenRes.Add(new SqlGenRes() { ListCmd = sATble, ListInfo = new List<string>() { info } });
+                        listSqlGenRes.Add(new SqlGenRes() { ListCmd = listCmd, ListInfo = new List<string>() { info } });
                     }
                 }
                 else
@@ -110,8 +110,8 @@ namespace refSql.SqlGenCls
                     bool isEq = IsPrimaryKeyEquivalent(listWhere, item);
                     if (!isEq)
                     {
-                        SysObj fdSchema = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
-                        if (fdSchema != null)
+                        SysObj tableTo = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
+                        if (tableTo != null)
                         {
                             // Distinct because a composite key yields one entry per column under
                             // the same index name.
@@ -120,7 +120,7 @@ namespace refSql.SqlGenCls
                                 .Distinct().ToList();
 
                             var cmds = SqlGenCmd.GetListDropPrimaryKeyCmd(initialCatalog,
-                                fdSchema.schema_name, item, listIndexName);
+                                tableTo.schema_name, item, listIndexName);
                             string info = string.Format("Delete Primary key for table: {0}", item.TableName);
                             listSqlGenRes.Add(new SqlGenRes() { ListCmd = cmds, ListInfo = new List<string>() { info } });
                         }
@@ -174,10 +174,10 @@ namespace refSql.SqlGenCls
                     SqlGenRes res = new SqlGenRes();
                     res.ListInfo.Add("Del Index [" + item.TableName + "] >> "
                         + item.IndexName + " >> " + item.ColumnName);
-                    SysObj fdSchema = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
-                    if (fdSchema != null)
+                    SysObj tableTo = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.name == item.TableName);
+                    if (tableTo != null)
                     {
-                        string schema = fdSchema.schema_name;
+                        string schema = tableTo.schema_name;
                         string strCmd = string.Format("DROP INDEX \"{0}\" ON [{1}].[{2}].[{3}]",
                             item.IndexName, initialCatalog, schema, item.TableName);
                         res.ListCmd.Add(strCmd);

@@ -7,7 +7,7 @@ namespace refSql.SqlGenCls
 {
     class SqlGenMod
     {
-        public static string GetTableTile(SysObj sysObj, string infoAction)
+        public static string GetTableTitle(SysObj sysObj, string infoAction)
         {
             string info = string.Format("{0}Table {1}: [{2}].[{3}]",
                 "",
@@ -25,7 +25,7 @@ namespace refSql.SqlGenCls
         public static List<SqlGenResSyS> GetListToRemoveSqlGenRes(DbData dbDataFrom, DbData dbDataTo)
         {
             string initialCatalog = dbDataTo.InitialCatalog;
-            List<SqlGenResSyS> getListToRemoveSqlGenRes = new List<SqlGenResSyS>();
+            List<SqlGenResSyS> listToRemove = new List<SqlGenResSyS>();
 
             foreach (var table in dbDataTo.ListTableSysObj)
             {
@@ -35,17 +35,17 @@ namespace refSql.SqlGenCls
                 SysObj first = dbDataFrom.ListTableSysObj.FirstOrDefault(x => x.name.ToLower() == name.ToLower());
                 if (first == null)
                 {
-                    string info = GetTableTile(table, "to remove");
+                    string info = GetTableTitle(table, "to remove");
                     var sqlGenRes = new SqlGenRes();
                     sqlGenRes.ListInfo.Add(info);
                     List<string> listDropTable = SqlGenCmd.GetListDropTable(initialCatalog, table.schema_name, table.name);
                     sqlGenRes.ListCmd.AddRange(listDropTable);
                     sqlGenRes.IsDel = true;
-                    getListToRemoveSqlGenRes.Add(new SqlGenResSyS() { SqlGenRes = sqlGenRes, SysObj = table });
+                    listToRemove.Add(new SqlGenResSyS() { SqlGenRes = sqlGenRes, SysObj = table });
                 }
             }
 
-            return getListToRemoveSqlGenRes;
+            return listToRemove;
         }
     }
     /// <summary>

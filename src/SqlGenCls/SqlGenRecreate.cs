@@ -13,43 +13,43 @@ namespace refSql.SqlGenCls
         /// </summary>
         public static SqlGenRes GetSqlGenRes(DbData dbDataFrom, DbData dbDataTo, SysObj sysObj, long id, List<SqlGenResSyS> listTabToRemove)
         {
-            string nameTb = sysObj.name;
+            string tableName = sysObj.name;
             SysObj dbSysObjTo = dbDataTo.ListTableSysObj.FirstOrDefault(x => x.object_id == id);
             if (dbSysObjTo == null)
             {
-                string info = SqlGenMod.GetTableTile(sysObj, "NEW");
+                string info = SqlGenMod.GetTableTitle(sysObj, "NEW");
                 List<string> listCmd = new List<string>();
                 var renamed = false;
-                var _listCOLUMNS = dbDataFrom.ListCOLUMNS.Where(x => x.TABLE_NAME == sysObj.name).ToList();
+                var listColumns = dbDataFrom.ListCOLUMNS.Where(x => x.TABLE_NAME == sysObj.name).ToList();
                 List<TableProbability> listTableProbability = new List<TableProbability>();
 
                 foreach (var item in listTabToRemove)
                 {
-                    SysObj sysTabTe = item.SysObj;
-                    string nameTbTe = sysTabTe.name;
-                    var dbColumnTabToRemove = dbDataTo.ListCOLUMNS.Where(x => x.TABLE_NAME == nameTbTe).ToList();
-                    int n1 = dbColumnTabToRemove.Count;
-                    int n2 = 0;
-                    foreach (var item1 in dbColumnTabToRemove)
+                    SysObj sysObjToRemove = item.SysObj;
+                    string nameToRemove = sysObjToRemove.name;
+                    var dbColumnTabToRemove = dbDataTo.ListCOLUMNS.Where(x => x.TABLE_NAME == nameToRemove).ToList();
+                    int columnCount = dbColumnTabToRemove.Count;
+                    int matchCount = 0;
+                    foreach (var column in dbColumnTabToRemove)
                     {
-                        string n = item1.COLUMN_NAME;
-                        var cOLUMNS = _listCOLUMNS.FirstOrDefault(x => x.COLUMN_NAME == n);
-                        if (cOLUMNS != null)
+                        string n = column.COLUMN_NAME;
+                        var columnFrom = listColumns.FirstOrDefault(x => x.COLUMN_NAME == n);
+                        if (columnFrom != null)
                         {
-                            n2++;
+                            matchCount++;
                         }
                     }
                     // Share of the removed table's columns that also exist in the new table.
-                    // Example: 3 of 4 gives 0.75 and 75%. Division by zero when n1 is 0 gives NaN,
+                    // Example: 3 of 4 gives 0.75 and 75%. Division by zero when columnCount is 0 gives NaN,
                     // which fails the > 0.5 test.
-                    double rIACij = (double)n2 / n1;
-                    if (rIACij > 0.5)
+                    double share = (double)matchCount / columnCount;
+                    if (share > 0.5)
                     {
-                        int probabilityPerCent = Convert.ToInt32(rIACij * 100);
+                        int probabilityPerCent = Convert.ToInt32(share * 100);
                         listTableProbability.Add(new TableProbability() {
                             ProbabilityPerCent = probabilityPerCent,
-                            Name = nameTbTe,
-                            SysObj = sysTabTe
+                            Name = nameToRemove,
+                            SysObj = sysObjToRemove
                         });
                     }
                 }
@@ -61,27 +61,27 @@ namespace refSql.SqlGenCls
                     if (tableProbability != null)
                     {
                         info = string.Format("Renamed From {0} To {1} With ProbabilityPerCent {2}%",
-                            nameTb, tableProbability.Name, tableProbability.ProbabilityPerCent);
+                            tableName, tableProbability.Name, tableProbability.ProbabilityPerCent);
                         listCmd.Add(SqlGenCmd.GetCmdRenameTable(tableProbability.SysObj, sysObj));
                         renamed = true;
                     }
                 }
                 else
                 {
-                    info = "Create New Table " + nameTb;
+                    info = "Create New Table " + tableName;
                     // Columns come from the source, but the catalog is the target's.
-                    listCmd = SqlGenCmd.GetListCmdCreateTable(dbDataTo.InitialCatalog, sysObj.schema_name, sysObj.name, _listCOLUMNS);
+                    listCmd = SqlGenCmd.GetListCmdCreateTable(dbDataTo.InitialCatalog, sysObj.schema_name, sysObj.name, listColumns);
                 }
 
                 return new SqlGenRes() { ListCmd = listCmd, 
                     ListInfo = new List<string>() { info }, 
                     IsRename = renamed };
             }
-            var sname = "Tabl Renamed Form [" + dbSysObjTo.name + "] To [" + nameTb + "]";
-            var sQLText = string.Format("sp_rename '{0}', '{1}'",
-                dbSysObjTo.name, nameTb);
-            return new SqlGenRes() { ListCmd = new List<string>() { sQLText },
-                ListInfo = new List<string>() { sname }, IsRename = true };
+            var infoRename = "Tabl Renamed Form [" + dbSysObjTo.name + "] To [" + tableName + "]";
+            var cmdRename = string.Format("sp_rename '{0}', '{1}'",
+                dbSysObjTo.name, tableName);
+            return new SqlGenRes() { ListCmd = new List<string>() { cmdRename },
+                ListInfo = new List<string>() { infoRename }, IsRename = true };
 
         }
     }

@@ -15,34 +15,33 @@ namespace refSql.SqlGenCls
         {
             var list = new List<SqlGenRes>();
             SqlGenViewOrder.SetViewOrder(dbDataFrom);
-            foreach (var item in dbDataFrom.ListDefObj)
+            foreach (var defFrom in dbDataFrom.ListDefObj)
             {
-                var t1 = item;
-                var t2 = dbDataTo.ListDefObj.FirstOrDefault(x => x.name == t1.name);
-                if (t2 == null)
+                var defTo = dbDataTo.ListDefObj.FirstOrDefault(x => x.name == defFrom.name);
+                if (defTo == null)
                 {
                     var res = new SqlGenRes();
-                    res.ListInfo.Add("New '" + t1.type_desc + "': [" + t1.name + "]");
+                    res.ListInfo.Add("New '" + defFrom.type_desc + "': [" + defFrom.name + "]");
                     // The source definition is used verbatim as the create script.
-                    res.ListCmd.Add(t1.definition);
+                    res.ListCmd.Add(defFrom.definition);
                     list.Add(res);
                 }
                 else
                 {
-                    if (t2.definition != t1.definition)
+                    if (defTo.definition != defFrom.definition)
                     {
                         // Brackets are stripped and the text normalized before comparing, so
                         // differences in quoting alone produce no change.
-                        string d1 = t2.definition.Replace("[", "").Replace("]", "");
-                        string d2 = t1.definition.Replace("[", "").Replace("]", "");
-                        d1 = SqlGenCmd.GetCmdNormalized(d1);
-                        d2 = SqlGenCmd.GetCmdNormalized(d2);
-                        if (d1 != d2)
+                        string textTo = defTo.definition.Replace("[", "").Replace("]", "");
+                        string textFrom = defFrom.definition.Replace("[", "").Replace("]", "");
+                        textTo = SqlGenCmd.GetCmdNormalized(textTo);
+                        textFrom = SqlGenCmd.GetCmdNormalized(textFrom);
+                        if (textTo != textFrom)
                         {
                             var res = new SqlGenRes();
-                            res.ListInfo.Add("Change_" + t1.type_desc + "_[" + t1.name + "]");
+                            res.ListInfo.Add("Change_" + defFrom.type_desc + "_[" + defFrom.name + "]");
                             // The object exists in the target, so its CREATE, in any casing, becomes ALTER.
-                            var strCmd = new System.Text.RegularExpressions.Regex(@"\bCREATE(\s+(VIEW|PROCEDURE|PROC|FUNCTION|TRIGGER)\b)", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace(t1.definition, "ALTER$1", 1);
+                            var strCmd = new System.Text.RegularExpressions.Regex(@"\bCREATE(\s+(VIEW|PROCEDURE|PROC|FUNCTION|TRIGGER)\b)", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace(defFrom.definition, "ALTER$1", 1);
                             res.ListCmd.Add(strCmd);
                             list.Add(res);
                         }
@@ -50,20 +49,19 @@ namespace refSql.SqlGenCls
                 }
             }
             var initialCatalog = dbDataTo.InitialCatalog;
-            foreach (var item in dbDataTo.ListDefObj)
+            foreach (var defTo in dbDataTo.ListDefObj)
             {
-                var t1 = item;
-                var name = t1.name;
-                var t2 = dbDataFrom.ListDefObj.FirstOrDefault(x => x.name == name);
-                if (t2 == null)
+                var name = defTo.name;
+                var defFrom = dbDataFrom.ListDefObj.FirstOrDefault(x => x.name == name);
+                if (defFrom == null)
                 {
                     // Like the other drops, this is only warned of: IsDel keeps Update from running it.
                     var res = new SqlGenRes();
                     res.IsDel = true;
-                    res.ListWarning.Add("DEL_" + t1.type_desc + "_[" + name + "]");
-                    if (t1.type_desc == "SQL_STORED_PROCEDURE")
+                    res.ListWarning.Add("DEL_" + defTo.type_desc + "_[" + name + "]");
+                    if (defTo.type_desc == "SQL_STORED_PROCEDURE")
                     {
-                        res.ListCmd.AddRange(SqlGenCmd.GetListDropProcedure(initialCatalog, t1.name));
+                        res.ListCmd.AddRange(SqlGenCmd.GetListDropProcedure(initialCatalog, defTo.name));
                     }
                     list.Add(res);
                 }

@@ -26,11 +26,11 @@ namespace refSql.SqlGenCls
                 item.ListAfter = GetListAfter(item.Name, dbDataFrom.ListDefObj);
             }
             var listNew = listViewOrder.Where(x => x.ListAfter.Count == 0).Select(x => x.Name).ToList();
-            int FL_Cnt = 0;
+            int passCount = 0;
             // Each pass inserts a pending item just before the first placed item that references
             // it. The pass count is capped at twice the item count, which ends the loop on
             // circular references.
-            while (listNew.Count != listViewOrder.Count && FL_Cnt++ < listViewOrder.Count * 2)
+            while (listNew.Count != listViewOrder.Count && passCount++ < listViewOrder.Count * 2)
             {
                 foreach (var item in listViewOrder)
                 {
@@ -96,9 +96,7 @@ namespace refSql.SqlGenCls
             foreach (var item in listDefObj)
             {
                 if (listExcluded.Any(x => x == item.name)) continue;
-                var definition = item.definition;
-                bool b2 = definition.Contains(name ?? "");
-                if (b2) return item;
+                if (item.definition.Contains(name ?? "")) return item;
             }
             return null;
         }
