@@ -42,8 +42,8 @@ namespace refSql.SqlMod
         }
         public static void CreateTable(string tableName, string connectionStr)
         {
-            bool? IsTableExist = IsTableExists(tableName, connectionStr);
-            if (IsTableExist != null && IsTableExist == false)
+            bool? isTableExist = IsTableExists(tableName, connectionStr);
+            if (isTableExist != null && isTableExist == false)
             {
             }
         }

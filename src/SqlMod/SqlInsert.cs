@@ -25,9 +25,8 @@ namespace refSql.SqlMod
                 sqlSelect.CreateLog(new System.Exception("sqlSelect._listColumn.Count == 0"), new StackFrame());
                 return;
             }
-            foreach (var listItem in listt)
+            foreach (var t in listt)
             {
-                var t = listItem;
                 var type = t.GetType();
                 var listProperty = new List<PropertyInfo>(type.GetProperties());
                 var rowGuid = System.Guid.NewGuid();
@@ -49,7 +48,7 @@ namespace refSql.SqlMod
             };
         }
 
-        public static void AddCmdInsert0<T, T2, T3, T4, T5, T6, T7, T8, T9>(
+        public static void AddCmdInsert<T, T2, T3, T4, T5, T6, T7, T8, T9>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
@@ -61,14 +60,14 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<System.Func<T9>> expr9,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3, T4>(expr3, expr4, sqlSelect);
-            AddCmdInsert0<T5, T6>(expr5, expr6, sqlSelect);
-            AddCmdInsert0<T7, T8>(expr7, expr8, sqlSelect);
-            AddCmdInsert0<T9>(expr9, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3, T4>(expr3, expr4, sqlSelect);
+            AddCmdInsert<T5, T6>(expr5, expr6, sqlSelect);
+            AddCmdInsert<T7, T8>(expr7, expr8, sqlSelect);
+            AddCmdInsert<T9>(expr9, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2, T3, T4, T5, T6, T7, T8>(
+        public static void AddCmdInsert<T, T2, T3, T4, T5, T6, T7, T8>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
@@ -79,13 +78,13 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<System.Func<T8>> expr8,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3, T4>(expr3, expr4, sqlSelect);
-            AddCmdInsert0<T5, T6>(expr5, expr6, sqlSelect);
-            AddCmdInsert0<T7, T8>(expr7, expr8, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3, T4>(expr3, expr4, sqlSelect);
+            AddCmdInsert<T5, T6>(expr5, expr6, sqlSelect);
+            AddCmdInsert<T7, T8>(expr7, expr8, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2, T3, T4, T5, T6, T7>(
+        public static void AddCmdInsert<T, T2, T3, T4, T5, T6, T7>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
@@ -95,13 +94,13 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<System.Func<T7>> expr7,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3, T4>(expr3, expr4, sqlSelect);
-            AddCmdInsert0<T5, T6>(expr5, expr6, sqlSelect);
-            AddCmdInsert0<T7>(expr7, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3, T4>(expr3, expr4, sqlSelect);
+            AddCmdInsert<T5, T6>(expr5, expr6, sqlSelect);
+            AddCmdInsert<T7>(expr7, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2, T3, T4, T5, T6>(
+        public static void AddCmdInsert<T, T2, T3, T4, T5, T6>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
@@ -110,12 +109,12 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<System.Func<T6>> expr6,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3, T4>(expr3, expr4, sqlSelect);
-            AddCmdInsert0<T5, T6>(expr5, expr6, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3, T4>(expr3, expr4, sqlSelect);
+            AddCmdInsert<T5, T6>(expr5, expr6, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2, T3, T4, T5>(
+        public static void AddCmdInsert<T, T2, T3, T4, T5>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
@@ -123,48 +122,48 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<System.Func<T5>> expr5,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3, T4>(expr3, expr4, sqlSelect);
-            AddCmdInsert0<T5>(expr5, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3, T4>(expr3, expr4, sqlSelect);
+            AddCmdInsert<T5>(expr5, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2, T3, T4>(
+        public static void AddCmdInsert<T, T2, T3, T4>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
             System.Linq.Expressions.Expression<System.Func<T4>> expr4,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3, T4>(expr3, expr4, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3, T4>(expr3, expr4, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2, T3>(
+        public static void AddCmdInsert<T, T2, T3>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             System.Linq.Expressions.Expression<System.Func<T3>> expr3,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T, T2>(expr, expr2, sqlSelect);
-            AddCmdInsert0<T3>(expr3, sqlSelect);
+            AddCmdInsert<T, T2>(expr, expr2, sqlSelect);
+            AddCmdInsert<T3>(expr3, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T, T2>(
+        public static void AddCmdInsert<T, T2>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             System.Linq.Expressions.Expression<System.Func<T2>> expr2,
             SqlSelect sqlSelect)
         {
-            AddCmdInsert0<T>(expr, sqlSelect);
-            AddCmdInsert0<T2>(expr2, sqlSelect);
+            AddCmdInsert<T>(expr, sqlSelect);
+            AddCmdInsert<T2>(expr2, sqlSelect);
         }
 
-        public static void AddCmdInsert0<T>(
+        public static void AddCmdInsert<T>(
             System.Linq.Expressions.Expression<System.Func<T>> expr,
             SqlSelect sqlSelect)
         {
-            var listParamValue001 = SqlSelectParamValue.GetListParamValue<T>(expr);
+            var listParamValue = SqlSelectParamValue.GetListParamValue<T>(expr);
 
-            foreach (ParamVal item in listParamValue001)
+            foreach (ParamVal item in listParamValue)
             {
                 if (item.Param.Length < 2)
                 {
@@ -245,9 +244,9 @@ namespace refSql.SqlMod
                 return;
             }
 
-            int intL = listRowData.Count;
-            const int threG = 400;
-            if (intL <= threG)
+            int rowCount = listRowData.Count;
+            const int rowsPerBatch = 400;
+            if (rowCount <= rowsPerBatch)
             {
                 var allColumns = new List<ColumnNameData>();
                 foreach (var item in listRowData)
@@ -260,17 +259,17 @@ namespace refSql.SqlMod
                 return;
             }
 
-            int batchCount = intL / threG;
-            int remainder = intL % threG;
+            int batchCount = rowCount / rowsPerBatch;
+            int remainder = rowCount % rowsPerBatch;
             string errs = "";
 
             var batch = new List<ColumnNameData>();
             for (int i = 0; i < batchCount; i++)
             {
-                int i01 = i * threG;
-                int i02 = i01 + threG;
+                int start = i * rowsPerBatch;
+                int end = start + rowsPerBatch;
                 batch = new List<ColumnNameData>();
-                for (int j = i01; j < i02; j++)
+                for (int j = start; j < end; j++)
                 {
                     batch.AddRange(listRowData[j].ListColumn);
                 }
@@ -280,7 +279,7 @@ namespace refSql.SqlMod
             }
 
             batch = new List<ColumnNameData>();
-            for (int i = batchCount * threG; i < batchCount * threG + remainder; i++)
+            for (int i = batchCount * rowsPerBatch; i < batchCount * rowsPerBatch + remainder; i++)
             {
                 batch.AddRange(listRowData[i].ListColumn);
             }
@@ -297,18 +296,18 @@ namespace refSql.SqlMod
                 SetColumnsData(tableName, sqlSelect);
                 AddCmdInsert(sqlSelect._listAddCmdInsert, sqlSelect, tableName);
             }
-            List<string> listArr00 = new List<string>();
+            List<string> listColumnName = new List<string>();
             foreach (var columnNameData in sqlSelect.ListInsert)
             {
-                if (listArr00.All(x => x != columnNameData.ColumnName))
+                if (listColumnName.All(x => x != columnNameData.ColumnName))
                 {
                     if (sqlSelect._listColumn.Count == 0)
                     {
                         SetColumnsData(tableName, sqlSelect);
                     }
-                    bool isIden = IsIdentityColumn(columnNameData.ColumnName, sqlSelect);
-                    if (!isIden)
-                        listArr00.Add(columnNameData.ColumnName);
+                    bool isIdentity = IsIdentityColumn(columnNameData.ColumnName, sqlSelect);
+                    if (!isIdentity)
+                        listColumnName.Add(columnNameData.ColumnName);
                 }
                 else
                 {
@@ -316,31 +315,31 @@ namespace refSql.SqlMod
                 }
             }
 
-            if (listArr00.Count == 0)
+            if (listColumnName.Count == 0)
                 return;
 
-            int count01 = listArr00.Count;
-            int count02 = sqlSelect.ListInsert.Count / count01;
+            int columnCount = listColumnName.Count;
+            int rowCount = sqlSelect.ListInsert.Count / columnCount;
 
-            int intArr2 = count02;
-            if (count02 > 30)
-                intArr2 = 1000;
+            int rowsPerCmd = rowCount;
+            if (rowCount > 30)
+                rowsPerCmd = 1000;
 
-            int count03 = count02 / intArr2;
-            if ((count02 % intArr2) != 0)
+            int cmdCount = rowCount / rowsPerCmd;
+            if ((rowCount % rowsPerCmd) != 0)
             {
-                count03++;
+                cmdCount++;
             }
 
-            for (int i = 0; i < count03; i++)
+            for (int i = 0; i < cmdCount; i++)
             {
-                int v00 = i * intArr2 * count01;
-                int v01 = intArr2 * count01;
+                int start = i * rowsPerCmd * columnCount;
+                int length = rowsPerCmd * columnCount;
                 
-                if (v00 + v01 > sqlSelect.ListInsert.Count)
-                    v01 = sqlSelect.ListInsert.Count - v00;
-                List<ColumnNameData> listInsert_01 = sqlSelect.ListInsert.GetRange(v00, v01);
-                InsertIntoTableCmdList(tableName, listInsert_01, sqlSelect);
+                if (start + length > sqlSelect.ListInsert.Count)
+                    length = sqlSelect.ListInsert.Count - start;
+                List<ColumnNameData> listInsertPart = sqlSelect.ListInsert.GetRange(start, length);
+                InsertIntoTableCmdList(tableName, listInsertPart, sqlSelect);
             }
         }
 

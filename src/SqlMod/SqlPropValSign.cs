@@ -30,15 +30,15 @@ namespace refSql.SqlMod
 
             if (arrBody.Count() == 3)
             {
-                string Sign = arrBody[1];
-                string sign = Sign;
-                if (Sign.IsNullOrEmptyFalse())
+                string signCs = arrBody[1];
+                string sign = signCs;
+                if (signCs.IsNullOrEmptyFalse())
                 {
                     // C# operators are mapped to SQL ones: "==" becomes "=" and "!=" becomes "<>";
                     // others such as ">" pass through unchanged.
-                    if (Sign == "==")
+                    if (signCs == "==")
                         sign = "=";
-                    if (Sign == "!=")
+                    if (signCs == "!=")
                         sign = "<>";
                 }
 
@@ -47,11 +47,11 @@ namespace refSql.SqlMod
 
             // The right side is evaluated as a captured value, and the left side is taken as the
             // property name.
-            MemberExpression left = (MemberExpression)body.Right;
-            propValSign.Val = GetValue(left);
+            MemberExpression right = (MemberExpression)body.Right;
+            propValSign.Val = GetValue(right);
 
-            MemberExpression right = (MemberExpression)body.Left;
-            PropertyInfo propertyInfo = right.Member as PropertyInfo;
+            MemberExpression left = (MemberExpression)body.Left;
+            PropertyInfo propertyInfo = left.Member as PropertyInfo;
             if (propertyInfo != null)
                 propValSign.Prop = propertyInfo.Name;
 

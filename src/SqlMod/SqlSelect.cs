@@ -12,10 +12,10 @@ namespace refSql.SqlMod
     {
         private Stopwatch _sw;
         private ConnStr _connStr;
-        private long mc;
+        private long _miliSecDb;
 
-        private string md;
-        private string me;
+        private string _pathFileTo;
+        private string _methodName;
 
         public string ErrorStr = "";
         public string ErrorStrUser { get { return StringMod.GetStrWithoutIdAndPass(ErrorStr); } }
@@ -122,24 +122,24 @@ namespace refSql.SqlMod
                 var cs = new ConnStr();
                 ReflectingCopy.CopyInstanceStatic(_connStr, cs);
                 cs.InitialCatalog = initCatalog;
-                SetConnStr0(cs);
-                SetConnstr(cs);
+                SetConnectionValues(cs);
+                SetConnStr(cs);
             }
         }
 
         public SqlSelect(ConnStr connStr)
         {
-            SetConnStr0(connStr);
-            SetConnstr(connStr);
+            SetConnectionValues(connStr);
+            SetConnStr(connStr);
         }
 
-        private void SetConnStr0(ConnStr connStr)
+        private void SetConnectionValues(ConnStr connStr)
         {
             _strConnection = connStr.GetConnStr();
             _initCatalog = connStr.InitialCatalog;
             _dataSource = connStr.DataSource;
         }
-        private void SetConnstr(ConnStr connStr)
+        private void SetConnStr(ConnStr connStr)
         {
             _connStr = connStr;
             if (_connStr != null && _connStr.Sf != null) {
@@ -189,19 +189,14 @@ namespace refSql.SqlMod
             set
             {
                 _cmd = value;
-
-                if (IsSaveCmd && !string.IsNullOrEmpty(_cmd)) {
-                    var guid = Guid.NewGuid();
-                }
-                
             }
         }
         /// <summary>
         /// command sql executing time in ms
         /// </summary>
-        public long MiliSecDb { get => mc; protected internal set => mc = value; }
-        public string PathFileTo { get => md; private set => md = value; }
-        public string MethodName { get => me; private set => me = value; }
+        public long MiliSecDb { get => _miliSecDb; protected internal set => _miliSecDb = value; }
+        public string PathFileTo { get => _pathFileTo; private set => _pathFileTo = value; }
+        public string MethodName { get => _methodName; private set => _methodName = value; }
         #endregion
 
         #region GetList and raw GetByCommand
@@ -336,10 +331,10 @@ namespace refSql.SqlMod
         {
             if (!string.IsNullOrEmpty(columnName))
             {
-                var ot = "ASC";
+                var orderStr = "ASC";
                 if (orderType == OrderType.Desc)
-                    ot = "DESC";
-                _orderBy = string.Format("order by [{0}] {1}", columnName, ot);
+                    orderStr = "DESC";
+                _orderBy = string.Format("order by [{0}] {1}", columnName, orderStr);
             }
         }
 
@@ -423,7 +418,7 @@ namespace refSql.SqlMod
 
         public void AddCmdInsert<T, T2>(System.Linq.Expressions.Expression<Func<T>> expr, System.Linq.Expressions.Expression<Func<T2>> expr2)
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, this);
+            SqlInsert.AddCmdInsert(expr, expr2, this);
         }
 
         public void AddCmdInsert<T, T2, T3>(
@@ -432,7 +427,7 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T3>> expr3
             )
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, this);
         }
 
         public void AddCmdInsert<T, T2, T3, T4>(
@@ -441,7 +436,7 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T3>> expr3,
             System.Linq.Expressions.Expression<Func<T4>> expr4            )
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, expr4, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, expr4, this);
         }
 
         public void AddCmdInsert<T, T2, T3, T4, T5>(
@@ -451,7 +446,7 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T4>> expr4,
             System.Linq.Expressions.Expression<Func<T5>> expr5)
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, expr4, expr5, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, expr4, expr5, this);
         }
 
         public void AddCmdInsert<T, T2, T3, T4, T5, T6>(
@@ -462,7 +457,7 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T5>> expr5,
             System.Linq.Expressions.Expression<Func<T6>> expr6)
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, expr4, expr5, expr6, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, expr4, expr5, expr6, this);
         }
 
         public void AddCmdInsert<T, T2, T3, T4, T5, T6, T7>(
@@ -474,7 +469,7 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T6>> expr6,
             System.Linq.Expressions.Expression<Func<T7>> expr7)
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, expr4, expr5, expr6, expr7, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, expr4, expr5, expr6, expr7, this);
         }
 
         public void AddCmdInsert<T, T2, T3, T4, T5, T6, T7, T8>(
@@ -487,7 +482,7 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T7>> expr7,
             System.Linq.Expressions.Expression<Func<T8>> expr8)
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, expr4, expr5, expr6, expr7, expr8, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, expr4, expr5, expr6, expr7, expr8, this);
         }
         
         public void AddCmdInsert<T, T2, T3, T4, T5, T6, T7, T8, T9>(
@@ -501,12 +496,12 @@ namespace refSql.SqlMod
             System.Linq.Expressions.Expression<Func<T8>> expr8,
             System.Linq.Expressions.Expression<Func<T9>> expr9)
         {
-            SqlInsert.AddCmdInsert0(expr, expr2, expr3, expr4, expr5, expr6, expr7, expr8, expr9, this);
+            SqlInsert.AddCmdInsert(expr, expr2, expr3, expr4, expr5, expr6, expr7, expr8, expr9, this);
         }
 
         public void AddCmdInsert<T>(System.Linq.Expressions.Expression<Func<T>> expr)
         {
-            SqlInsert.AddCmdInsert0(expr, this);
+            SqlInsert.AddCmdInsert(expr, this);
         }
 
         public void AddCmdInsert<T>(List<T> listt)
@@ -788,10 +783,10 @@ namespace refSql.SqlMod
             if (exprOperation != null) propName = exprOperation.Member.Name;
             if (string.IsNullOrEmpty(propName)) return this;
 
-            var cmm = new ColumnMaxMin();
-            cmm.ColumnName = propName;
-            cmm.IsMax = isMax;
-            ListMaxMin.Add(cmm);
+            var columnMaxMin = new ColumnMaxMin();
+            columnMaxMin.ColumnName = propName;
+            columnMaxMin.IsMax = isMax;
+            ListMaxMin.Add(columnMaxMin);
             return this;
         }
 
@@ -802,10 +797,10 @@ namespace refSql.SqlMod
             if (exprOperation != null) propName = exprOperation.Member.Name;
             if (string.IsNullOrEmpty(propName)) return this;
 
-            var cmm = new ColumnMaxMin();
-            cmm.ColumnName = propName;
-            cmm.IsMax = isMax;
-            ListMaxMin.Add(cmm);
+            var columnMaxMin = new ColumnMaxMin();
+            columnMaxMin.ColumnName = propName;
+            columnMaxMin.IsMax = isMax;
+            ListMaxMin.Add(columnMaxMin);
             return this;
         }
 
@@ -938,8 +933,8 @@ namespace refSql.SqlMod
         }
 
         public SqlSelect AddCmdWhereAnd<T>(System.Linq.Expressions.Expression<Func<T, Guid>> expression, string value, string sign) {
-            var gu = value.ToGuid();
-            return AddCmdWhereAnd(expression, gu, sign);
+            var guid = value.ToGuid();
+            return AddCmdWhereAnd(expression, guid, sign);
         }
 
         /// <summary>
@@ -1383,9 +1378,9 @@ namespace refSql.SqlMod
             if (System.IO.File.Exists(PathFileTo))
                 return "File.Exists: " + pathFolderOrFile;
 
-            var guj = string.Format("BACKUP DATABASE {0} TO DISK = '{1}' WITH FORMAT, MEDIANAME = '{0}Backup', NAME = 'Full Backup of {0}';", dbName, PathFileTo.Replace("'", "''"));
+            var cmdBackup = string.Format("BACKUP DATABASE {0} TO DISK = '{1}' WITH FORMAT, MEDIANAME = '{0}Backup', NAME = 'Full Backup of {0}';", dbName, PathFileTo.Replace("'", "''"));
 
-            Exe(guj);
+            Exe(cmdBackup);
             return ErrorStr;
         }
 
@@ -1491,8 +1486,8 @@ namespace refSql.SqlMod
         /// <summary>
         /// jeśli true, wykonywane jest sprawdzenie co do nulla "select isnull([Id], '') as cou"
         /// </summary>
-        public bool IsSetNull { get => mf; set => mf = value; }
-        private bool mf;
+        public bool IsSetNull { get => _isSetNull; set => _isSetNull = value; }
+        private bool _isSetNull;
 
         public List<T> GetListFromTable<T>(string tableName)
         {
@@ -1524,17 +1519,16 @@ namespace refSql.SqlMod
 
         private static string GetTableNameOnly(string tableName)
         {
-            var tableName2 = tableName.Replace("[", "").Replace("]", "");
-            var li = tableName2.LastIndexOf(".", StringComparison.Ordinal);
-            var tableName3 = tableName2.Substring(li + 1, tableName2.Length - li - 1);
-            return tableName3;
+            var name = tableName.Replace("[", "").Replace("]", "");
+            var indexDot = name.LastIndexOf(".", StringComparison.Ordinal);
+            return name.Substring(indexDot + 1, name.Length - indexDot - 1);
         }
 
         private List<string> GetListColumnIdentity(string tableName)
         {
-            var tableName2 = GetTableNameOnly(tableName);
-            const string t = "SELECT c.name AS ColumnName FROM sys.objects AS o INNER JOIN sys.columns AS c ON o.object_id = c.object_id WHERE (o.name = '{0}' and c.is_identity=1)";
-            var cmdStr = string.Format(t, tableName2.Replace("'", "''"));
+            var tableNameOnly = GetTableNameOnly(tableName);
+            const string cmdFormat = "SELECT c.name AS ColumnName FROM sys.objects AS o INNER JOIN sys.columns AS c ON o.object_id = c.object_id WHERE (o.name = '{0}' and c.is_identity=1)";
+            var cmdStr = string.Format(cmdFormat, tableNameOnly.Replace("'", "''"));
             var r = GetList(cmdStr);
             return r;
         }
@@ -1579,30 +1573,30 @@ namespace refSql.SqlMod
                     }
 
                     var listId = this.GetListColumnIdentity(tableName);
-                    var propIndex2 = new List<PropIndex>();
-                    foreach (var propIndex3 in propIndex)
+                    var propIndexInsert = new List<PropIndex>();
+                    foreach (var item in propIndex)
                     {
-                        if (!listId.Any(x => x.ToLower() == propIndex3.PropInfo.Name.ToLower()))
+                        if (!listId.Any(x => x.ToLower() == item.PropInfo.Name.ToLower()))
                         {
-                            propIndex2.Add(propIndex3);
+                            propIndexInsert.Add(item);
                         }
 
                     }
-                    var columnNames = string.Join(", ", propIndex2.Select(x => x.PropInfo.Name).ToList());
-                    var list2 = new List<string>();
+                    var columnNames = string.Join(", ", propIndexInsert.Select(x => x.PropInfo.Name).ToList());
+                    var listParamName = new List<string>();
                     var command = new SqlCommand { Connection = connection, CommandTimeout = 600 };
-                    for (var k = 0; k < propIndex2.Count; k++)
+                    for (var k = 0; k < propIndexInsert.Count; k++)
                     {
-                        var propInfo = propIndex2[k].PropInfo;
+                        var propInfo = propIndexInsert[k].PropInfo;
                         var paramName = "@p" + k;
-                        list2.Add(paramName);
+                        listParamName.Add(paramName);
                         object v = propInfo.GetValue(t, null);
                         if (v == null && propInfo.PropertyType == typeof(string))
                             v = "";
                         command.Parameters.AddWithValue(paramName, v ?? DBNull.Value);
                     }
 
-                    var columnData = string.Join(", ", list2);
+                    var columnData = string.Join(", ", listParamName);
                     var queryInsert = string.Format(@"INSERT INTO {0} ({1}) VALUES ({2})", tableName, columnNames, columnData);
                     command.CommandText = queryInsert;
                     connection.Open();
@@ -1780,8 +1774,8 @@ namespace refSql.SqlMod
         }
 
         public SqlSelect AddCmdWhereOr<T>(System.Linq.Expressions.Expression<Func<T, Guid>> expression, string value, Sign sign = Sign.Equal) {
-            var gu = value.ToGuid();
-            return AddCmdWhereOr(expression, gu, sign);
+            var guid = value.ToGuid();
+            return AddCmdWhereOr(expression, guid, sign);
         }
 
         public SqlSelect AddCmdWhereOr<T>(System.Linq.Expressions.Expression<Func<T, Guid>> expression, Guid value, string sign) {

@@ -11,15 +11,15 @@ namespace refSql.SqlMod
         {
             if (sqlSelect.ListWhereOr.Count == 0) return "";
             // ((a='A') OR (a='B'))
-            string wherOr = GetWhereVal(sqlSelect.ListWhereOr[0]);
+            string whereOr = GetWhereVal(sqlSelect.ListWhereOr[0]);
             if (sqlSelect.ListWhereOr.Count > 1)
             {
                 for (int i = 1; i < sqlSelect.ListWhereOr.Count; i++)
                 {
-                    wherOr += " OR " + GetWhereVal(sqlSelect.ListWhereOr[i]);
+                    whereOr += " OR " + GetWhereVal(sqlSelect.ListWhereOr[i]);
                 }
             }
-            string where = string.Format("WHERE ({0})", wherOr);
+            string where = string.Format("WHERE ({0})", whereOr);
             return where;
         }
 
@@ -30,12 +30,12 @@ namespace refSql.SqlMod
             StringBuilder columnData = new StringBuilder();
             List<string> listUsedName = new List<string>();
             string sep = ", ";
-            string columnNameDataColumnNameStart = "";
+            string firstColumnName = "";
             foreach (ColumnNameData columnNameData in ListInsert)
             {
-                if (string.IsNullOrEmpty(columnNameDataColumnNameStart) && listUsedName.Count > 0)
+                if (string.IsNullOrEmpty(firstColumnName) && listUsedName.Count > 0)
                 {
-                    columnNameDataColumnNameStart = listUsedName[0];
+                    firstColumnName = listUsedName[0];
                 }
                 if (!listUsedName.Any(x => x == columnNameData.ColumnName))
                 {
@@ -44,9 +44,9 @@ namespace refSql.SqlMod
                     columnNames += string.Format("[{0}]", columnNameData.ColumnName.Replace("[", "").Replace("]", ""));
                 }
                 sep = ", ";
-                if (!string.IsNullOrEmpty(columnNameDataColumnNameStart) && listUsedName.Count > 0)
+                if (!string.IsNullOrEmpty(firstColumnName) && listUsedName.Count > 0)
                 {
-                    if (columnNameDataColumnNameStart == columnNameData.ColumnName)
+                    if (firstColumnName == columnNameData.ColumnName)
                     {
                         sep = "), (";
                     }
@@ -134,8 +134,8 @@ namespace refSql.SqlMod
             // where
             string where = GetWhere(sqlSelect);
 
-            string del = string.Format("SELECT COUNT(*) FROM {0} {1}", tableName, where);
-            return del;
+            string count = string.Format("SELECT COUNT(*) FROM {0} {1}", tableName, where);
+            return count;
         }
         public static string GetCommandListValue(string tableName, string columnName, SqlSelect sqlSelect)
         {
@@ -153,8 +153,8 @@ namespace refSql.SqlMod
             if (sqlSelect.ListGroupBy.Count > 0)
             {
                 columnName = string.Join(",", sqlSelect.ListGroupBy);
-                string caseSql = "SELECT {0} {1} FROM {2} {4} GROUP BY {1} {3}";
-                string sql = string.Format(caseSql, top, columnName, tableName, sqlSelect._orderBy, GetWhere(sqlSelect));
+                string formatGroupBy = "SELECT {0} {1} FROM {2} {4} GROUP BY {1} {3}";
+                string sql = string.Format(formatGroupBy, top, columnName, tableName, sqlSelect._orderBy, GetWhere(sqlSelect));
                 return sql;
             }
             else
@@ -174,17 +174,14 @@ namespace refSql.SqlMod
                     if (!string.IsNullOrEmpty(distinct))
                     {
                         columnName = distinct;
-                        string casemyDistinctsql1mm = "SELECT {1} {0} {2} FROM {3} {4} {5} {6}";
-                        string sqlmyDistinctmm = string.Format(casemyDistinctsql1mm, top, "DISTINCT", columnName, tableName, sqlSelect._leftOuterJoin, where, sqlSelect._orderBy);
-                        string myDistinctmm = sqlmyDistinctmm.Replace("  ", " ");
-                        return myDistinctmm;
+                        string formatDistinct = "SELECT {1} {0} {2} FROM {3} {4} {5} {6}";
+                        string sqlDistinct = string.Format(formatDistinct, top, "DISTINCT", columnName, tableName, sqlSelect._leftOuterJoin, where, sqlSelect._orderBy);
+                        return sqlDistinct.Replace("  ", " ");
                     }
                 }
-                string casesql1mm = "SELECT {1} {0} {2} FROM {3} {4} {5} {6}";
-                string sqlmm = string.Format(casesql1mm, maxMinSql, top, columnName, tableName, sqlSelect._leftOuterJoin, where, sqlSelect._orderBy);
-                string myDist = sqlmm.Replace("  ", " ");
-              
-                return myDist;
+                string formatSelect = "SELECT {1} {0} {2} FROM {3} {4} {5} {6}";
+                string sqlSelectText = string.Format(formatSelect, maxMinSql, top, columnName, tableName, sqlSelect._leftOuterJoin, where, sqlSelect._orderBy);
+                return sqlSelectText.Replace("  ", " ");
             }
         }
 
@@ -274,22 +271,19 @@ namespace refSql.SqlMod
             {
                 if (columnNameData.Sign.Contains("NULL"))
                 {
-                    string sqlInsertNull = " [{0}] {1} {2}{3}{2}";
-                    string valueInsertNull = string.Format(sqlInsertNull, columnNameData.ColumnName.Replace("[", "").Replace("]", ""), columnNameData.Sign, GetSep(columnNameData.ColumnData), "");
-                    return valueInsertNull;
+                    string format = " [{0}] {1} {2}{3}{2}";
+                    return string.Format(format, columnNameData.ColumnName.Replace("[", "").Replace("]", ""), columnNameData.Sign, GetSep(columnNameData.ColumnData), "");
                 }
                 else
                 {
-                    string sqlInsertNull = " [{0}] {1} {2}{3}{2}";
-                    string valueInsertNull = string.Format(sqlInsertNull, columnNameData.ColumnName.Replace("[", "").Replace("]", ""), columnNameData.Sign, GetSep(columnNameData.ColumnData), "NULL");
-                    return valueInsertNull;
+                    string format = " [{0}] {1} {2}{3}{2}";
+                    return string.Format(format, columnNameData.ColumnName.Replace("[", "").Replace("]", ""), columnNameData.Sign, GetSep(columnNameData.ColumnData), "NULL");
                 }
             }
             else
             {
-                string sqlInsertNull = " [{0}] {1} {2}{3}{2}";
-                string valueInsertNull = string.Format(sqlInsertNull, columnNameData.ColumnName.Replace("[", "").Replace("]", ""), columnNameData.Sign, GetSep(columnNameData.ColumnData), columnNameData.ColumnData);
-                return valueInsertNull;
+                string format = " [{0}] {1} {2}{3}{2}";
+                return string.Format(format, columnNameData.ColumnName.Replace("[", "").Replace("]", ""), columnNameData.Sign, GetSep(columnNameData.ColumnData), columnNameData.ColumnData);
             }
         }
         private static string GetSep(object o)
@@ -313,11 +307,11 @@ namespace refSql.SqlMod
             // (A=B AND C=SS);
             string whereValueColumnNameCmdAnd = "";
 
-            string cmdAndColumnNameTmpP = GetCmdAnd(sqlSelect);
+            string cmdAnd = GetCmdAnd(sqlSelect);
 
-            if (!string.IsNullOrEmpty(cmdAndColumnNameTmpP))
+            if (!string.IsNullOrEmpty(cmdAnd))
             {
-                whereValueColumnNameCmdAnd = string.Format("({0})", cmdAndColumnNameTmpP);
+                whereValueColumnNameCmdAnd = string.Format("({0})", cmdAnd);
             }
 
             string whereValueColumnName = "";

@@ -39,9 +39,9 @@ namespace refSql.SqlMod
             // item[1], and a later match overwrites an earlier one. Returns "" when nothing
             // matches.
             string[] arr = _strConnection.Split(';');
-            foreach (string cmd in arr)
+            foreach (string pair in arr)
             {
-                string[] item = cmd.Split('=');
+                string[] item = pair.Split('=');
                 if (item.Any())
                 {
                     if (item[0] == prop)

@@ -20,8 +20,8 @@ namespace refSql.SqlMod
             string str = "";
             // Only a plain member access such as x => x.Id is accepted; any other body is silently
             // ignored.
-            var rowExpLeft = expression.Body as MemberExpression;
-            if (rowExpLeft != null) str = rowExpLeft.Member.Name;
+            var member = expression.Body as MemberExpression;
+            if (member != null) str = member.Member.Name;
 
             if (String.IsNullOrEmpty(str)) return;
 

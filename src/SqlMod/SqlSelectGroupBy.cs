@@ -19,8 +19,8 @@ namespace refSql.SqlMod
         {
             string str = "";
             // A non-member body yields no name and adds nothing to the group-by list.
-            var rowExpLeft = expression.Body as MemberExpression;
-            if (rowExpLeft != null) str = rowExpLeft.Member.Name;
+            var member = expression.Body as MemberExpression;
+            if (member != null) str = member.Member.Name;
 
             if (String.IsNullOrEmpty(str)) return;
 
@@ -37,8 +37,8 @@ namespace refSql.SqlMod
         {
             string str = "";
             // Same as the int overload, for string properties.
-            var rowExpLeft = expression.Body as MemberExpression;
-            if (rowExpLeft != null) str = rowExpLeft.Member.Name;
+            var member = expression.Body as MemberExpression;
+            if (member != null) str = member.Member.Name;
 
             if (String.IsNullOrEmpty(str)) return;
 

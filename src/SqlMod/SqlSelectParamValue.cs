@@ -64,20 +64,20 @@ namespace refSql.SqlMod
                 {
                     // Handles two levels, such as obj.Child.Prop captured in a closure; the
                     // property is found again by name on the runtime type.
-                    MemberExpression me = (MemberExpression)arg.Expression;
+                    MemberExpression memberOuter = (MemberExpression)arg.Expression;
 
-                    if (me.Expression is ConstantExpression)
+                    if (memberOuter.Expression is ConstantExpression)
                     {
-                        var ce = (ConstantExpression)me.Expression;
-                        var m = ((FieldInfo)me.Member).GetValue(ce.Value);
-                        var m2 = ((PropertyInfo)arg.Member).GetValue(m, null);
+                        var ce = (ConstantExpression)memberOuter.Expression;
+                        var container = ((FieldInfo)memberOuter.Member).GetValue(ce.Value);
+                        var child = ((PropertyInfo)arg.Member).GetValue(container, null);
 
-                        var propertyInfos = m2.GetType().GetProperties();
+                        var propertyInfos = child.GetType().GetProperties();
 
                         PropertyInfo propertyInfo = propertyInfos.FirstOrDefault(x => x.Name == param);
                         if (propertyInfo != null)
                         {
-                            value = propertyInfo.GetValue(m2, null);
+                            value = propertyInfo.GetValue(child, null);
                         }
                         else
                         {
@@ -108,8 +108,8 @@ namespace refSql.SqlMod
                 {
                     if (value is List<int>)
                     {
-                        List<int> _listObj = (List<int>)value;
-                        foreach (int obj in _listObj)
+                        List<int> listObj = (List<int>)value;
+                        foreach (int obj in listObj)
                         {
                             list.Add(new ParamVal { Param = param, Value = obj });
                         }
@@ -118,8 +118,8 @@ namespace refSql.SqlMod
                     }
                     else if (value is List<Guid>)
                     {
-                        List<Guid> _listObj = (List<Guid>)value;
-                        foreach (Guid obj in _listObj)
+                        List<Guid> listObj = (List<Guid>)value;
+                        foreach (Guid obj in listObj)
                         {
                             list.Add(new ParamVal { Param = param, Value = obj });
                         }
@@ -128,8 +128,8 @@ namespace refSql.SqlMod
                     }
                     else if (value is List<string>)
                     {
-                        List<string> _listObj = (List<string>)value;
-                        foreach (string obj in _listObj)
+                        List<string> listObj = (List<string>)value;
+                        foreach (string obj in listObj)
                         {
                             list.Add(new ParamVal { Param = param, Value = obj });
                         }
@@ -151,7 +151,7 @@ namespace refSql.SqlMod
                 }
                 else
                 {   // value is object.
-                    Type _type = value.GetType();
+                    Type type = value.GetType();
 
                     // DateTime and string are treated as scalars, not expanded into their
                     // properties.
@@ -165,9 +165,9 @@ namespace refSql.SqlMod
                     // Any other object is expanded into one pair per public property, and
                     // execution then falls through to append the object itself under the field
                     // name.
-                    List<PropertyInfo> _propertyInfo = _type.GetProperties().ToList();
+                    List<PropertyInfo> listProperty = type.GetProperties().ToList();
 
-                    foreach (var prop in _propertyInfo)
+                    foreach (var prop in listProperty)
                     {
                         string p = prop.Name;
                         var v = prop.GetValue(value, null);

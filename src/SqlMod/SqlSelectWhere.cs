@@ -23,8 +23,8 @@ namespace refSql.SqlMod
 			// reported.
 			if (string.IsNullOrEmpty(propName)) return;
 			
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
 		}
         public static void AddCmdWhereAnd<T>(SqlSelect sqlSelect, Expression<Func<T, long>> expression, long value, Sign sign = Sign.Equal)
         {
@@ -35,8 +35,8 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
-            SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+            string signStr = GetSignStr(sign);
+            SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
         }
 		public static void AddCmdWhereAnd<T>(SqlSelect sqlSelect, Expression<Func<T, int>> expression, int value, Sign sign = Sign.Equal)
 		{
@@ -47,8 +47,8 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
 		}
 		/// <summary>
 		/// Nullable int overload; a null value with Sign.Equal becomes an IS NULL condition instead
@@ -95,14 +95,14 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 			
-			string column = GetSignStr(sign);
+			string signStr = GetSignStr(sign);
 			if (!value.HasValue && sign == Sign.Equal)
 			{
                 SqlSelectSetList.SetCommonNull(propName, sqlSelect.ListWhereAnd);
             }
 			else
 			{
-				SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+				SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
 			}
 		}
         /// <summary>
@@ -118,14 +118,14 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
+            string signStr = GetSignStr(sign);
             if (!value.HasValue && sign == Sign.Equal)
             {
                 SqlSelectSetList.SetCommonNull(propName, sqlSelect.ListWhereAnd);
             }
             else
             {
-                SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+                SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
             }
         }
         public static void AddCmdWhereAnd<T>(SqlSelect sqlSelect, Expression<Func<T, DateTime>> expression, DateTime value, Sign sign = Sign.Equal)
@@ -137,44 +137,44 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
-            SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+            string signStr = GetSignStr(sign);
+            SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
         }
         //=================== GetSignStr
         public static string GetSignStr(Sign sign)
 		{
-			string column = "";
+			string signStr = "";
 			if (sign == Sign.Equal)
 			{
-				column = "=";
+				signStr = "=";
 			}
 			else if (sign == Sign.NotEqual)
 			{
-				column = "<>";
+				signStr = "<>";
 			}
 			else if (sign == Sign.GreaterOrEqual)
 			{
-				column = ">=";
+				signStr = ">=";
 			}
 			else if (sign == Sign.Greater)
 			{
-				column = ">";
+				signStr = ">";
 			}
 			else if (sign == Sign.LessOrEqual)
 			{
-				column = "<=";
+				signStr = "<=";
 			}
 			else if (sign == Sign.Less)
 			{
-				column = "<";
+				signStr = "<";
 			}
 			else if (sign == Sign.IsNotNull)
 			{
 				// Leading space because this text follows the column name directly and takes no
 				// value on its right.
-				column = " IS NOT NULL";
+				signStr = " IS NOT NULL";
 			}
-			return column;
+			return signStr;
 		}
 		public static void AddCmdWhereAnd<T>(SqlSelect sqlSelect, Expression<Func<T, string>> expression, string value, Sign sign = Sign.Equal)
 		{
@@ -185,8 +185,8 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereAnd);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereAnd);
 		}
 		/// <summary>
 		/// Boolean selector overload for the OR list; the value is untyped and goes to SetCommon as
@@ -201,8 +201,8 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereOr);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereOr);
 		}
         //=========================AddCmdWhereOr==========================
         public static void AddCmdWhereOr<T>(SqlSelect sqlSelect, Expression<Func<T, string>> expression, object value, Sign sign = Sign.Equal)
@@ -214,8 +214,8 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
-            SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereOr);
+            string signStr = GetSignStr(sign);
+            SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereOr);
         }
         public static void AddCmdWhereOr<T>(SqlSelect sqlSelect, Expression<Func<T, long>> expression, long value, Sign sign = Sign.Equal)
         {
@@ -226,8 +226,8 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
-            SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereOr);
+            string signStr = GetSignStr(sign);
+            SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereOr);
         }
 		public static void AddCmdWhereOr<T>(SqlSelect sqlSelect, Expression<Func<T, int>> expression, int value, Sign sign = Sign.Equal)
 		{
@@ -238,8 +238,8 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereOr);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereOr);
 		}
 		//=========================AddCmdWhereAnd==========================
 		public static void AddCmdWhereAnd<T>(SqlSelect sqlSelect, Expression<Func<T, int>> expression, List<int> value, Sign sign = Sign.Equal)
@@ -251,10 +251,10 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
+			string signStr = GetSignStr(sign);
 			foreach(int x in value)
 			{
-				SqlSelectSetList.SetCommon(propName, x, column, sqlSelect.ListWhereAnd);
+				SqlSelectSetList.SetCommon(propName, x, signStr, sqlSelect.ListWhereAnd);
 			}
 		}
 		//=========================AddCmdWhereOr==========================
@@ -267,10 +267,10 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
+			string signStr = GetSignStr(sign);
 			foreach (int x in value)
 			{
-				SqlSelectSetList.SetCommon(propName, x, column, sqlSelect.ListWhereOr);
+				SqlSelectSetList.SetCommon(propName, x, signStr, sqlSelect.ListWhereOr);
 			}
 		}
 		//=========================AddCmdWhereOr==========================
@@ -283,10 +283,10 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
+			string signStr = GetSignStr(sign);
 			foreach (int x in value)
 			{
-				SqlSelectSetList.SetCommon(propName, x, column, sqlSelect.ListWhereOr);
+				SqlSelectSetList.SetCommon(propName, x, signStr, sqlSelect.ListWhereOr);
 			}
 		}
 		//=========================AddCmdWhereOr==========================
@@ -299,7 +299,7 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
+			string signStr = GetSignStr(sign);
 			List<int> listInt = new List<int>();
             int x;
 			foreach (string i in value)
@@ -320,7 +320,7 @@ namespace refSql.SqlMod
                 foreach (int i in listInt)
                 {
 					x = i;
-                    SqlSelectSetList.SetCommon(propName, x, column, sqlSelect.ListWhereOr);
+                    SqlSelectSetList.SetCommon(propName, x, signStr, sqlSelect.ListWhereOr);
                 }
             }
 			else
@@ -339,7 +339,7 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
+            string signStr = GetSignStr(sign);
             List<Guid> listGuids = new List<Guid>();
             Guid x;
             foreach (string i in value)
@@ -359,7 +359,7 @@ namespace refSql.SqlMod
             {
                 foreach (Guid i in listGuids)
                 {
-                    SqlSelectSetList.SetCommon(propName, i, column, sqlSelect.ListWhereOr);
+                    SqlSelectSetList.SetCommon(propName, i, signStr, sqlSelect.ListWhereOr);
                 }
             }
             else
@@ -378,10 +378,10 @@ namespace refSql.SqlMod
             }
             if (string.IsNullOrEmpty(propName)) return;
 
-            string column = GetSignStr(sign);
+            string signStr = GetSignStr(sign);
             foreach (Guid x in value)
             {
-                SqlSelectSetList.SetCommon(propName, x, column, sqlSelect.ListWhereOr);
+                SqlSelectSetList.SetCommon(propName, x, signStr, sqlSelect.ListWhereOr);
             }
         }
         //=========================AddCmdWhere==========================
@@ -394,8 +394,8 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, listWhereAndOr);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, listWhereAndOr);
 		}
 		//=========================AddCmdWhereOr==========================
 		public static void AddCmdWhereOr<T>(SqlSelect sqlSelect, Expression<Func<T, double>> expression, double value, Sign sign = Sign.Equal)
@@ -407,8 +407,8 @@ namespace refSql.SqlMod
 			}
 			if (string.IsNullOrEmpty(propName)) return;
 
-			string column = GetSignStr(sign);
-			SqlSelectSetList.SetCommon(propName, value, column, sqlSelect.ListWhereOr);
+			string signStr = GetSignStr(sign);
+			SqlSelectSetList.SetCommon(propName, value, signStr, sqlSelect.ListWhereOr);
 		}
 	}
 }

@@ -147,9 +147,7 @@ namespace refSql.SqlMod
 
                 foreach (var pVal in _listParamValue)
                 {
-                    var p = pVal;
-
-                    sqlCommand.Parameters.Add(new SqlParameter(p.Param, p.Value));
+                    sqlCommand.Parameters.Add(new SqlParameter(pVal.Param, pVal.Value));
                 }
 
                 if (_listParamValueObj.Count > 0)
@@ -183,8 +181,7 @@ namespace refSql.SqlMod
                     string paramSql = "";
                     foreach (var pVal in _listParamValue)
                     {
-                        var p = pVal;
-                        paramSql += p.Param + ", " + p.Value + " // ";
+                        paramSql += pVal.Param + ", " + pVal.Value + " // ";
                     }
 
                     foreach (var pVal in _listParamValueObj)

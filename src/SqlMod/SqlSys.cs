@@ -14,13 +14,13 @@ namespace refSql.SqlMod
     /// Matching is case-insensitive, so any service whose name contains "mssql$" anywhere counts as
     /// a named instance.
     /// </summary>
-    static Func<ServiceController, bool> getsSqlInstance = x => x.ServiceName.ToLower().Contains("mssql$");
+    static Func<ServiceController, bool> isSqlInstance = x => x.ServiceName.ToLower().Contains("mssql$");
     public static ResErr<List<InstanceSql>> GetListInstanceData()
     {
       try
       {
         List<System.ServiceProcess.ServiceController> services = System.ServiceProcess.ServiceController.GetServices().ToList();
-        var instances = services.Where(getsSqlInstance).ToList();
+        var instances = services.Where(isSqlInstance).ToList();
 
         ResErr<List<InstanceSql>> ret = new ResErr<List<InstanceSql>>();
         ret.Ti = new List<InstanceSql>();
@@ -34,7 +34,6 @@ namespace refSql.SqlMod
             // Drops the first six characters, e.g. "MSSQL$DEV" gives "DEV"; this assumes the
             // prefix sits at the start.
             string name = instance.ServiceName.Substring(6, instance.ServiceName.Length - 6);
-            ServiceControllerStatus status = instance.Status;
             ret.Ti.Add(new InstanceSql { Name = name, DisplayName = instance.DisplayName, ServiceName = instance.ServiceName, Status = instance.Status });
           }
         }

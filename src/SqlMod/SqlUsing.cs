@@ -139,15 +139,15 @@ namespace refSql.SqlMod
                 try
                 {
                     con.Open();
-                    object reval = cmd.ExecuteScalar();
+                    object value = cmd.ExecuteScalar();
                     sqlSelect.StopWatchStop();
                     SaveCmd(sqlSelect);
-                    if (reval == null)
+                    if (value == null)
                     {
                         return 0;
                     }
                     sqlSelect.StopWatchStop();
-                    return (int)reval;
+                    return (int)value;
                 }
                 catch (Exception ex)
                 {
@@ -168,8 +168,8 @@ namespace refSql.SqlMod
         {
             if (SqlSelect.IsSaveCmd && !string.IsNullOrEmpty(sqlSelect.Cmd))
             {
-                Guid gd = Guid.NewGuid();
-                FileTxt.SaveNotSafe(@"c:\logs\cmdSql\" + gd + ".txt", sqlSelect.Cmd + "[" + sqlSelect.MiliSecDb + " milSec]  [" + sqlSelect.MethodName + "]");
+                Guid guid = Guid.NewGuid();
+                FileTxt.SaveNotSafe(@"c:\logs\cmdSql\" + guid + ".txt", sqlSelect.Cmd + "[" + sqlSelect.MiliSecDb + " milSec]  [" + sqlSelect.MethodName + "]");
             }
         }
     }

@@ -30,15 +30,15 @@ namespace refSql.SqlMod
                     // max_length is in bytes and nvarchar uses two bytes per character, so 100
                     // bytes allows 50 characters. A value of -1 (max) halves to 0 and skips
                     // truncation.
-                    int max_length = col.max_length / 2;
-                    if (max_length > 0 && columnNameData.ColumnData != null)
+                    int maxLength = col.max_length / 2;
+                    if (maxLength > 0 && columnNameData.ColumnData != null)
                     {
                         // Text longer than the column is cut to fit, not rejected; a null value
                         // passes as it is. The text is measured and cut with its quotes single,
                         // so a cut never splits a doubled quote.
                         string str = columnNameData.ColumnData.ToString().Replace("''", "'");
-                        if (str.Length > max_length)
-                            columnNameData.ColumnData = str.Substring(0, max_length).Replace("'", "''");
+                        if (str.Length > maxLength)
+                            columnNameData.ColumnData = str.Substring(0, maxLength).Replace("'", "''");
                     }
                 }
                 // ifType decimal
@@ -69,9 +69,9 @@ namespace refSql.SqlMod
 
                     // -1 is the parse-failure marker, so a real "-1" is checked separately to tell
                     // it apart from bad input.
-                    int _num = Parsing.GetIntFromString(str, -1);
+                    int num = Parsing.GetIntFromString(str, -1);
 
-                    if (_num == -1 && str.Trim() != "-1")
+                    if (num == -1 && str.Trim() != "-1")
                     {
                         // On failure only ErrorStr is set and ColumnData stays unchanged; callers
                         // must check ErrorStr.
@@ -79,7 +79,7 @@ namespace refSql.SqlMod
                     }
                     else
                     {
-                        columnNameData.ColumnData = _num.ToString();
+                        columnNameData.ColumnData = num.ToString();
                     }
                 }
             }

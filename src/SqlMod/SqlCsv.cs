@@ -69,8 +69,8 @@ namespace refSql.SqlMod
                 SqlSelect sqlSel = new SqlSelect(ConnectionStr);
                 arr = sqlSel.GetArrStr(SelectValue);
             }
-            FileExport ea = new FileExport();
-            ea.ExportToCsv(arr, pathFolder, fileName, decimalSeparator);
+            FileExport fileExport = new FileExport();
+            fileExport.ExportToCsv(arr, pathFolder, fileName, decimalSeparator);
         }
         public void InsertToTableNoFirstRow (string pathFileFrom, string tableName, bool isTrucate)
         {
@@ -87,13 +87,13 @@ namespace refSql.SqlMod
                 LogException.AddLog("lineCount <= 1", new System.Diagnostics.StackFrame());
                 return;
             }
-            string outPathshort = @"tempOut.txt";
+            string outFileName = @"tempOut.txt";
             // The header line is dropped because BULK INSERT would otherwise load it as a data
             // row.
             string[] lines = System.IO.File.ReadAllLines(pathFileFrom, System.Text.Encoding.Default).Skip(1).ToArray();
             // Written into the base directory, where the bulk load reads it from.
             string pathFolder = AppDomain.CurrentDomain.BaseDirectory;
-            string pathOut = (pathFolder + outPathshort);
+            string pathOut = (pathFolder + outFileName);
             System.IO.File.WriteAllLines(pathOut, lines, System.Text.Encoding.Default);
             
             // The table is created from the original file, which still has the header that
