@@ -28,9 +28,8 @@ namespace refSql
 
           // Out-of-range fields such as month 13 throw here; the exception is logged and "" is
           // returned.
-          DateTime dltSess = new DateTime(yearAdd, month, day, hour, minutes, seconds);
-          string dltSessStr = dltSess.ToString("yyyy-MM-dd HH:mm");
-          return dltSessStr;
+          DateTime date = new DateTime(yearAdd, month, day, hour, minutes, seconds);
+          return date.ToString("yyyy-MM-dd HH:mm");
         }
       }
       catch (Exception ex)
@@ -198,8 +197,6 @@ namespace refSql
         }
 
         DateTime res;
-        CultureInfo enUS = CultureInfo.InvariantCulture;
-        DateTimeStyles styles = DateTimeStyles.None;
 
         List<string> formats = GetListFormat();
 
@@ -207,8 +204,8 @@ namespace refSql
         // logged and gives null.
         foreach (string format in formats)
         {
-          bool suces = DateTime.TryParseExact(str, format, enUS, styles, out res);
-          if (suces) return res;
+          bool isParsed = DateTime.TryParseExact(str, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out res);
+          if (isParsed) return res;
         }
 
         return null;
@@ -251,10 +248,10 @@ namespace refSql
       // gives -1 and "March" gives 3.
       if (month.Length < 3) return -1;
 
-      CultureInfo engls = new CultureInfo("en-GB");
+      CultureInfo enGb = new CultureInfo("en-GB");
       for (int i = 1; i < 13; i++)
       {
-        string monthName = engls.DateTimeFormat.GetMonthName(i);
+        string monthName = enGb.DateTimeFormat.GetMonthName(i);
 
         if (monthName.Substring(0, 3) == month.Substring(0, 3)) return i;
       }

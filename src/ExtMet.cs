@@ -304,8 +304,8 @@ namespace refSql
                 // the same text is tried as a download. Any response counts as reachable.
                 try
                 {
-                    using (System.Net.WebClient CLIENT = new System.Net.WebClient())
-                        CLIENT.DownloadData(nameOrAddress);
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                        client.DownloadData(nameOrAddress);
                     return true;
                 }
                 catch
@@ -360,7 +360,7 @@ namespace refSql
         {
             // A val of 0 throws DivideByZeroException. Results above 32767 overflow Int16 and
             // throw. For example, 50 of 200 gives 25, truncated rather than rounded.
-            return Convert.ToInt16((v * 100 / val));
+            return Convert.ToInt16(v * 100 / val);
         }
 
         public static bool IsDouble(this string s)
@@ -671,7 +671,6 @@ namespace refSql
         public static string CreateDirectory(this string s)
         {
             if (string.IsNullOrEmpty(s)) return "";
-            bool res = Directory.Exists(s);
             // Returns "" both on success and on empty input, and the exception message on failure.
             if (!Directory.Exists(s))
             {
@@ -1234,8 +1233,8 @@ namespace refSql
             {
                 // Whole weeks round down. For example, 20 days gives 2, which is "+2 tygodnie
                 // temu".
-                int tydzie = Convert.ToInt32(Math.Floor(diffAbs / 7.0));
-                s = (diff > 0) ? (string.Format("+{0} tygodnie temu", tydzie)) : (string.Format("za +{0} tygodnie", tydzie));
+                int weeks = Convert.ToInt32(Math.Floor(diffAbs / 7.0));
+                s = (diff > 0) ? (string.Format("+{0} tygodnie temu", weeks)) : (string.Format("za +{0} tygodnie", weeks));
             }
             else if (diffAbs >= 31 && diffAbs < 62)
             {

@@ -16,7 +16,7 @@ namespace refSql
         /// Adds lines when the path is missing or its length cannot be read; a present, readable
         /// file adds nothing.
         /// </summary>
-        public void FileException0(string path)
+        public void CheckFile(string path)
         {
             if (!File.Exists(path))
             {
@@ -47,29 +47,29 @@ namespace refSql
         {
             string[] dirChain = path.Split(new char[] { Path.DirectorySeparatorChar });
             string pathCurrent = "";
-            string StrRed = "";
+            string strRed = "";
             for (int i = 0; i < dirChain.Length; i++)
             {
-                bool dirNull = true;
+                bool exists = true;
                 if (i != dirChain.Length - 1)
                 {
                     // The trailing separator keeps the segments joined, e.g. "C:" becomes "C:\".
                     pathCurrent = pathCurrent + dirChain[i] + Path.DirectorySeparatorChar;
-                    dirNull = Directory.Exists(pathCurrent);
+                    exists = Directory.Exists(pathCurrent);
                 }
                 else
                 {
                     pathCurrent += dirChain[i];
-                    dirNull = File.Exists(pathCurrent);
-                    if (!dirNull) StrRed = dirChain[i];
+                    exists = File.Exists(pathCurrent);
+                    if (!exists) strRed = dirChain[i];
                 }
-                if (!dirNull)
+                if (!exists)
                 {
-                    StrRed = dirChain[i];
+                    strRed = dirChain[i];
                     break;
                 }
             }
-            return StrRed;
+            return strRed;
         }
     }
 }

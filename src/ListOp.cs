@@ -16,7 +16,6 @@ namespace refSql
         {
             IsChaged = true;
             List<int> listFrom = listFromSource.Distinct().ToList();
-            ListAdd = new List<int>();
             // New ids keep their order in listIdCopy and are deduplicated.
             ListAdd = listIdCopy.Where(item => !listFrom.Contains(item)).Distinct().ToList();
             if (ListAdd.Count == 0)
@@ -38,7 +37,7 @@ namespace refSql
             {
                 // Once the selected id is met, every later item goes to listEnd, so the new ids
                 // sit just before it, e.g. [1,2,3], sel 2, add [9] gives [1,9,2,3].
-                if (i != (int)idSelectedItem && listEnd.Count == 0) listBegin.Add(i);
+                if (i != idSelectedItem && listEnd.Count == 0) listBegin.Add(i);
                 else listEnd.Add(i);
             }
             List<int> listResult = new List<int>();
@@ -49,9 +48,9 @@ namespace refSql
         {
             // Builds the kept items first, then refills the same instance, so callers holding the
             // reference see the change.
-            var listItemsToDeleteAfter = list.Where(i => listItemsToDelete.All(x => x != i)).ToList();
+            var listKept = list.Where(i => listItemsToDelete.All(x => x != i)).ToList();
             list.Clear();
-            list.AddRange(listItemsToDeleteAfter);
+            list.AddRange(listKept);
         }
         public static void SetListMoveToBeginEnd(List<int> list, List<int> listToMove, bool isToBegin = true)
         {

@@ -24,7 +24,7 @@ namespace refSql
         /// Static flag used only so the config info line is written once per process, by the first
         /// constructor.
         /// </summary>
-        private static int IaddInfo;
+        private static int _addInfoCount;
         FileException _fileException = new FileException();
         SaveException _saveException = new SaveException();
         Reflecting _reflecting = new Reflecting();
@@ -36,9 +36,9 @@ namespace refSql
             // Unlike the path constructor, this one creates the log file at the current static
             // path.
             _saveException.CreateNewFile();
-            if (IaddInfo == 0)
+            if (_addInfoCount == 0)
             {
-                IaddInfo++;
+                _addInfoCount++;
                 AddInfoConfigHomePage();
             }
         }
@@ -66,36 +66,35 @@ namespace refSql
             str = str + ", " + param1 + " ||| " + param2;
             // Each static AddLog builds a new instance, which resets _ifExceptionExist and makes
             // sure the file exists.
-            var y = new LogException();
-            y.AddExceptionToBegin(str, sf);
+            var log = new LogException();
+            log.AddExceptionToBegin(str, sf);
         }
 
         public static void AddLog<T>(string str, Expression<Func<T>> expr, StackFrame sf)
         {
             string param = GetExprStr(expr);
             str = str + ", " + param;
-            var y = new LogException();
-            y.AddExceptionToBegin(str, sf);
+            var log = new LogException();
+            log.AddExceptionToBegin(str, sf);
         }
         public static void AddLog<T, TE>(Expression<Func<T>> expr, Expression<Func<TE>> expr2, StackFrame sf)
         {
             string param1 = GetExprStr(expr);
             string param2 = GetExprStr(expr2);
-            var y = new LogException();
+            var log = new LogException();
             string str = param1 + " : " + param2;
-            y.AddExceptionToBegin(str, sf);
+            log.AddExceptionToBegin(str, sf);
         }
         public static void AddLog<T>(Expression<Func<T>> expr, StackFrame sf)
         {
             string param = GetExprStr(expr);
-            var y = new LogException();
-            y.AddExceptionToBegin(param, sf);
+            var log = new LogException();
+            log.AddExceptionToBegin(param, sf);
         }
 
         private static string GetExprStr<T>(Expression<Func<T>> expr)
         {
-            string str = GetVarVal(expr);
-            return str;
+            return GetVarVal(expr);
         }
         private static string GetVarVal<T>(Expression<Func<T>> expr)
         {
@@ -111,8 +110,8 @@ namespace refSql
 
         public static void AddLog(string str, StackFrame sf)
         {
-            var y = new LogException();
-            y.AddExceptionToBegin(str, sf);
+            var log = new LogException();
+            log.AddExceptionToBegin(str, sf);
         }
 
         public LogException(string path)
@@ -122,9 +121,9 @@ namespace refSql
             _fileException.InitSetListStr(_listLines);
             _saveException.InitSetListStr(_listLines);
             _ifExceptionExist = false;
-            if (IaddInfo == 0)
+            if (_addInfoCount == 0)
             {
-                IaddInfo++;
+                _addInfoCount++;
                 AddInfoConfigHomePage();
             }
         }
@@ -148,8 +147,8 @@ namespace refSql
             _listLines = new List<string>();
             _fileException.InitSetListStr(_listLines);
             _saveException.InitSetListStr(_listLines);
-            _fileException.FileException0(path);
-            // A non-empty list here means FileException0 found a problem; the lines are appended
+            _fileException.CheckFile(path);
+            // A non-empty list here means CheckFile found a problem; the lines are appended
             // to the end of the log.
             if (_listLines.Count != 0)
             {
@@ -164,9 +163,9 @@ namespace refSql
             string classMethodValue = "[" + Reflecting.GetClassMethodValue(sf) + "] ";
             int lineNumber = sf.GetFileLineNumber();
             int columnNumber = sf.GetFileColumnNumber();
-            string stroka = $"[{lineNumber}/{columnNumber}] ";
-            var usag = new Usage();
-            string strProcess = (" | CurrentProcess: " + usag.CpuMem);
+            string lineColumn = $"[{lineNumber}/{columnNumber}] ";
+            var usage = new Usage();
+            string strProcess = (" | CurrentProcess: " + usage.CpuMem);
             string strDisk = (" | FreeSpace: " + SysOp.GetTotalFreeSpaceCdesc());
             // CodeBase is a file URI; UriBuilder and unescaping turn it into a readable path of
             // this assembly.
@@ -174,15 +173,15 @@ namespace refSql
             var uri = new UriBuilder(codeBase);
             string strFile = string.Format(@"  [{0}]", Uri.UnescapeDataString(uri.Path));
 
-            var builder0 = new System.Text.StringBuilder();
-            builder0.Append(classMethodValue);
-            if (lineNumber > 0 || columnNumber > 0) builder0.Append(stroka);
-            builder0.Append(str);
-            builder0.Append(strProcess);builder0.Append(strDisk);
-            builder0.Append(strFile);
+            var builder = new System.Text.StringBuilder();
+            builder.Append(classMethodValue);
+            if (lineNumber > 0 || columnNumber > 0) builder.Append(lineColumn);
+            builder.Append(str);
+            builder.Append(strProcess);builder.Append(strDisk);
+            builder.Append(strFile);
             
             _ifExceptionExist = true;
-            SaveLineNewToBegin(builder0.ToString());
+            SaveLineNewToBegin(builder.ToString());
         }
         public void AddException(string title, string str = "")
         {

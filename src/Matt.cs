@@ -20,39 +20,39 @@ namespace refSql
         /// </summary>
         public static string RoundWith00(double resultData, int rround, string suffix = "")
         {
-            string s1 = System.Math.Round(resultData, rround).ToString();
+            string str = System.Math.Round(resultData, rround).ToString();
             //  DECIMAL SEPARATOR     
             string decimalSeparator = ".";
             // The current culture may format with a comma, so the separator is detected from the
             // text itself.
-            int i1 = s1.IndexOf(",", StringComparison.Ordinal);
-            if (i1 > -1) decimalSeparator = ",";
-            int i2 = s1.IndexOf(decimalSeparator, StringComparison.Ordinal);
+            int indexComma = str.IndexOf(",", StringComparison.Ordinal);
+            if (indexComma > -1) decimalSeparator = ",";
+            int indexSeparator = str.IndexOf(decimalSeparator, StringComparison.Ordinal);
 
             // A whole number such as 3 with rround 2 becomes "3.00"; with rround 0 nothing is
             // added.
-            if (i2 < 0 & rround != 0)
+            if (indexSeparator < 0 & rround != 0)
             {
-                s1 += decimalSeparator;
+                str += decimalSeparator;
                 // no decimal separator
                 // add rround tailing zeroes
-                for (int i = 0; i < rround; i++) s1 = s1 + "0";
+                for (int i = 0; i < rround; i++) str = str + "0";
             }
-            if (i2 > 0)
+            if (indexSeparator > 0)
             {
                 // it has decimal separator
-                int i3 = s1.Substring(i2 + 1).Length;
-                int i4 = rround - i3;
-                if (i4 > 0)
+                int decimals = str.Substring(indexSeparator + 1).Length;
+                int zerosToAdd = rround - decimals;
+                if (zerosToAdd > 0)
                 {
                     // add tailing zeroes
-                    for (int i = 0; i < i4; i++) s1 = s1 + "0";
+                    for (int i = 0; i < zerosToAdd; i++) str = str + "0";
                 }
             }
-            if (suffix != "") s1 = string.Format("{0} {1}", s1, suffix);
-            s1 = s1.Replace(",", ".");
+            if (suffix != "") str = string.Format("{0} {1}", str, suffix);
+            str = str.Replace(",", ".");
 
-            return s1;
+            return str;
         }
     }
 }

@@ -21,17 +21,17 @@ namespace refSql
         /// </summary>
         public static List<double> GetListDbl(string str)
         {
-            List<int> listPositionsRight = str.AllIndexesOf("[").ToList();
-            List<int> listPositionsLeft = str.AllIndexesOf("]").ToList();
+            List<int> listPositionsOpen = str.AllIndexesOf("[").ToList();
+            List<int> listPositionsClose = str.AllIndexesOf("]").ToList();
             List<string> listStr1 = new List<string>();
-            if (listPositionsRight.Count > 0 && listPositionsRight.Count == listPositionsLeft.Count)
+            if (listPositionsOpen.Count > 0 && listPositionsOpen.Count == listPositionsClose.Count)
             {
-                int count = listPositionsRight.Count;
+                int count = listPositionsOpen.Count;
 
                 for (int i = 0; i < count; i++)
                 {
-                    int len = listPositionsLeft[i] - listPositionsRight[i] - 1;
-                    int startIndex = listPositionsRight[i] + 1;
+                    int len = listPositionsClose[i] - listPositionsOpen[i] - 1;
+                    int startIndex = listPositionsOpen[i] + 1;
 
                     // Spaces are removed before splitting on ';' so that " 2" parses like "2".
                     string str1 = str.Substring(startIndex, len).Replace(" ", "");
@@ -115,7 +115,6 @@ namespace refSql
         /// </summary>
         public static bool? GetBoolFromStr(string str)
         {
-            bool? result = null;
             if (string.IsNullOrEmpty(str)) return null;
 
             if (str.Trim().ToLower() == "yes") return true;
@@ -324,16 +323,16 @@ namespace refSql
         public static double Convert100NanosecondsToMilliseconds(double nanoseconds)
         {
             // One 100-nanosecond tick is 0.0001 ms, so 10000 ticks equal 1 ms.
-            return nanoseconds * (double)0.0001;
+            return nanoseconds * 0.0001;
         }
 
         public static void SetPropertyInfoDecimalFromString<T>(PropertyInfo propertyInfo, String value, T instance)
         {
             // Both '.' and ',' are rewritten to the current culture's decimal separator, so "1.5"
             // and "1,5" both parse as 1.5.
-            string thousSep = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            if (thousSep == ",") value = value.Replace(".", ",");
-            if (thousSep == ".") value = value.Replace(",", ".");
+            string decimalSep = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            if (decimalSep == ",") value = value.Replace(".", ",");
+            if (decimalSep == ".") value = value.Replace(",", ".");
             decimal d;
             bool b = decimal.TryParse(value, out d);
             decimal? num = null;
@@ -348,9 +347,9 @@ namespace refSql
         public static void SetPropertyInfoDoubleFromString<T>(PropertyInfo propertyInfo, String value, T instance)
         {
             //replace decimal separator
-            string thousSep = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            if (thousSep == ",") value = value.Replace(".", ",");
-            if (thousSep == ".") value = value.Replace(",", ".");
+            string decimalSep = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            if (decimalSep == ",") value = value.Replace(".", ",");
+            if (decimalSep == ".") value = value.Replace(",", ".");
 
             double d;
             bool b = double.TryParse(value, out d);

@@ -150,20 +150,20 @@ namespace refSql
         /// Strips leading characters that are not English letters, so the first property name
         /// starts clean; a final single character is never removed.
         /// </summary>
-        private static string GetMsg(string msg)
+        private static string GetFromFirstLetter(string msg)
         {
             string s = "";
             if (msg.Length > 1) s = msg.Substring(0, 1);
 
-            bool f = s.Length> 0 && !ParsingConn.IsEnglishLetter(s.ToCharArray()[0]);
-            if (f) msg = msg.Substring(1, msg.Length - 1);
+            bool isNotLetter = s.Length> 0 && !ParsingConn.IsEnglishLetter(s.ToCharArray()[0]);
+            if (isNotLetter) msg = msg.Substring(1, msg.Length - 1);
 
-            while (f)
+            while (isNotLetter)
             {
                 s = "";
                 if (msg.Length > 1) s = msg.Substring(0, 1);
-                f = s.Length> 0 && !ParsingConn.IsEnglishLetter(s.ToCharArray()[0]);
-                if (f) msg = msg.Substring(1, msg.Length - 1);
+                isNotLetter = s.Length> 0 && !ParsingConn.IsEnglishLetter(s.ToCharArray()[0]);
+                if (isNotLetter) msg = msg.Substring(1, msg.Length - 1);
             }
 
             return msg;
@@ -183,7 +183,7 @@ namespace refSql
 
             if (str.IsNullOrEmpty()) return t;
 
-            str = ParsingConn.GetMsg(str);
+            str = ParsingConn.GetFromFirstLetter(str);
 
             List<string> listRes = ParsingConn.GetListItemFromString(str,";");
             foreach (string itemInternal in listRes)

@@ -36,8 +36,8 @@ namespace refSql
         /// </summary>
         public static void ConstructorInitValWeb<T>(T t)
         {
-            var aa = typeof(T).GetProperties();
-            foreach (var p in aa)
+            var props = typeof(T).GetProperties();
+            foreach (var p in props)
             {
                 var propType = p.PropertyType;
                 // Only a closed List<X> matches here; other generic collections fall through to
@@ -67,8 +67,8 @@ namespace refSql
                 {
                     // For value types this yields the default value (0, false, DateTime.MinValue);
                     // for nullable types it yields null.
-                    var prop1 = Activator.CreateInstance(p.PropertyType);
-                    p.SetValue(t, prop1, null);
+                    var value = Activator.CreateInstance(p.PropertyType);
+                    p.SetValue(t, value, null);
                 }
             }
         }
@@ -186,8 +186,7 @@ namespace refSql
         /// </summary>
         public static void DoMethod<T>(string methodStr, T t)
         {
-            Type type1 = typeof(T);
-            var method = type1.GetMethod(methodStr);
+            var method = typeof(T).GetMethod(methodStr);
             method.Invoke(t, null);
         }
         /// <summary>
@@ -229,9 +228,9 @@ namespace refSql
         /// </summary>
         public static void SetListOrderBy<T>(List<T> list, string nameProperty)
         {
-            var bb = OrderBy(list.AsQueryable(), nameProperty).ToList();
+            var listOrdered = OrderBy(list.AsQueryable(), nameProperty).ToList();
             list.Clear();
-            list.AddRange(bb);
+            list.AddRange(listOrdered);
 
         }
         /// <summary>
@@ -240,22 +239,22 @@ namespace refSql
         /// </summary>
         public static void SetListOrderBy<T>(ObservableCollection<T> list, string nameProperty)
         {
-            var bb = OrderBy(list.AsQueryable(), nameProperty).ToList();
+            var listOrdered = OrderBy(list.AsQueryable(), nameProperty).ToList();
             list.Clear();
-            foreach (var b in bb) list.Add(b);
+            foreach (var b in listOrdered) list.Add(b);
         }
         public static void SetListOrderByDesc<T>(List<T> list, string nameProperty)
         {
-            var bb = OrderByDesc(list.AsQueryable(), nameProperty).ToList();
+            var listOrdered = OrderByDesc(list.AsQueryable(), nameProperty).ToList();
             list.Clear();
-            list.AddRange(bb);
+            list.AddRange(listOrdered);
 
         }
         public static void SetListOrderByDesc<T>(ObservableCollection<T> list, string nameProperty)
         {
-            var bb = OrderByDesc(list.AsQueryable(), nameProperty).ToList();
+            var listOrdered = OrderByDesc(list.AsQueryable(), nameProperty).ToList();
             list.Clear();
-            foreach (var b in bb) list.Add(b);
+            foreach (var b in listOrdered) list.Add(b);
         }
 
 
@@ -271,17 +270,17 @@ namespace refSql
         /// <summary>
         /// Builds Queryable.OrderBy(source, p =&gt; p.Name) at run time. The type arguments are the
         /// element type and the property type, so value-type keys are not boxed. The name must
-        /// match a public property exactly; otherwise proper is null and expression building
+        /// match a public property exactly; otherwise property is null and expression building
         /// throws. Over an in-memory list the sort is stable, so equal keys keep their order.
         /// </summary>
         private static IQueryable<T> Order<T>(IQueryable<T> source, string nameProperty, string orderBy)
         {
             var type = typeof(T);
-            var proper = type.GetProperty(nameProperty);
+            var property = type.GetProperty(nameProperty);
             var parameter = Expression.Parameter(type, "p");
-            MemberExpression memberExpr = Expression.MakeMemberAccess(parameter, proper);
+            MemberExpression memberExpr = Expression.MakeMemberAccess(parameter, property);
             var keySelector = Expression.Lambda(memberExpr, parameter);
-            var methodCallExp = Expression.Call(typeof(Queryable), orderBy, new[] { type, proper.PropertyType }, source.Expression, Expression.Quote(keySelector));
+            var methodCallExp = Expression.Call(typeof(Queryable), orderBy, new[] { type, property.PropertyType }, source.Expression, Expression.Quote(keySelector));
 
             return source.Provider.CreateQuery<T>(methodCallExp);
         }
@@ -363,17 +362,17 @@ namespace refSql
         {
             var props = typeof(T).GetProperties().Where(x => !x.PropertyType.Name.Contains("List")).ToList();
             var count = props.Count;
-            var count1 = list.Count + 1;
-            var myField = new string[count1, count];
+            var rowCount = list.Count + 1;
+            var arr = new string[rowCount, count];
             var ind = 0;
             for (; ind < count; ind++)
             {
-                myField[0, ind] = props[ind].Name;
+                arr[0, ind] = props[ind].Name;
             }
-            var ind2 = 0;
+            var row = 0;
             foreach (var t in list)
             {
-                ind2++;
+                row++;
                 ind = 0;
                 for (; ind < props.Count; ind++)
                 {
@@ -384,11 +383,11 @@ namespace refSql
                     if (props.All(x => x.Name != name)) continue;
                     var value1 = prop.GetValue(t, null);
                     var str = value1 != null ? value1.ToString() : "";
-                    myField[ind2, ind] = str;
+                    arr[row, ind] = str;
 
                 }
             }
-            return myField;
+            return arr;
         }
         /// <summary>
         /// Formats the value of a property found by case-sensitive name as text. Only string, int,
@@ -469,21 +468,20 @@ namespace refSql
             var declaringType = sf.GetMethod().DeclaringType;
             if (declaringType != null)
             {
-                string aa = string.Format("{0}>> {1}", declaringType, sf.GetMethod().Name);
-                return aa;
+                return string.Format("{0}>> {1}", declaringType, sf.GetMethod().Name);
             }
             else return "!!!declaringType==null";
         }
         public static List<PropertyInfo> GetProps<T>()
         {
-            var lisPropertyInfos = new List<PropertyInfo>();
+            var listPropertyInfo = new List<PropertyInfo>();
 
-            var ars = typeof(T).GetProperties();
-            foreach (var prop in ars)
+            var props = typeof(T).GetProperties();
+            foreach (var prop in props)
             {
-                lisPropertyInfos.Add(prop);
+                listPropertyInfo.Add(prop);
             }
-            return lisPropertyInfos;
+            return listPropertyInfo;
         }
         /// <summary>
         /// Sets a property from a loose value. Strings headed for DateTime?, decimal? or decimal go
@@ -779,7 +777,7 @@ namespace refSql
         /// </summary>
         public static List<string> GetListPropModified<T>(T t, T tEnd)
         {
-            var lis = new List<string>();
+            var listModified = new List<string>();
             var arr = typeof(T).GetProperties();
             foreach (var p in arr)
             {
@@ -793,19 +791,19 @@ namespace refSql
                 {
                     var str1 = (string)v1;
                     var str2 = (string)v2;
-                    if (str1 != str2) lis.Add(name);
+                    if (str1 != str2) listModified.Add(name);
                 }
                 if (type == typeof(int))
                 {
                     var i1 = (int)v1;
                     var i2 = (int)v2;
-                    if (i1 != i2) lis.Add(name);
+                    if (i1 != i2) listModified.Add(name);
                 }
                 if (type == typeof(bool))
                 {
                     var i1 = (bool)v1;
                     var i2 = (bool)v2;
-                    if (i1 != i2) lis.Add(name);
+                    if (i1 != i2) listModified.Add(name);
                 }
                 if (type == typeof(List<int>))
                 {
@@ -813,17 +811,17 @@ namespace refSql
                     var li2 = (List<int>)v2;
                     var str3 = string.Join(",", li1);
                     var str4 = string.Join(",", li2);
-                    if (str3 != str4) lis.Add(name);
+                    if (str3 != str4) listModified.Add(name);
                 }
                 if (type == typeof(DateTime))
                 {
                     var d1 = (DateTime)v1;
                     var d2 = (DateTime)v2;
                     var d3 = Math.Abs(Math.Truncate((d1 - d2).TotalMilliseconds));
-                    if (d3 > 200) lis.Add(name);
+                    if (d3 > 200) listModified.Add(name);
                 }
             }
-            return lis;
+            return listModified;
         }
         /// <summary>
         /// Uses the same comparison rules as GetListPropModified, but stops at the first

@@ -102,7 +102,7 @@ namespace refSql
 
                 // Never null-like here for a matched Id, because only items whose Id was found in
                 // ListEnd reach this loop; with duplicate Ids the first match is used.
-                T itemEnd = this.Fd(startId, ListEnd);
+                T itemEnd = this.Find(startId, ListEnd);
 
                 //список модификаций свойств в классе T
                 var listModProp = Reflecting.GetListPropModified(itemStart, itemEnd);
@@ -120,7 +120,7 @@ namespace refSql
             }
         }
 
-        private T Fd(string id, IEnumerable<T> list)
+        private T Find(string id, IEnumerable<T> list)
         {
             foreach (T itemInternal in list)
             {

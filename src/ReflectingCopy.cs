@@ -41,16 +41,16 @@ namespace refSql
       foreach (var field in fieldsTo)
       {
         PropertyInfo propertyInfo = propsFrom.FirstOrDefault(x => x.Name == field.Name);
-        var field_Type = field.FieldType;
+        var fieldType = field.FieldType;
         if (propertyInfo != null)
         {
-          var prop_Type = propertyInfo.PropertyType;
-          if (field_Type == prop_Type)
+          var propType = propertyInfo.PropertyType;
+          if (fieldType == propType)
           {
             var val = propertyInfo.GetValue(t, null);
             field.SetValue(te, val);
           }
-          else if (field_Type == typeof(string) && prop_Type != typeof(string))
+          else if (fieldType == typeof(string) && propType != typeof(string))
           {
             var valueFromPropList = listPropValue
               .FirstOrDefault(x => x.Prop == field.Name);
@@ -257,7 +257,7 @@ namespace refSql
     /// </summary>
     public static List<string> GetComparison<T>(List<T> listStart, List<T> listEnd)
     {
-      List<string> l_toRet = new List<string>();
+      List<string> listRes = new List<string>();
       var len = listStart.Count;
       for (int i = 0; i < len; i++)
       {
@@ -269,18 +269,18 @@ namespace refSql
           // comparing.
           if (isThere)
             continue;
-          var ss = GetComparison(start, end);
-          isThere = (ss.Count == 0);
+          var listDiff = GetComparison(start, end);
+          isThere = (listDiff.Count == 0);
         }
 
         if (!isThere)
         {
           string txt = $"index: {i} not found!";
-          l_toRet.Add(txt);
+          listRes.Add(txt);
         }
       }
 
-      return l_toRet;
+      return listRes;
     }
 
     /// <summary>
@@ -290,7 +290,7 @@ namespace refSql
     /// </summary>
     public static List<string> GetComparison<T>(T instanceStart, T instanceEnd)
     {
-      List<string> l_toRet = new List<string>();
+      List<string> listRes = new List<string>();
 
       List<PropertyInfo> listProps = typeof(T).GetProperties().ToList();
       var lenProp = listProps.Count;
@@ -313,15 +313,15 @@ namespace refSql
         }
 
         var txtTo = $"name: {pName} => {txtStart} != {txtEnd}";
-        l_toRet.Add(txtTo);
+        listRes.Add(txtTo);
       }
 
-      // All properties equal means l_toRet is already empty. A fresh empty list is returned in
+      // All properties equal means listRes is already empty. A fresh empty list is returned in
       // that case.
       if (lenProp == lenEqu)
         return new List<string>();
 
-      return l_toRet;
+      return listRes;
     }
 
     /// <summary>
@@ -414,10 +414,10 @@ namespace refSql
           continue;
         else
         {
-          string nameTypeTo_fr = propFrom.PropertyType.Name;
+          string nameTypeFrom = propFrom.PropertyType.Name;
           // Any source whose type name contains "Collection" is skipped here, before all
           // conversions. Collections are copied only by the four-type CopyInstance overload.
-          if (nameTypeTo_fr.Contains("Collection"))
+          if (nameTypeFrom.Contains("Collection"))
           {
             continue;
           }
@@ -428,30 +428,25 @@ namespace refSql
           // and DateTime? follow dateTimeFormat, and anything else uses ToString().
           if (isParsing && prop.PropertyType == typeof(string) && propFrom.PropertyType != typeof(string))
           {
-            var f_val = propFrom.GetValue(instanceFrom, null);
-            string f_valStr = f_val == null ? "" : f_val.ToString();
+            var valFrom = propFrom.GetValue(instanceFrom, null);
+            string valFromStr = valFrom == null ? "" : valFrom.ToString();
 
-            if (f_val != null)
+            if (valFrom != null)
             {
-              var f_typeVal = propFrom.PropertyType;
-              DateTime? dtn = null;
-              DateTime dt = new DateTime();
-
-              if (f_typeVal == typeof(DateTime?))
+              var typeFrom = propFrom.PropertyType;
+              if (typeFrom == typeof(DateTime?))
               {
-                dtn = (DateTime?)f_val;
-                f_valStr = GetDateValStr(dtn, dateTimeFormat);
+                valFromStr = GetDateValStr((DateTime?)valFrom, dateTimeFormat);
               }
 
-              if (f_typeVal == typeof(DateTime))
+              if (typeFrom == typeof(DateTime))
               {
-                dt = (DateTime)f_val;
-                f_valStr = GetDateValStr(dt, dateTimeFormat);
+                valFromStr = GetDateValStr((DateTime)valFrom, dateTimeFormat);
               }
             }
 
             if (prop.CanWrite)
-              prop.SetValue(instanceTo, f_valStr, null);
+              prop.SetValue(instanceTo, valFromStr, null);
           }
 
 
@@ -459,26 +454,26 @@ namespace refSql
           {
             // Convert.ToInt32 rounds half to even, so 2.5m gives 2 and 3.5m gives 4. A value
             // outside the Int32 range throws OverflowException.
-            int f_valInt = Convert.ToInt32(propFrom.GetValue(instanceFrom, null));
+            int valInt = Convert.ToInt32(propFrom.GetValue(instanceFrom, null));
             if (prop.CanWrite)
             {
-              prop.SetValue(instanceTo, f_valInt, null);
+              prop.SetValue(instanceTo, valInt, null);
             }
           }
 
           else if (isParsing && prop.PropertyType == typeof(Guid) &&
               propFrom.PropertyType == typeof(string))
           {
-            var f_val = propFrom.GetValue(instanceFrom, null);
-            string f_valStr = f_val == null ? "" : f_val.ToString();
+            var valFrom = propFrom.GetValue(instanceFrom, null);
+            string valFromStr = valFrom == null ? "" : valFrom.ToString();
 
-            Guid guid = Parsing.GetGuidOld(f_valStr);
+            Guid guid = Parsing.GetGuidOld(valFromStr);
             if (prop.CanWrite)
               prop.SetValue(instanceTo, guid, null);
           }
           else
           {
-            if (typeTo.Contains("Collection") && nameTypeTo_fr.Contains("List"))
+            if (typeTo.Contains("Collection") && nameTypeFrom.Contains("List"))
             {
               continue;
             }
@@ -508,26 +503,26 @@ namespace refSql
             //Convert t+o
             if (isParsing && prop.PropertyType == typeof(int) && propFrom.PropertyType == typeof(string))
             {
-              var f_val = propFrom.GetValue(instanceFrom, null);
-              string f_valStr = f_val == null ? "" : f_val.ToString();
-              var int_parse = Parsing.GetIntFromString(f_valStr, 0);
+              var valFrom = propFrom.GetValue(instanceFrom, null);
+              string valFromStr = valFrom == null ? "" : valFrom.ToString();
+              var valInt = Parsing.GetIntFromString(valFromStr, 0);
 
               if (prop.CanWrite)
-                prop.SetValue(instanceTo, int_parse, null);
+                prop.SetValue(instanceTo, valInt, null);
             }
 
 
             //Convert t+o
             else if (isParsing && prop.PropertyType == typeof(int) && propFrom.PropertyType == typeof(double))
             {
-              var f_val = propFrom.GetValue(instanceFrom, null);
+              var valFrom = propFrom.GetValue(instanceFrom, null);
               // A null double becomes 0. Rounding is half to even, as for decimal, so 1.5 gives 2
               // and 0.5 gives 0.
-              double d = f_val == null ? 0 : (double)f_val;
-              var int_parse = Convert.ToInt32(d);
+              double d = valFrom == null ? 0 : (double)valFrom;
+              var valInt = Convert.ToInt32(d);
 
               if (prop.CanWrite)
-                prop.SetValue(instanceTo, int_parse, null);
+                prop.SetValue(instanceTo, valInt, null);
             }
             else
             {
@@ -558,27 +553,27 @@ namespace refSql
     /// </summary>
     private static string GetDateValStr(DateTime dt, DateFormat dateTimeFormat)
     {
-      string txtToRet = "";
+      string txt = "";
       switch (dateTimeFormat)
       {
         case DateFormat.Full:
-          txtToRet = dt.ToString();
+          txt = dt.ToString();
           break;
         case DateFormat.NoSecond:
-          txtToRet = dt.ToStringNoSeconds();
+          txt = dt.ToStringNoSeconds();
           break;
         case DateFormat.Short:
-          txtToRet = dt.ToShortDateString();
+          txt = dt.ToShortDateString();
           break;
         case DateFormat.MonthPl:
-          txtToRet =dt.ToStringMonthPl();
+          txt =dt.ToStringMonthPl();
           break;
         case DateFormat.DayShortPl:
-          txtToRet = dt.ToStringDayShortPl();
+          txt = dt.ToStringDayShortPl();
           break;
       }
 
-      return txtToRet;
+      return txt;
     }
 
     /// <summary>
@@ -637,7 +632,7 @@ namespace refSql
       if (indProp == -1)
         return new Dictionary<string, T>();
 
-      Dictionary<string, T> dictToRetu = new Dictionary<string, T>();
+      Dictionary<string, T> dictionary = new Dictionary<string, T>();
       foreach (var entity in list)
       {
         // Keys are lower-cased, so lookups need a lower-cased key. Null or empty values are left
@@ -648,13 +643,13 @@ namespace refSql
 
         txt = txt.ToLower();
 
-        if (!dictToRetu.ContainsKey(txt))
+        if (!dictionary.ContainsKey(txt))
         {
-          dictToRetu.Add(txt, entity);
+          dictionary.Add(txt, entity);
         }
       }
 
-      return dictToRetu;
+      return dictionary;
     }
 
     /// <summary>
@@ -695,8 +690,8 @@ namespace refSql
       if (ListPropFrom.Count == 0)
         return;
 
-      var listProp_COL_TO = typeof(TCf).GetProperties().ToList();
-      var listProp_COL_FROM = typeof(TCt).GetProperties().ToList();
+      var listPropItemFrom = typeof(TCf).GetProperties().ToList();
+      var listPropItemTo = typeof(TCt).GetProperties().ToList();
 
       foreach (var prop in ListPropTo)
       {
@@ -706,39 +701,39 @@ namespace refSql
         if (propFrom == null)
           continue;
 
-        var typeOf_prop = propFrom.PropertyType.Name;
+        var typeNameFrom = propFrom.PropertyType.Name;
 
-        if (typeOf_prop.Contains("Collection"))
+        if (typeNameFrom.Contains("Collection"))
         {
           var val = propFrom.GetValue(instanceFrom, null);
 
           // The cast requires the source collection to implement IEnumerable<TCf>, otherwise it
           // throws InvalidCastException. A null collection makes Cast throw ArgumentNullException.
-          var l = (IEnumerable<TCf>)val;
-          var l_ = new Collection<TCt>();
+          var collectionFrom = (IEnumerable<TCf>)val;
+          var collectionTo = new Collection<TCt>();
 
-          List<TCf> ll = l.Cast<TCf>().ToList();
+          List<TCf> listItemFrom = collectionFrom.Cast<TCf>().ToList();
 
-          foreach (var li in ll)
+          foreach (var itemFrom in listItemFrom)
           {
-            var nTe = (TCt)Activator.CreateInstance(typeof(TCt));
+            var itemTo = (TCt)Activator.CreateInstance(typeof(TCt));
 
-            foreach (var it in listProp_COL_FROM)
+            foreach (var propItemTo in listPropItemTo)
             {
-              var pNext = listProp_COL_TO
-                .FirstOrDefault(x => x.Name == it.Name);
+              var propItemFrom = listPropItemFrom
+                .FirstOrDefault(x => x.Name == propItemTo.Name);
 
-              if (pNext == null)
+              if (propItemFrom == null)
                 continue;
 
-              var val2 = pNext.GetValue(li, null);
-              it.SetValue(nTe, val2, null);
+              var val2 = propItemFrom.GetValue(itemFrom, null);
+              propItemTo.SetValue(itemTo, val2, null);
             }
 
-            l_.Add(nTe);
+            collectionTo.Add(itemTo);
           }
 
-          prop.SetValue(instanceTo, l_, null);
+          prop.SetValue(instanceTo, collectionTo, null);
         }
         else
         {

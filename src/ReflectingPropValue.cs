@@ -171,14 +171,14 @@ namespace refSql {
                 if(prop.PropertyType == typeof(string)) {
                     prop.SetValue(instance, pval, null);
                 } else if(prop.PropertyType == typeof(int)) {
-                    int proInt = Parsing.GetIntFromString(pval, -1);
+                    int propInt = Parsing.GetIntFromString(pval, -1);
                     // GetIntFromString signals failure with -1, so a genuine value of -1 is
                     // rejected as not a number.
-                    if(proInt == -1) {
+                    if(propInt == -1) {
                         res.Err = string.Format("[{0}] should be number : {1}", prop.Name, pval);
                         return res;
                     }
-                    prop.SetValue(instance, proInt, null);
+                    prop.SetValue(instance, propInt, null);
                 } else if(prop.PropertyType == typeof(bool)) {
                     // Any other text leaves the bool at its default of false instead of raising an
                     // error.
@@ -248,7 +248,7 @@ namespace refSql {
             List<PropertyInfo> listProp = _listProp;
             var listPropValue = new List<PropValue>();
             foreach(var prop in listProp) {
-                var prop1 = prop.Name;
+                var propName = prop.Name;
 
                 object val = prop.GetValue(t, null);
                 string str = "";
@@ -259,8 +259,8 @@ namespace refSql {
 
                 // Only string properties longer than two characters whose names are not in
                 // listExcluded are returned.
-                if(!string.IsNullOrEmpty(str) && str.Length > 2 && listExcluded.All(x => x != prop1))
-                    listPropValue.Add(new PropValue { Prop = prop1, Value = str });
+                if(!string.IsNullOrEmpty(str) && str.Length > 2 && listExcluded.All(x => x != propName))
+                    listPropValue.Add(new PropValue { Prop = propName, Value = str });
             }
             return listPropValue;
         }

@@ -38,10 +38,10 @@ namespace refSql
                     List<string> listNew = _listLines.Concat(listStrOldFile).ToList();
 
 
-                    StringBuilder builder0Exist = new StringBuilder();
-                    AddArrayToBuilder(builder0Exist, listNew);
+                    StringBuilder builder = new StringBuilder();
+                    AddArrayToBuilder(builder, listNew);
                     // Rewrites the whole file, so the cost grows with the log size.
-                    SavePathFile(builder0Exist);
+                    SavePathFile(builder);
                     return;
                 }
                 catch
@@ -52,7 +52,7 @@ namespace refSql
         public void SaveLog()
         {
             if (_listLines.Count == 0) return;
-            StringBuilder builder0 = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
             if (File.Exists(PathFile))
             {
                 try
@@ -63,22 +63,22 @@ namespace refSql
                     var listStrOldFile = new List<string>(strings);
                     if (listStrOldFile.Count != 0)
                     {
-                        AddArrayToBuilder(builder0, listStrOldFile);
+                        AddArrayToBuilder(builder, listStrOldFile);
                     }
                 }
                 catch
                 {
                 }
             }
-            AddArrayToBuilder(builder0, _listLines);
-            SavePathFile(builder0);
+            AddArrayToBuilder(builder, _listLines);
+            SavePathFile(builder);
         }
         void AddArrayToBuilder(StringBuilder builder, List<string> listStr)
         {
             foreach (string str in listStr) builder.Append(str).AppendLine();
         }
 
-        void SavePathFile(StringBuilder builder0)
+        void SavePathFile(StringBuilder builder)
         {
             CreateNewFile();
             FileInfo fileInfo = new FileInfo(PathFile);
@@ -91,7 +91,7 @@ namespace refSql
                 {
                     using (StreamWriter outputFile = new StreamWriter(PathFile, true))
                     {
-                        outputFile.Write(builder0);
+                        outputFile.Write(builder);
                     }
                 }
                 catch

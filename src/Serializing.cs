@@ -21,10 +21,10 @@ namespace refSql {
 
         public static void SerList<T>(List<T> list, string path) {
             ValidatePath(ref path);
-            var sw = new XmlSerializer(typeof(List<T>));
+            var serializer = new XmlSerializer(typeof(List<T>));
             try {
                 using(var writer = new StreamWriter(path)) {
-                    sw.Serialize(writer, list);
+                    serializer.Serialize(writer, list);
                 }
 
             } catch(Exception e1) {
@@ -36,8 +36,8 @@ namespace refSql {
         /// Only appends ".xml" when the path has no extension; an existing extension is kept.
         /// </summary>
         static void ValidatePath(ref string path) {
-            string eExt = Path.GetExtension(path);
-            if(string.IsNullOrEmpty(eExt)) path = path + ".xml";
+            string ext = Path.GetExtension(path);
+            if(string.IsNullOrEmpty(ext)) path = path + ".xml";
         }
 
         /// <summary>

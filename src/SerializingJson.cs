@@ -8,9 +8,8 @@ namespace refSql {
     public class SerializingJson {
 
         public static string SaveJsonAppData<T>(T t, string pathRel) {
-            var ad1 = AppData.GetAppData(pathRel);
-            string re = SaveJson<T>(t, ad1.PathFile);
-            return re;          
+            var appData = AppData.GetAppData(pathRel);
+            return SaveJson<T>(t, appData.PathFile);          
         }
 
         public static string SaveJson<T>(T t, string path) {
@@ -19,8 +18,7 @@ namespace refSql {
             // string.
             if(str.IsNullOrEmpty()) return "str.IsNullOrEmpty()";
 
-            string re = ExtMet.SaveContent(path, str);
-            return re;
+            return ExtMet.SaveContent(path, str);
         }
 
         public static ResJson<T> GetJsonFromStr<T>(string json) {
@@ -42,9 +40,8 @@ namespace refSql {
         /// error reports the path instead.
         /// </summary>
         public static ResJson<T> GetJsonTAppData<T>(string pathRel, bool isDsblCheck = false) {
-            var ad1 = AppData.GetAppData(pathRel);
-            var res = GetJsonT<T>(ad1.PathFile, isDsblCheck);
-            return res;
+            var appData = AppData.GetAppData(pathRel);
+            return GetJsonT<T>(appData.PathFile, isDsblCheck);
         }
         
         public static ResJson<T> GetJsonT<T>(string path, bool isDsblCheck = false) {
@@ -74,9 +71,7 @@ namespace refSql {
         public static string GetStrJson<T>(T t) {
             try {
                 var serializer = new JavaScriptSerializer();
-                var re = serializer.Serialize(t);
-
-                return re;
+                return serializer.Serialize(t);
             } catch(Exception) {
                 return "";
             }

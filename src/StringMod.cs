@@ -56,16 +56,16 @@ namespace refSql
             // Apostrophes are removed only for the check; the value returned unchanged is still
             // the original s.
             string s1 = s.Replace("'", "");
-            var indexOfComas = s1.AllIndexesOf(".").ToList();
-            if (indexOfComas.Count > 1) return s;
+            var indexOfDots = s1.AllIndexesOf(".").ToList();
+            if (indexOfDots.Count > 1) return s;
 
-            if (indexOfComas.Count == 0)
+            if (indexOfDots.Count == 0)
             {
                 if (s1.Length > precision) return "0";
             }
-            else if (indexOfComas.Count == 1)
+            else if (indexOfDots.Count == 1)
             {
-                int i = indexOfComas[0];
+                int i = indexOfDots[0];
                 string sBefore = s1.Substring(0, i);
                 string sAfter = s1.Substring(i + 1, s1.Length - i - 1);
                 if (sBefore.Length > precision) return "0";
@@ -88,8 +88,7 @@ namespace refSql
             if (string.IsNullOrEmpty(str)) return "";
             if (str.Length < 5) return str;
             string rslt = GetLineFindeReplace(str, "User ID=", ";");
-            string rslt1 = GetLineFindeReplace(rslt, "Password=", ";");
-            return rslt1;
+            return GetLineFindeReplace(rslt, "Password=", ";");
         }
         public static List<string> GetStrWithoutIdAndPass(List<string> list)
         {
@@ -155,21 +154,21 @@ namespace refSql
                 }
                 // With no end marker after the key, the rest of the line is masked.
                 else password = strMatch.Substring(passFindStart.Length);
-                string asterix = GetAsterix(password);
+                string asterisks = GetAsterisks(password);
 
-                string sBefore = strBefore + passFindStart + asterix;
+                string sBefore = strBefore + passFindStart + asterisks;
                 string sAfter = rslt.Substring(sBefore.Length, rslt.Length - sBefore.Length);
                 rslt = sBefore + sAfter;
             }
             return rslt;
         }
-        static string GetAsterix(string s)
+        static string GetAsterisks(string s)
         {
             int count = s.Length;
-            s = GetAsterix(count);
+            s = GetAsterisks(count);
             return s;
         }
-        static string GetAsterix(int count)
+        static string GetAsterisks(int count)
         {
             string rslt = "";
             for (int i = 0; i < count; i++) rslt += "*";
@@ -211,10 +210,10 @@ namespace refSql
         }
         private static string GetMaxBeforeAfterErr(string name, string s, int before, int after)
         {
-            var indexOfComas = name.AllIndexesOf(s).ToList();
-            if (indexOfComas.Count == 0) return string.Format("brak symbolu '{0}'", s);
-            if (indexOfComas.Count() > 1) return string.Format("symbol '{0}' może wystąpić tylko jeden raz", s);
-            int i = indexOfComas[0];
+            var indexOfSymbol = name.AllIndexesOf(s).ToList();
+            if (indexOfSymbol.Count == 0) return string.Format("brak symbolu '{0}'", s);
+            if (indexOfSymbol.Count() > 1) return string.Format("symbol '{0}' może wystąpić tylko jeden raz", s);
+            int i = indexOfSymbol[0];
             // The index of the symbol equals the count of characters before it, so i <= before - 1
             // means fewer than before characters.
             if (i <= before - 1) return string.Format("min. {0} znaki przed symbolem {1}", before, s);
@@ -225,28 +224,28 @@ namespace refSql
         }
         private static string GetNextToErr(string name, string nextTo, string s)
         {
-            var indexOfComas = name.AllIndexesOf(nextTo).ToList();
-            if (indexOfComas.Count == 0) return string.Format("brak symbolu '{0}'", nextTo);
-            if (indexOfComas.Count() > 1) return string.Format("symbol '{0}' może wystąpić tylko jeden raz", nextTo);
+            var indexOfSymbol = name.AllIndexesOf(nextTo).ToList();
+            if (indexOfSymbol.Count == 0) return string.Format("brak symbolu '{0}'", nextTo);
+            if (indexOfSymbol.Count() > 1) return string.Format("symbol '{0}' może wystąpić tylko jeden raz", nextTo);
 
             var indexNextTo = name.AllIndexesOf(s).ToList();
             foreach (var i in indexNextTo)
             {
                 // Comparing x - 1 with i finds s just before the marker; comparing z + 1 with i
                 // finds it just after.
-                bool beforeIsNextTo = indexOfComas.Any(x => (x - 1) == i);
+                bool beforeIsNextTo = indexOfSymbol.Any(x => (x - 1) == i);
                 if (beforeIsNextTo) return string.Format("symbol '{0}' nie może być przed '{1}'", s, nextTo);
-                bool afterIsNextTo = indexOfComas.Any(z => (z + 1) == i);
+                bool afterIsNextTo = indexOfSymbol.Any(z => (z + 1) == i);
                 if (afterIsNextTo) return string.Format("symbol '{0}' nie może być za '{1}'", s, nextTo);
             }
             return "";
         }
         private static string GetStartEndErr(string name, string s)
         {
-            var indexOfComas = name.AllIndexesOf(s).ToList();
+            var indexOfSymbol = name.AllIndexesOf(s).ToList();
 
             // An empty name has no matches, so it passes this check.
-            bool isStartOrEnd = indexOfComas.Any(x => x == 0 || x == (name.Length - 1));
+            bool isStartOrEnd = indexOfSymbol.Any(x => x == 0 || x == (name.Length - 1));
             if (isStartOrEnd) return string.Format("symbol '{0}' nie może rozpoczynać ani kończyć nazwy", s);
             return "";
         }
@@ -263,7 +262,7 @@ namespace refSql
         }
         /// <summary>
         /// The '@' checks come first; GetNextToErr fails when '@' is missing or appears more than
-        /// once, so indCom[0] below always exists.
+        /// once, so listIndexAt[0] below always exists.
         /// </summary>
         public static string GetEmailValidErr(string email)
         {
@@ -291,17 +290,17 @@ namespace refSql
                 return GetEmailValidErrStr(err5);
             } 
 
-            var indCom = email.AllIndexesOf("@").ToList();
+            var listIndexAt = email.AllIndexesOf("@").ToList();
             if (email.Contains(@"\")) return GetEmailValidErrStr(@"niedozwolony symbol \ [backslash]");
 
-            int ind1 = indCom[0];
-            List<int> indCom2 = email.AllIndexesOf(".").ToList();
-            if (indCom2.Count == 0) return GetEmailValidErrStr("brak '.'");
+            int indexAt = listIndexAt[0];
+            List<int> listIndexDot = email.AllIndexesOf(".").ToList();
+            if (listIndexDot.Count == 0) return GetEmailValidErrStr("brak '.'");
             // Only the last '.' is compared: it must come after '@', must not follow '@' directly,
             // and must have at least two characters after it.
-            if (ind1 > indCom2[indCom2.Count - 1]) return GetEmailValidErrStr("po symbolu '@' nie ma '.'");
-            if ((ind1 + 1) == indCom2[indCom2.Count - 1]) return GetEmailValidErrStr("symbol '@' jest przed '.'");
-            if ((indCom2[indCom2.Count - 1]) == (email.Length - 2)) return GetEmailValidErrStr("po symbol '.' jest tylko jedna litera");
+            if (indexAt > listIndexDot[listIndexDot.Count - 1]) return GetEmailValidErrStr("po symbolu '@' nie ma '.'");
+            if ((indexAt + 1) == listIndexDot[listIndexDot.Count - 1]) return GetEmailValidErrStr("symbol '@' jest przed '.'");
+            if ((listIndexDot[listIndexDot.Count - 1]) == (email.Length - 2)) return GetEmailValidErrStr("po symbol '.' jest tylko jedna litera");
 
             return "";
         }
@@ -457,7 +456,6 @@ namespace refSql
             string str;
             do
             {
-                str = "";
                 str = GetQuote(findStr);
                 // The loop runs at least once, so an empty quote may be added; the blank filter
                 // below removes it.

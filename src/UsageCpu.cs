@@ -28,13 +28,13 @@ namespace refSql {
             int coreCount = GetCoreCount();
             if(coreCount <= 0) coreCount = 1;
 
-            int mPrc = MaxPercent;
-            if(mPrc <= 0 || mPrc > 100) mPrc = 70;
+            int maxPercent = MaxPercent;
+            if(maxPercent <= 0 || maxPercent > 100) maxPercent = 70;
 
             // Integer division runs left to right: with 4 cores and 70, 100/4=25, 25*70=1750,
             // 1750/100=17. With more than 100 cores the first division gives 0, and the fallback
             // below yields 70.
-            _maxPercentCore = 100 / coreCount * mPrc / 100;
+            _maxPercentCore = 100 / coreCount * maxPercent / 100;
             // Any result outside 1..99 falls back to 70, the same default used for an out-of-range
             // MaxPercent.
             if(_maxPercentCore <= 0 || _maxPercentCore >= 100) _maxPercentCore = 70;
@@ -73,11 +73,11 @@ namespace refSql {
             // startup is always 0.
             if(_cpuCounter == null) _cpuCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
 
-            float f1 = _cpuCounter.NextValue();
+            float value = _cpuCounter.NextValue();
 
             // Convert.ToInt16 rounds to nearest, with halves going to even: 42.5 becomes 42.
-            short as1 = Convert.ToInt16(f1);
-            return as1; 
+            short usage = Convert.ToInt16(value);
+            return usage;
         }
     }
 

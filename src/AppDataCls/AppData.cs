@@ -26,23 +26,23 @@ namespace refSql.AppDataCls
 
         public static AppData GetAppData(string pathFile)
         {
-            var z = new AppData();
-            z.Err = "";
+            var appData = new AppData();
+            appData.Err = "";
             string appPath = System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath ?? "";
 
             // Outside a hosted web app the physical path is null, so the folder of the entry
             // assembly is used instead.
             if (appPath.IsNullOrEmpty())
             {
-                string appPath1 = System.Reflection.Assembly.GetEntryAssembly().Location;
-                appPath = FileCls.FileDirPath.GetParent(appPath1);
+                string pathEntry = System.Reflection.Assembly.GetEntryAssembly().Location;
+                appPath = FileCls.FileDirPath.GetParent(pathEntry);
             }
 
-            z.PathFile = System.IO.Path.Combine(appPath, "App_Data", pathFile);
+            appData.PathFile = System.IO.Path.Combine(appPath, "App_Data", pathFile);
             // A missing file is reported through Err rather than an exception; PathFile is still
             // set so callers can show it.
-            if (ExtMet.FileDoesntExist(z.PathFile)) z.Err = "FileDoesntExist";
-            return z;
+            if (ExtMet.FileDoesntExist(appData.PathFile)) appData.Err = "FileDoesntExist";
+            return appData;
         }
     }
 }
